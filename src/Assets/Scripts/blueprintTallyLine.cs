@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class blueprintTallyLine : MonoBehaviour{
+    public Text title;
+    public Text amount;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class tileObject : MonoBehaviour
+{
+    public SpriteRenderer Lwall, Rwall, Cwall, tile;
+}

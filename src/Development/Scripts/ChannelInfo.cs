@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class channelInfo : MonoBehaviour
+{
+    public Text txt;
+    public Image img;
+}
