@@ -276,7 +276,7 @@ public partial class meeple : MonoBehaviour
             }
             else
             {
-                pathingCoroutine = pathToLocation(pos, isTask, standOn, ps, run);
+                pathingCoroutine = pathToLocation(ps, pos, isTask, standOn, run);
                 StartCoroutine(pathingCoroutine);
             }
         }
@@ -309,7 +309,7 @@ public partial class meeple : MonoBehaviour
             }
             else
             {
-                pathingCoroutine = pathToLocation(pos[pos.Length - 1], isTask, standOn, ps, false);
+                pathingCoroutine = pathToLocation(ps, pos[pos.Length - 1], isTask, standOn, false);
                 StartCoroutine(pathingCoroutine);
             }
         }

@@ -51,8 +51,8 @@ public class mob : MonoBehaviour
 	1, //CATO
 	2, //CLOWN
 	0, //SQUIENTIST
-	}
-	,
+	};
+	public static List<bool>
 	mobRequiresOxygen = new List<bool>()
 	{
 	false, //GRUBBLE
@@ -111,8 +111,8 @@ public class mob : MonoBehaviour
 	false, //CATO
 	false, //CLOWN
 	false, //SQUIENTIST
-	}
-	,
+	};
+	public static List<int>
 	//how far away they can fire
 	mobRange = new List<int>()
 	{

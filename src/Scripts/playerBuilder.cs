@@ -720,7 +720,7 @@ public partial class playerBuilder : MonoBehaviour {
 		return RwallID [pos.z, pos.x, pos.y];
 	}
 
-	public void updateCell(int num1, int num2, int num3, bool updateAdjacents){
+	public void updateCell(int num1, int num2, int num3, bool updateAdjacents = true){
 		bool tileFound = false;
 		
 		if (cellID [num3, num1, num2] != 0) {

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class meeple : MonoBehaviour
+public partial class meeple : MonoBehaviour
 {
     public jobID currentJob;
     public int uniqueID;
@@ -117,12 +117,10 @@ public class meeple : MonoBehaviour
         }
     }
 
-    public int role;
 
     public bool inAction;
     public bool inPillbox;
     public bool pathing;
-    public bool suited;
     public bool indoors;
     public bool dead;
     public bool unconscious;
@@ -133,14 +131,10 @@ public class meeple : MonoBehaviour
     public List<int> knownMeeple;
     public List<int> relations;
 
-    public static List<meeple> meeps;
-    public static bool[] injuryTreatable;
-    public static Dictionary<cord, List<job>>[] jobs;
 
     public List<List<injury>>[] injuries;
 
     public int sleepLength;
-    public int happiness;
     public string meepName;
 
     public cord demandCell;
@@ -151,7 +145,6 @@ public class meeple : MonoBehaviour
     bool performingTask;
     bool gettingNeed;
     bool recreation;
-    bool conversing;
     bool suiciding;
 
     private IEnumerator checkForTask()

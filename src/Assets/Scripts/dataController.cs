@@ -172,10 +172,10 @@ public class dataController : MonoBehaviour {
         meeple.meeps = new List<meeple>();
     }
 
-    static public async void saveGameData(bool exemptTrade = false)
+    static public void saveGameData(bool exemptTrade = false)
     {
-        await playerBuilder.self.calibrateRoomAssignment();
-        await playerBuilder.self.calibrateChannelAssignments();
+        playerBuilder.self.calibrateRoomAssignment();
+        playerBuilder.self.calibrateChannelAssignments();
         int[] flags = data.gameFlags;
         data = new gameData();
         data.gameFlags = flags;
@@ -345,7 +345,7 @@ public class dataController : MonoBehaviour {
             StringBuilder jobExpBuilder = new StringBuilder();
             for (int a = 0; a < meeple.meeps[i].jobLevels.Length; a++)
             {
-                jobExpBuilder.Append(meeple.meeps[i].jobLevels[a].ToString());
+                jobExpBuilder.Append(meeple.meeps[i].jobExp[a].ToString());
                 if (a != (meeple.meeps[i].jobLevels.Length - 1))
                 {
                     jobExpBuilder.Append(",");
@@ -539,6 +539,7 @@ public class dataController : MonoBehaviour {
         data.pirateDanger = playerBuilder.self.pirateDanger;
         data.climateDanger = playerBuilder.self.climateDanger;
         data.eventClock = playerBuilder.self.eventClock;
+        data.actualTimestamp = playerBuilder.self.actualTimestamp;
         foreach (int work in builderUI.techs.Keys)
         {
             data.researchProgress.Add(builderUI.techs[work].progress);

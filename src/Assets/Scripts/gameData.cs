@@ -171,6 +171,8 @@ public class gameData{
 	public int eventClock;
 	
 	public int[] mapResources = new int[7];
+	public int mapRadius = 64;
+	public int actualTimestamp;
 	public Vector2 playerPosition;
 	
 	public List<Vector2> markers = new List<Vector2>();

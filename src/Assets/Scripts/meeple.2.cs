@@ -575,7 +575,7 @@ public partial class meeple : MonoBehaviour
         }
     }
 
-    async void checkSuiTrack(bool isJob)
+    async void findSuit(bool isJob)
     {
         Track("LOOKING FOR SUITRACK");
         // Find all suitable suitracks

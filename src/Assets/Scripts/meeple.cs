@@ -677,7 +677,7 @@ public partial class meeple : MonoBehaviour
                     }
                     for (int i = 0; i < range.Count; i++)
                     {
-                        List<job> jobList = this.getJobs(range[i], this.role);
+                        List<job> jobList = getJobs(range[i], this.role);
                         for (int j = 0; j < jobList.Count; j++)
                         {
                             if (canAssignRegularJob(jobList[j]))
@@ -749,7 +749,7 @@ public partial class meeple : MonoBehaviour
                     bool foundTask = false;
                     if (checkNeeds() == 0)
                     {
-                        List<job> jobList = this.getJobs(oldC, this.role);
+                        List<job> jobList = getJobs(oldC, this.role);
                         for (int j = 0; j < jobList.Count; j++)
                         {
                             if (jobList[j].assigned == 0 && !jobList[j].suspended && !jobList[j].noPathID.Contains(this.meepID))
@@ -811,21 +811,21 @@ public partial class meeple : MonoBehaviour
                         {
                             if (builderUI.researchAssigned == 16)
                             {
-                                string meeptName = builderUI.randomName();
+                                string meeptName = nameList.getRandomName();
                                 runTimeLog.self.sendCommand("edgespawn 9 " + meeptName);
                                 EventSystemHandler.self.args = new string[] { meeptName };
                                 Campaign.TriggerCustomAccumulative("TheGuardHasLanded0", 0);
                             }
                             if (builderUI.researchAssigned == 0) //Waste Processing
                             {
-                                string meeptName = builderUI.randomName();
+                                string meeptName = nameList.getRandomName();
                                 runTimeLog.self.sendCommand("edgespawn 8 " + meeptName);
                                 EventSystemHandler.self.args = new string[] { meeptName };
                                 Campaign.TriggerCustomAccumulative("TheHazmeepHasLanded0", 0);
                             }
                             if (builderUI.researchAssigned == 2) //Botanist
                             {
-                                string meeptName = builderUI.randomName();
+                                string meeptName = nameList.getRandomName();
                                 runTimeLog.self.sendCommand("edgespawn 6 " + meeptName);
                                 EventSystemHandler.self.args = new string[] { meeptName };
                                 Campaign.TriggerCustomAccumulative("TheBotanistHasLanded0", 0);
@@ -915,7 +915,7 @@ public partial class meeple : MonoBehaviour
                         List<cord> range = cord.getSurroundingCords(p, 2, 0);
                         for (int i = 0; i < range.Count; i++)
                         {
-                            List<job> jobList = this.getJobs(range[i], 5);
+                            List<job> jobList = getJobs(range[i], 5);
                             for (int j = 0; j < jobList.Count; j++)
                             {
                                 if (canAssignRegularJob(jobList[j]))

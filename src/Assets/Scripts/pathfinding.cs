@@ -4,6 +4,8 @@ using UnityEngine;
 
 public class pathfinding : MonoBehaviour
 {
+    public static float walkSpeed = 24; // steps a walker takes to cross one cell (meeple.idleWalk, pathToLocation)
+
     public static async System.Threading.Tasks.Task<cord[]> getPath(cord start, cord[] end, bool indoors, bool isJobPath = false, int clearance = 0)
     {
         // pathfinding is done in a depth first process. Each path checks to see if the targets have been reached. If not

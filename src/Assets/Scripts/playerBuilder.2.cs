@@ -64,13 +64,13 @@ public partial class playerBuilder : MonoBehaviour
 				}
 			} else
             {
-				if (itemID[cellJob.pos.z, cellJob.pos.x, cellJob.pos.y] == (int)items.none)
+				if (itemID[cellJob.pos.z, cellJob.pos.x, cellJob.pos.y] == (int)UniversalConstants.items.none)
 				{
 					CommissionCellChange(cellJob.pos.x, cellJob.pos.y, cellJob.pos.z, (int)cellValues.none);
 				}
 				else
 				{
-					CommissionItemChange(cellJob.pos.x, cellJob.pos.y, cellJob.pos.z, (int)items.none, 0, null);
+					CommissionItemChange(cellJob.pos.x, cellJob.pos.y, cellJob.pos.z, (int)UniversalConstants.items.none, 0, null);
 				}
 			}
 		}
@@ -298,7 +298,7 @@ public partial class playerBuilder : MonoBehaviour
 			// destroy cell and item on it
 			CommissionCellChange(num1, num2, num3, -1);
 
-			if (itemID[num3, num1, num2] != (int)items.none)
+			if (itemID[num3, num1, num2] != (int)UniversalConstants.items.none)
 				CommissionItemChange(num1, num2, num3, -1, 0, null);
 
 			if (repair)
@@ -399,7 +399,7 @@ public partial class playerBuilder : MonoBehaviour
                 {
 					if(jobsHere[foundIndex].newCellType == (int)jobTypes.utilityCell || jobsHere[foundIndex].newCellType == (int)jobTypes.complete_utilityRemove)
                     {
-						if (getItemID(jobsHere[foundIndex].pos) == (int)items.none && getCellID(jobsHere[foundIndex].pos) != (int)cellValues.none)
+						if (getItemID(jobsHere[foundIndex].pos) == (int)UniversalConstants.items.none && getCellID(jobsHere[foundIndex].pos) != (int)cellValues.none)
 						{
 							// update scaffold for this cell
 							updateScaffold(num1, num2, num3, foundAnyJob, jobsHere[foundIndex]);

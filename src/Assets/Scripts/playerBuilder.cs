@@ -11,7 +11,7 @@ using System.Linq;
 /// </summary>
 public partial class playerBuilder : MonoBehaviour
 {
-    public void tryMouseDown(cord pos, int type, int num, int rot, bool drag)
+    public void tryMouseDown(cord pos, int type, int num, int rot = -1, bool drag = false)
     {
         if (rot == -1) rot = rotation;
         //Try placing tile

@@ -856,7 +856,7 @@ public class runTimeLog : MonoBehaviour
                 break;
             case 33: //spawn meeple on edge
                 int prof = 0;
-                string newMeepName = builderUI.randomName();
+                string newMeepName = nameList.getRandomName();
                 if (args.Length > 1)
                 {
                     int.TryParse(args[1], out prof);

@@ -524,10 +524,10 @@ public class trader : MonoBehaviour
             for (int j = 0; j < dataController.data.shipResources.Count; j++)
             {
                 if(j >= ships[id].res.Length) break;
-                ships[id].res[j] = dataController.data.shipResources[j * (i+1)];
+                ships[id].res[j] = dataController.data.shipResources[i * ships[id].res.Length + j];
 
-                ships[id].demand[j] = dataController.data.shipDemand[j * (i + 1)];
-                ships[id].price[j] = dataController.data.shipPrice[j * (i + 1)];
+                ships[id].demand[j] = dataController.data.shipDemand[i * ships[id].res.Length + j];
+                ships[id].price[j] = dataController.data.shipPrice[i * ships[id].res.Length + j];
 
             }
             ships[id].progress = dataController.data.shipProgress[i];

@@ -70,24 +70,24 @@ public class Campaign : MonoBehaviour
         switch (next)
         {
             case 1:
-                stored[5] = builderUI.randomName();
+                stored[5] = nameList.getRandomName();
                 Run("TheEagleHasLanded0");
                 break;
 
             case 2:
-                baseName = builderUI.randomName();
+                baseName = nameList.getRandomName();
                 runTimeLog.self.sendCommand("edgespawn 4 " + baseName);
                 EventSystemHandler.self.args = new string[] { baseName };
                 Run("TheEagleHasLanded1");
                 break;
             case 3:
-                baseName = builderUI.randomName();
+                baseName = nameList.getRandomName();
                 runTimeLog.self.sendCommand("edgespawn 10 " + baseName);
                 EventSystemHandler.self.args = new string[] { baseName };
                 Run("TheEagleHasLanded2");
                 break;
             case 4:
-                baseName = builderUI.randomName();
+                baseName = nameList.getRandomName();
                 runTimeLog.self.sendCommand("edgespawn 12 " + baseName);
                 EventSystemHandler.self.args = new string[] { shipHandler.ships[0].shipName, baseName };
                 Run("TheEagleHasLanded3");
@@ -150,7 +150,7 @@ public class Campaign : MonoBehaviour
                 Run("UnidentifiedFloatingObject2");
                 break;
             case 104:
-                EventSystemHandler.self.args = new string[] { builderUI.randomName() };
+                EventSystemHandler.self.args = new string[] { nameList.getRandomName() };
                 Run("TheRungoranThreat0");
                 break;
             case 105:

@@ -4,18 +4,6 @@ using UnityEngine;
 public partial class playerBuilder : MonoBehaviour
 {
 
-    public static List<List<cord>>[] channels;
-    public static string[] channelName;
-    public cord p;
-    public int placingNumber;
-    public int placingType;
-    public static playerBuilder self;
-    public static bool showingUtilities;
-    public static int[,,] cellID;
-    public static int[,,] itemID;
-    public static SpriteRenderer[,,] itemRens;
-    public static SpriteRenderer[,,] tileRens;
-
     private bool[] GetAdjacentCells(int num1, int num2, int num3, List<int> checkForTheseTiles)
     {
         bool[] aC = new bool[10];

@@ -17,6 +17,10 @@ public class Faction
 
     public int Personality;
 
+    public Color mainColor;
+
+    public Color secondaryColor;
+
     public int[] Resources;
 
     public List<neighbourData> Stations = new List<neighbourData>();

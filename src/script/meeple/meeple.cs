@@ -56,7 +56,7 @@ public partial class meeple : MonoBehaviour
 									}
 									else
 									{
-										findEatingSpot();
+										findChair();
 									}
 								}
 								else
@@ -68,7 +68,7 @@ public partial class meeple : MonoBehaviour
 									}
 									else
 									{
-										findFood();
+										findFoodDispenser();
 									}
 								}
 							}
@@ -660,7 +660,7 @@ public partial class meeple : MonoBehaviour
 							}
 							else
 							{
-								findMedicals(true);
+								getMedicine(true);
 							}
                         }
 						else

@@ -751,7 +751,7 @@ public partial class meeple : MonoBehaviour
         pathingCoroutine = null;
         performingTask = false;
         gettingNeed = false;
-        StartCoroutine(fadeOut());
+        StartCoroutine(fadeAway());
 
     }
 
@@ -919,14 +919,14 @@ public partial class meeple : MonoBehaviour
         meepScript.p.y = spawnHere.y;
         meepScript.p.z = spawnHere.z;
 
-        int max = 0;
+        int max = 0, maxRole = 0;
         for(int a = 0; a < stats.skills.Length; a++)
         {
             if (stats.skills[a] > max)
-                max = stats.skills[a];
+            { max = stats.skills[a]; maxRole = a; }
         }
 
-        meepScript.role = max;
+        meepScript.role = maxRole;
         meepScript.addStats(stats);
     }
 
@@ -1252,7 +1252,7 @@ public partial class meeple : MonoBehaviour
         currentWounds = wounds;
     }
 
-    void PlayAnim(string clipName, int d, bool loop, bool interrupt = true, int fps = 10)
+    void PlayAnim(string clipName, int d = 0, bool loop = false, bool interrupt = true, int fps = 10)
     {
         if (inPillbox)
         {

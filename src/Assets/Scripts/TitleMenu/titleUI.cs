@@ -46,6 +46,10 @@ public class titleUI : NetworkBehaviour {
 
     AudioSource aud;
 
+    //colour the camera fades to after a hyperjump's white flash
+    public static Color fadeOutColour = Color.clear;
+    public bool started, bricking;
+
     //Begin Methods
     public static string currentVersion()
     {
@@ -85,6 +89,7 @@ public class titleUI : NetworkBehaviour {
 
     // Use this for initialization
     void Start () {
+        started = true;
         AudioHandler.self.newSoundtrack((AudioClip)Resources.Load("Audio/tracks/TRAILER"), true);
     }
 
@@ -338,6 +343,11 @@ public class titleUI : NetworkBehaviour {
 
 
 
+    }
+
+    public void resetBricking()
+    {
+        bricking = false;
     }
 
     public void quit()

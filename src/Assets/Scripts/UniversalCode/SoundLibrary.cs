@@ -3,6 +3,7 @@ using UnityEngine;
 public class SoundLibrary : MonoBehaviour
 {
 	public static SoundLibrary self;
+	public int buttonTab; //UIbuttonSound played when a tab opens
 	void Awake()
 	{
 		if (self == null)

@@ -560,7 +560,7 @@ public class EventSystemHandler : MonoBehaviour {
         string xo = "Officer";
         for (int i = 0; i < meeple.meeps.Count; i++) {
 
-            if (meeple.meeps[i].role == (int)meeple.job.Officer) {
+            if (meeple.meeps[i].role == 7) { // Officer
 
                 xo = meeple.meeps[i].meepName;
                 break;

@@ -22,6 +22,7 @@ public partial class furnitureAnimator : MonoBehaviour
         public string channelName;
         public string unitName;
         public int id;
+        public Color color;
 
         public channel(int theID, string theName, string theUnitName, Color col)
         {
@@ -44,6 +45,7 @@ public partial class furnitureAnimator : MonoBehaviour
     public static List<List<Sprite[]>> spriteSheets = new List<List<Sprite[]>>();
     public static furnitureAnimator self;
     private static List<string> clipNames = new List<string> { "idle", "use", "icon", "cutoffidle", "cutoffuse", "shoot" };
+    public enum animState { front } //sprite sheet index: front = the idle sheet
 
     private static Vector2Int[] dimensions = new Vector2Int[256];
 
@@ -1848,7 +1850,7 @@ public partial class furnitureAnimator : MonoBehaviour
         Animate(toAnim, anim, id, rot, false, true);
     }
 
-    public static void Animate(SpriteRenderer renderer, string clip, int furnitureID, int direction, bool loop, bool interrupt)
+    public static void Animate(SpriteRenderer renderer, string clip, int furnitureID, int direction, bool loop = true, bool interrupt = true)
     {
         int rendIndex = -1;
         for (int i = 0; i < renderers.Count; i++)

@@ -580,53 +580,14 @@ public partial class playerBuilder : MonoBehaviour
         LoadItems();
         LoadAirlockData();
         LoadJobData();
-        LoadMeeple();
-        LoadMobs();
-        LoadEnvironmentals();
-        LoadRoomsAndChannels();
+        StartCoroutine(startLoadingMission()); //meeple, mobs, gasses, rooms and channels, inventory, ships, bombers, research
         LoadClearances();
-        LoadInventory(); //wouldn't work on invClick or invTote instance
-        LoadShips();
-        LoadBombers();
-        LoadResearch(); //wouldn't work on techLocations instance
         LoadIdleLogics();
 
         TutorialCheck();
         CampaignCheck();
-    }
-
-    IEnumerator LoadingCoroutine()
-    {
-        yield return new WaitForSeconds(1);
-        // Start in here
-        LoadMiscStats();
-
-        yield return null; //wait for roleCall.self.CheckRole() to run under dontdestroy
-
-        // Load in here only
-        LoadFactionData();
-        //give the faction data time to load
-        yield return new WaitForSeconds(1);
-        LoadPlanetData();
-
-        LoadCameraAndEvents();
-        LoadTiles();
-        LoadItems();
-        LoadAirlockData();
-        LoadJobData();
-        LoadMeeple();
-        LoadMobs();
-        LoadEnvironmentals();
-        LoadRoomsAndChannels();
-        LoadClearances();
-        LoadInventory(); //wouldn't work on invClick or invTote instance
-        LoadShips();
-        LoadBombers();
-        LoadResearch(); //wouldn't work on techLocations instance
-        LoadIdleLogics();
-
-        TutorialCheck();
-        CampaignCheck();
+        loading = false;
+        CameraController.self.loading = false;
     }
 
     public static int GetRoomOxygenPercentage(int id)
@@ -652,7 +613,7 @@ public partial class playerBuilder : MonoBehaviour
         placing = false;
 
         difficulty = dataController.maindata.difficulty;
-        pirateDanger = dataController.data.climateDanger;
+        pirateDanger = dataController.data.pirateDanger;
         climateDanger = dataController.data.climateDanger;
         trader.tradeBonus = dataController.data.tradeBonus;
 
@@ -688,16 +649,6 @@ public partial class playerBuilder : MonoBehaviour
          }
     }
 
-    private async void LoadFactionData()
-    {
-        //try loading the factions
-		FactionHandler.self.FactionLoad(dataController.data.factions);
-
-        //try loading the KOS scrid
-        await Task.Delay(200); //data.faction.loadData needs to complete
-        bomberHandler.self.transferKOS(dataController.data.kosData);
-    }
-
     private void LoadCameraAndEvents()
     {
         //try setting the layer and events
@@ -721,145 +672,7 @@ public partial class playerBuilder : MonoBehaviour
         }
     }
 
-    private async void LoadTiles()
-    {
-        //loading tile data and creating tiles async
-        await Task.Delay(1);
-        Debug.Log("loading tiles aync");
-        for (int i = 0; i < cellID.GetLength(1); i++)
-        {
-            for (int e = 0; e < cellID.GetLength(2); e++)
-            {
-                for (int z = 0; z < cellID.GetLength(0); z++)
-                {
-                    //set the tile and wall ids to the data.terrain.cell[x][y] id value
-                    cellID[z, i, e] = dataController.data.terrain.cell[z * cellID.GetLength(1) * cellID.GetLength(2) + i * cellID.GetLength(2) + e];
-                    RwallID[z, i, e] = dataController.data.terrain.cell[z * cellID.GetLength(1) * cellID.GetLength(2) + i * cellID.GetLength(2) + e];
-                    LwallID[z, i, e] = dataController.data.terrain.cell[z * cellID.GetLength(1) * cellID.GetLength(2) + i * cellID.GetLength(2) + e];
-                    CwallID[z, i, e] = dataController.data.terrain.cell[z * cellID.GetLength(1) * cellID.GetLength(2) + i * cellID.GetLength(2) + e];
-                }
-            }
-        }
-
-        //for each cell layer
-        for (int i = 0; i < cellID.GetLength(0); i++)
-        {
-            //for each cell in the layer
-            for (int e = 0; e < cellID.GetLength(1); e++)
-            {
-                for (int z = 0; z < cellID.GetLength(2); z++)
-                {
-                    //if the tile is visible and contains a tile
-                    if (cutoffZ(e, z, i, 1, false) && cellID[i, e, z] > 0)
-                    {
-                        //create that tile
-                        updateCell(e, z, i);
-                    }
-                }
-            }
-        }
-    }
-
-    private async void LoadItems()
-    {
-        await Task.Delay(1);
-        Debug.Log("loading items async");
-        //copy over info
-        for (int i = 0; i < itemID.GetLength(1); i++)
-        {
-            for (int e = 0; e < itemID.GetLength(2); e++)
-            {
-                for (int z = 0; z < itemID.GetLength(0); z++)
-                {
-                    itemID[z, i, e] = dataController.data.terrain.item[z * itemID.GetLength(1) * itemID.GetLength(2) + i * itemID.GetLength(2) + e];
-                    itemRotation[z, i, e] = dataController.data.terrain.rotation[z * itemID.GetLength(1) * itemID.GetLength(2) + i * itemID.GetLength(2) + e];
-                    breachedTile[z, i, e] = dataController.data.terrain.breach[z * itemID.GetLength(1) * itemID.GetLength(2) + i * itemID.GetLength(2) + e];
-                }
-            }
-        }
-
-        //for each item layer
-        for (int i = 0; i < itemID.GetLength(0); i++)
-        {
-            //for each item in the layer
-            for (int e = 0; e < itemID.GetLength(1); e++)
-            {
-                for (int z = 0; z < itemID.GetLength(2); z++)
-                {
-                    //if the item is visible and contains an item
-                    if (cutoffZ(e, z, i, 1, false) && itemID[i, e, z] > 0)
-                    {
-                        //create that item
-                        updateItem(e, z, i);
-                    }
-                }
-            }
-        }
-    }
-
-    private async void LoadAirlockData()
-    {
-
-        Debug.Log("loading airlock data async");
-
-        //mark all rooms with reset oxygen
-        for (int i = 0; i < cellID.GetLength(1); i++)
-        {
-            for (int e = 0; e < cellID.GetLength(2); e++)
-            {
-                for (int z = 0; z < cellID.GetLength(0); z++)
-                {
-                    //change the airlock to be updated
-                    atmosCheck(i, e, z);
-                }
-            }
-        }
-
-        //for the atmos to update
-        await Task.Delay((int)tickSpeed * 15 + 10);
-
-        //copy over camera locations
-        if (dataController.data.savedCameras.Length > 0 && dataController.data.savedCameraZs.Length > 0)
-        {
-            //for each saved camera
-            for (int i = 0; i < dataController.data.savedCameras.Length; i++)
-            {
-                //save it to screens
-                screens.Add(new cord(dataController.data.savedCameras[i], dataController.data.savedCameraZs[i], 0));
-            }
-        }
-
-        //for the camera stuff to run
-        await Task.Delay(2000);
-        builderUI.self.updateScreens();
-    }
-
-    private async void LoadJobData()
-    {
-        //load jobs async
-        await Task.Delay(1);
-        Debug.Log("loading jobs async");
-
-        //get all discovered cords from the last session
-        for (int i = 0; i < dataController.data.discoveredRefinery.Length; i++)
-        {
-            builderUI.self.refineryClick(new cord(dataController.data.discoveredRefinery[i], dataController.data.discoveredRefineryZ[i], 0));
-        }
-
-        builderUI.self.updateProducing();
-
-        for (int i = 0; i < dataController.data.savedJobs.Length; i++)
-        {
-            //set the cell one at a time
-            meeple.setJobCell(new cord(dataController.data.savedJobs[i], dataController.data.savedJobsZ[i], 0), dataController.data.savedJobsJobs[i]);
-        }
-
-        //after the jobs get updated
-        await Task.Delay(100);
-        //update everything
-        meeple.UpdateJobSpawn();
-    }
-
+#if OTHER_SAVE_LAYOUT //loaders written against another save and meeple layout; the DataController piece loads what dataController.saveGameData writes (README)
     private async void LoadMeeple()
     {
         await Task.Delay(1);
@@ -1064,6 +877,7 @@ public partial class playerBuilder : MonoBehaviour
 
     }
 
+#endif
     private async void LoadClearances()
     {
         await Task.Delay(100);
@@ -1072,6 +886,7 @@ public partial class playerBuilder : MonoBehaviour
         builderUI.self.applyBulkheadClearance();
     }
 
+#if OTHER_SAVE_LAYOUT //loaders written against another save and meeple layout; the DataController piece loads what dataController.saveGameData writes (README)
     private async void LoadInventory()
     {
         await Task.Delay(2250);
@@ -1167,6 +982,7 @@ public partial class playerBuilder : MonoBehaviour
         }
     }
 
+#endif
     private async void LoadResearch()
     {
         await Task.Delay(1000);
@@ -1203,7 +1019,7 @@ public partial class playerBuilder : MonoBehaviour
 
         if (tutorial.doingTutorial)
         {
-            tutorial.buildTutorial();
+            tutorial.tutorialCheck();
         }
 
         if (tutorial.node > 50 || devTools)
@@ -1217,8 +1033,8 @@ public partial class playerBuilder : MonoBehaviour
         if (Campaign.doingCampaign)
         {
             await Task.Delay(2500);
-            Campaign.TileUpdater();
-            Campaign.LoadFlag();
+            MapMarker.UpdateAllMarkers();
+            Campaign.ShowGoal();
         }
     }
 
@@ -1391,7 +1207,7 @@ public partial class playerBuilder : MonoBehaviour
         }
 
         //save the data
-        dataController.saveMainDataToDevice(true);
+        dataController.saveGameData(true);
         wipeTerrain();
 
         for (int i = 0; i < furnitureCheck.Length; i++)
@@ -1415,10 +1231,10 @@ public partial class playerBuilder : MonoBehaviour
         yield return new WaitForSeconds(1);
 
         builderUI.self.whiteScreen.gameObject.SetActive(false);
-		speedMod = 1;
+		lastSpeed = 1;
 
         yield return new WaitForSecondsRealtime(3);
-        buildSequence();
+        StartCoroutine(generateNewGame());
     }
 
     public void camUpdate()

@@ -111,33 +111,34 @@ public static List<int> BroomOxygen = new List<int>(); //present oxygen in each 
             inventory.self.updateStorage();
             loadingText.text = locHandler.getUItranslation("loading meeple...");
             yield return null;
-            LoadMeeple();
+            spawnLoadedMeeples();
             loadingText.text = locHandler.getUItranslation("loading mobs...");
             yield return null;
-            LoadMobs();
+            spawnLoadedMobs();
             loadingText.text = locHandler.getUItranslation("loading environmentals...");
             yield return null;
-            LoadEnvironmentals();
+            loadGasses();
             loadingText.text = locHandler.getUItranslation("collating areas and channels...");
             yield return null;
-            LoadRoomsAndChannels();
+            loadRooms();
             loadingText.text = locHandler.getUItranslation("loading clearances...");
             yield return null;
             LoadClearances();
             loadingText.text = locHandler.getUItranslation("loading inventory and resources...");
             yield return null;
-            LoadInventory();
+            loadInventory();
             loadingText.text = locHandler.getUItranslation("loading main ships...");
             yield return null;
-            LoadShips();
+            loadShips();
             loadingText.text = locHandler.getUItranslation("loading bombers...");
             yield return null;
-            LoadBombers();
+            loadBombers();
             loadingText.text = locHandler.getUItranslation("retrieving research...");
             yield return null;
-            LoadResearch();
+            loadResearch();
             loadingText.text = locHandler.getUItranslation("setting alternate station idle logic...");
             yield return null;
+            LoadIdleLogics();
             loadingText.text = locHandler.getUItranslation("finalising...");
             yield return null;
             TutorialCheck();
@@ -239,158 +240,12 @@ public static bool[,,] breachedTile = new bool[32, 64, 64];
 #endregion variables
 #region startfunctions
     //miscellaneous beginning functions
-    void TutorialCheck()
-    {
-        if (dataController.data.tutorialComplete == 1)
-        {
-            dataController.data.tutorialPhase = 20;
-            dataController.data.tutorialComplete = 0;
-            dataController.data.tutorial = false;
-            dataController.data.tutorialLesson = 0;
-            dataController.data.campaign = true;
-            dataController.data.offSpawn = false;
-            builderUI.self.generalMessage(locHandler.getUItranslation("TutorialCampaignSeperator"));
-        }
-        if (dataController.data.tutorialLesson <= dataController.maindata.tutorialLesson && dataController.data.tutorial)
-        {
-            if (dataController.maindata.tutorialLesson == 4)
-            {
-                List<cord> smallAirlocksRebuild = new List<cord>();
-                foreach (cord c in airlocks)
-                {
-                    if (itemID[c.z, c.x, c.y] == facilityReference.getItem("midDoor"))
-                    {
-                        smallAirlocksRebuild.Add(c);
-                    }
-                }
-                foreach (cord c in smallAirlocksRebuild)
-                {
-                    scrapObject(c);
-                    CommissionItemChange(c.x, c.y, c.z, facilityReference.getItem("largeDoor"), itemRotation[c.z, c.x, c.y]);
-                }
-                lootTable.colonists.tutSpawns = true;
-            }
-            switch (dataController.data.tutorialLesson)
-            {
-                case 0:
-                    builderUI.self.generalMessage(locHandler.getUItranslation("Tutorial1"));
-                    break;
-                case 1:
-                    builderUI.self.generalMessage(locHandler.getUItranslation("Tutorial2"));//rotavator assigned 0
-                    break;
-                case 2:
-                    builderUI.self.generalMessage(locHandler.getUItranslation("Tutorial3"));//water gargler assigned fifty step
-                    break;
-                case 3:
-                    builderUI.self.generalMessage(locHandler.getUItranslation("Tutorial4"));
-                    break;
-                case 4:
-                    builderUI.self.generalMessage(locHandler.getUItranslation("Tutorial5"));
-                    break;
-                case 5:
-                    builderUI.self.generalMessage(locHandler.getUItranslation("Tutorial6"));
-                    break;
-                case 6:
-                    builderUI.self.generalMessage(locHandler.getUItranslation("Tutorial7"));
-                    break;
-                case 7:
-                    builderUI.self.generalMessage(locHandler.getUItranslation("Tutorial8"));
-                    break;
-                case 8:
-                    builderUI.self.generalMessage(locHandler.getUItranslation("Tutorial9"));
-                    break;
-                case 9:
-                    builderUI.self.generalMessage(locHandler.getUItranslation("Tutorial10"));
-                    builderUI.self.credits += 1000;
-                    break;
-                case 10:
-                    builderUI.self.generalMessage(locHandler.getUItranslation("Tutorial11"));
-                    builderUI.self.credits += 1000;
-                    break;
-                case 11:
-                    builderUI.self.generalMessage(locHandler.getUItranslation("Tutorial12"));
-                    builderUI.self.credits += 1000;
-                    break;
-                case 12:
-                    builderUI.self.generalMessage(locHandler.getUItranslation("Tutorial13"));
-                    builderUI.self.credits += 3000;
-                    break;
-                case 13:
-                    builderUI.self.generalMessage(locHandler.getUItranslation("Tutorial14"));
-                    builderUI.self.credits += 3000;
-                    break;
-                case 14:
-                    builderUI.self.generalMessage(locHandler.getUItranslation("Tutorial15"));
-                    builderUI.setTutorialMenuToAll();
-                    break;
-            }
-            dataController.data.tutorialLesson = dataController.maindata.tutorialLesson + 1;
-            builderUI.self.updateCredits();
-        }
-    }
-    void CampaignCheck()
-    {
-        if (dataController.data.campaignLesson <= dataController.maindata.campaignLesson && dataController.data.campaign)
-        {
-            switch (dataController.data.campaignLesson)
-            {
-                case 0:
-                    builderUI.self.generalMessage(locHandler.getUItranslation("Campaign1"));
-                    break;
-                case 1:
-                    builderUI.self.generalMessage(locHandler.getUItranslation("Campaign2"));
-                    break;
-                case 2:
-                    builderUI.self.generalMessage(locHandler.getUItranslation("Campaign3"));
-                    break;
-                case 3:
-                    builderUI.self.generalMessage(locHandler.getUItranslation("Campaign4"));
-                    break;
-                case 4:
-                    builderUI.self.generalMessage(locHandler.getUItranslation("Campaign5"));
-                    break;
-                case 5:
-                    builderUI.self.generalMessage(locHandler.getUItranslation("Campaign6"));
-                    break;
-                case 6:
-                    builderUI.self.generalMessage(locHandler.getUItranslation("Campaign7"));
-                    break;
-                case 7:
-                    builderUI.self.generalMessage(locHandler.getUItranslation("Campaign8"));
-                    break;
-            }
-            dataController.data.campaignLesson = dataController.maindata.campaignLesson + 1;
-        }
-    }
     public async void LoadFactionData()
     {
         if (!string.IsNullOrEmpty(saveAndLoad.currentSaveDirectory))
         {
             FactionHandler.LoadFactions(Path.Combine(saveAndLoad.mainDirectory, "[SAVE]" + saveAndLoad.currentSaveDirectory));
         }
-    }
-    void LoadCameraAndEvents()
-    {
-        CameraController.velocity = new Vector2(0, 0);
-        CameraController.self.mainCamera.transform.position = dataController.data.camerapos;
-        CameraController.self.mainCamera.orthographicSize = dataController.data.cameraZoom;
-        hyperTargeting.currentCharge = dataController.data.hyperdriveCharge;
-        if (dataController.data.hyperDisplace > 0)
-        {
-            hyperTargeting.minCooldown = dataController.timeSet(dataController.data.hyperDisplace);
-            hyperTargeting.maxCooldown = dataController.timeSet(dataController.data.hyperDisplace);
-            if (dataController.timeSet(dataController.data.hyperDisplace) >= hyperTargeting.currentCharge)
-            {
-                hyperTargeting.currentCharge = 0;
-            }
-            else
-            {
-                hyperTargeting.currentCharge -= dataController.timeSet(dataController.data.hyperDisplace);
-            }
-        }
-        envEventManager.self.startTimer(dataController.data.envCountdown);
-        envEventManager.self.startFresh(dataController.data.envEvent, dataController.data.envLoop);
-        lootTable.colonists.tutSpawns = dataController.data.tutSpawns;
     }
     async void LoadTiles()
     {

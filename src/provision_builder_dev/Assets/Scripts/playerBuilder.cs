@@ -632,7 +632,7 @@ public partial class playerBuilder : MonoBehaviour
             //generate a random set of names
             for (int i = 0; i < builderUI.self.firstMeepNames.Length; i++)
             {
-                builderUI.self.firstMeepNames[i] = builderUI.randomName();
+                builderUI.self.firstMeepNames[i] = nameList.getRandomName();
             }
         }
         
@@ -691,7 +691,7 @@ public partial class playerBuilder : MonoBehaviour
         //generate a random set of names
         for (int i = 0; i < builderUI.self.firstMeepNames.Length; i++)
         {
-            builderUI.self.firstMeepNames[i] = builderUI.randomName(); 
+            builderUI.self.firstMeepNames[i] = nameList.getRandomName(); 
         }
 
         FactionHandler.GenerateMainFactions();

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public partial class loadSlot {
+    Color hover, select, normal;
+}

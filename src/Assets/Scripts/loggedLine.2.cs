@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public partial class loggedLine {
+    Color lit;
+    Color col;
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public partial class oscillator {
+    public Vector3 rotate;
+}

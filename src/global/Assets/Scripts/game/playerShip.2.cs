@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public partial class playerShip {
+	public Color primary;
+	public Color secondary;
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public partial class ringSpinner {
+    public Vector3 speed;
+}

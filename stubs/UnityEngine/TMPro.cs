@@ -1,0 +1,6 @@
+// Stand-in for TextMesh Pro (TMPro): playerBuilder.3.cs imports it without using a type of it;
+// one type keeps the namespace there.
+namespace TMPro
+{
+	public class TextMeshProUGUI : UnityEngine.UI.Text { }
+}

@@ -1,0 +1,28 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Starts a scene through the Player's scene table, in a fresh data folder, and runs frames.
+public static class Game
+{
+	public static string Start(string scene, int frames = 5)
+	{
+		string data = Path.Combine(Path.GetTempPath(), "meeple-tests", Guid.NewGuid().ToString("N"));
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
+		EngineHost.Reset();
+		Scenes.Register();
+		EngineHost.LoadScene(scene);
+		Frames(frames);
+		return data;
+	}
+
+	public static void Frames(int n) { for (int i = 0; i < n; i++) EngineHost.Frame(); }
+
+	/// A private field of an object, as the scene set it.
+	public static T Field<T>(object target, string name) =>
+		(T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
+}
