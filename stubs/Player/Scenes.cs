@@ -11,8 +11,16 @@ public static class Scenes
 		EngineHost.scenes["title"] = new[] { typeof(AudioHandler), typeof(SoundLibrary), typeof(dataController), typeof(options),
 			typeof(locHandler), typeof(titleUI), typeof(TitleMenuController), typeof(changeLogLoader), typeof(saveAndLoad),
 			typeof(CameraController), typeof(planetHandler), typeof(achievements), typeof(NetworkController) };
+		EngineHost.scenes["singleplayer"] = new[] { typeof(AudioHandler), typeof(SoundLibrary), typeof(dataController), typeof(options),
+			typeof(locHandler), typeof(sprites), typeof(playerBuilder), typeof(builderUI), typeof(furnitureAnimator), typeof(pathfinding),
+			typeof(inventory), typeof(tipHandler), typeof(trader), typeof(FactionHandler), typeof(Campaign), typeof(tutorial), typeof(gameUI),
+			typeof(runTimeLog), typeof(EventSystemHandler), typeof(blueprints), typeof(blueprintGhoster), typeof(shipHandler), typeof(checklist),
+			typeof(meepleAnimator), typeof(mobAnimator), typeof(terrainGenerator), typeof(bomberHandler), typeof(weaponHandler),
+			typeof(itemComponentHandler), typeof(techTreeLocations), typeof(shipController), typeof(CameraController), typeof(planetHandler),
+			typeof(achievements), typeof(saveAndLoad) };
 		EngineHost.arrays["locHandler.flags"] = 13; // one flag a language
 		EngineHost.arrays["CameraController.backgrounds"] = 1;
+		EngineHost.sceneObjects["highlighter"] = new[] { typeof(SpriteRenderer) };
 		EngineHost.prefabs["changeLogLinePrefab"] = new[] { typeof(changeLogLine) };
 		EngineHost.prefabs["keybindsListItemPrefab"] = new[] { typeof(keyBindLine) };
 		EngineHost.prefabs["bodyPrefab"] = new[] { typeof(SpriteRenderer), typeof(planetTest), typeof(oscillator) };
@@ -20,5 +28,57 @@ public static class Scenes
 		EngineHost.prefabs["Prefabs/planets/MapMarker"] = new[] { typeof(SpriteRenderer), typeof(MapMarker), typeof(oscillator) };
 		EngineHost.prefabs["loadSlotPrefab"] = new[] { typeof(loadSlot) };
 		EngineHost.prefabs["saveSlotPrefab"] = new[] { typeof(saveSlot) };
+		EngineHost.prefabs["ServerLinePrefab"] = new[] { typeof(NetworkServerLine) };
+		// game scene
+		EngineHost.prefabs["tilePrefabs"] = new[] { typeof(tileObject) };
+		EngineHost.prefabs["furniturePrefab"] = new[] { typeof(SpriteRenderer) };
+		EngineHost.prefabs["meeplePrefab"] = new[] { typeof(SpriteRenderer), typeof(meeple), typeof(meepleAnimator) };
+		EngineHost.prefabs["mobPrefab"] = new[] { typeof(SpriteRenderer), typeof(mob), typeof(mobAnimator) };
+		EngineHost.prefabs["bomberPrefab"] = new[] { typeof(SpriteRenderer) };
+		EngineHost.prefabs["ghostCell"] = new[] { typeof(SpriteRenderer) };
+		EngineHost.prefabs["lanewayGhostPrefab"] = new[] { typeof(SpriteRenderer) };
+		EngineHost.prefabs["jobGridPrefab"] = new[] { typeof(SpriteRenderer) };
+		EngineHost.prefabs["creditIconPrefab"] = new[] { typeof(SpriteRenderer) };
+		EngineHost.prefabs["cellPointerPrefab"] = new[] { typeof(SpriteRenderer) };
+		EngineHost.prefabs["whitePlane"] = new[] { typeof(Image) };
+		EngineHost.prefabs["btn"] = new[] { typeof(EventSystemButton) };
+		EngineHost.prefabs["largeBtn"] = new[] { typeof(EventSystemButton) };
+		EngineHost.prefabs["Prefabs/utilityLine"] = new[] { typeof(LineRenderer) };
+		EngineHost.prefabs["Prefabs/utilityNode"] = new[] { typeof(SpriteRenderer) };
+		EngineHost.prefabs["Prefabs/laser"] = new[] { typeof(LineRenderer) };
+		EngineHost.prefabs["Prefabs/greenLaser"] = new[] { typeof(LineRenderer) };
+		for (int i = 1; i <= 6; i++) EngineHost.prefabs["Prefabs/poop" + i] = new[] { typeof(SpriteRenderer) };
+		for (int i = 0; i < 8; i++) EngineHost.prefabs["Prefabs/ships/ShipType_" + i] = new[] { typeof(SpriteRenderer), typeof(playerShipObject) };
+		EngineHost.prefabs["Prefabs/gas"] = new[] { typeof(SpriteRenderer), typeof(gas) };
+		EngineHost.prefabs["Prefabs/stench"] = new[] { typeof(SpriteRenderer), typeof(gas) };
+		EngineHost.prefabs["gasPrefab"] = new[] { typeof(SpriteRenderer), typeof(gas) };
+		EngineHost.prefabs["shipPrefab"] = new[] { typeof(SpriteRenderer), typeof(ship) };
+		EngineHost.prefabs["Prefabs/UIprefabs/helpTip"] = new[] { typeof(tip) };
+		// UI rows
+		EngineHost.prefabs["inventory.linePrefab"] = new[] { typeof(blueprintTallyLine), typeof(Button) };
+		EngineHost.prefabs["runTimeLog.linePrefab"] = new[] { typeof(loggedLine) };
+		EngineHost.prefabs["achievements.slotPrefab"] = new[] { typeof(achievementSlot) };
+		EngineHost.prefabs["blueprints.slotPrefab"] = new[] { typeof(blueprintSlot) };
+		EngineHost.prefabs["tallyLinePrefab"] = new[] { typeof(blueprintTallyLine) };
+		EngineHost.prefabs["materialLinePrefab"] = new[] { typeof(blueprintTallyLine) };
+		EngineHost.prefabs["blueprintFolderPrefab"] = new[] { typeof(blueprintFolderLine) };
+		EngineHost.prefabs["proInfoPrefab"] = new[] { typeof(productionInfoListItem) };
+		EngineHost.prefabs["meepListLinePrefab"] = new[] { typeof(meepleSlot) };
+		EngineHost.prefabs["meepJobSlotPrefab"] = new[] { typeof(meepJobSlot) };
+		EngineHost.prefabs["meepSkillLinePrefab"] = new[] { typeof(skillViewListItem) };
+		EngineHost.prefabs["meepTraitLinePrefab"] = new[] { typeof(traitLine) };
+		EngineHost.prefabs["meepSetupTraitLinePrefab"] = new[] { typeof(setupTraitListItem) };
+		EngineHost.prefabs["meepSetupSkillLinePrefab"] = new[] { typeof(setupSkillListItem) };
+		EngineHost.prefabs["tooltipImageLinePrefab"] = new[] { typeof(tooltipImgLine) };
+		EngineHost.prefabs["tooltipRecipeLinePrefab"] = new[] { typeof(tooltipRecipeLine) };
+		EngineHost.prefabs["researchButtonPrefab"] = new[] { typeof(researchButton) };
+		EngineHost.prefabs["clearanceSlotPrefab"] = new[] { typeof(clearanceSlot) };
+		EngineHost.prefabs["commsPanelListItemPrefab"] = new[] { typeof(commsPanelListItem) };
+		EngineHost.prefabs["traderListItemPrefab"] = new[] { typeof(traderListItem) };
+		EngineHost.prefabs["cargoListItemPrefab"] = new[] { typeof(cargoListItem) };
+		EngineHost.prefabs["crewListItemPrefab"] = new[] { typeof(crewListItem) };
+		EngineHost.prefabs["shipLinePrefab"] = new[] { typeof(shipListItem) };
+		EngineHost.prefabs["ShipConstructionShipListPrefab"] = new[] { typeof(ShipClassListItem) };
+		EngineHost.prefabs["ShipConstructionResourceListPrefab"] = new[] { typeof(Text) };
 	}
 }

@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine: Resources and TextAsset. Text files come from src/Assets/Resources (EngineHost.resourcesPath);
 // art, audio and materials come back as blank placeholders named after their path; prefabs as EngineHost registered them.
 // A sprite sheet (LoadAll<Sprite>) is 16 blank slices (4 directions x 4 frames; scaffolding and furniture index up to 15),
-// except the ship sheets of Sprites/ships/, which are 4 (shipHandler.loadShipSprites packs 4 per ship).
+// except the ship sheets of Sprites/ships/, which are 4 (shipHandler.loadShipSprites packs 4 per ship), and the
+// tile sheets Sprites/originals/tile-N, which are 140 (playerBuilder.setTileSprite's neighbour cases go up to 139).
 using System;
 using System.IO;
 using System.Linq;
@@ -36,7 +37,7 @@ namespace UnityEngine
 					.Select(f => (T)(Object)new TextAsset { file = f, name = Path.GetFileNameWithoutExtension(f) }).ToArray();
 			}
 			string sheet = path.Substring(path.LastIndexOf('/') + 1);
-			return Enumerable.Range(0, path.StartsWith("Sprites/ships/") ? 4 : 16).Select(i => (T)Blank(typeof(T), sheet + "_" + i)).ToArray();
+			return Enumerable.Range(0, path.StartsWith("Sprites/ships/") ? 4 : path.StartsWith("Sprites/originals/tile-") ? 140 : 16).Select(i => (T)Blank(typeof(T), sheet + "_" + i)).ToArray();
 		}
 
 		static Object Blank(Type type, string name)

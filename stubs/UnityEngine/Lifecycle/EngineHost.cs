@@ -31,9 +31,12 @@ namespace UnityEngine
 	public static class EngineHost
 	{
 		public static Dictionary<string, Type[]> scenes = new Dictionary<string, Type[]>();
+		// A prefab's key: a Resources path, a serialized field's name, or "Type.field" where names clash.
 		public static Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>();
 		// "Type.field" -> how many (blank) elements a scene's serialized array holds, where the code indexes it.
 		public static Dictionary<string, int> arrays = new Dictionary<string, int>();
+		// A scene object's field name -> the components that object holds, where the code looks them up.
+		public static Dictionary<string, Type[]> sceneObjects = new Dictionary<string, Type[]>();
 		public static float step = 1f / 60f;
 		public static Vector3 mousePosition;
 		public static float scroll;
@@ -98,7 +101,14 @@ namespace UnityEngine
 		{
 			MonoBehaviour own = sceneComponents.FirstOrDefault(m => t.IsInstanceOfType(m));
 			if (own != null) return own;
-			if (t == typeof(GameObject)) return Prefab(fieldName) ?? Child(new GameObject(fieldName), owner);
+			if (t == typeof(GameObject) && sceneObjects.TryGetValue(fieldName, out Type[] with))
+			{
+				GameObject made = Child(new GameObject(fieldName), owner);
+				foreach (Type w in with) made.AddComponent(w);
+				return made;
+			}
+			// A plain scene object (a menu, a panel) starts hidden, as the game's scenes keep them.
+			if (t == typeof(GameObject)) return Prefab(owner.GetType().Name + "." + fieldName) ?? Prefab(fieldName) ?? Child(new GameObject(fieldName) { active = false }, owner);
 			if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
 			{
 				var go = new GameObject(fieldName);
