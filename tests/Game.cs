@@ -20,6 +20,19 @@ public static class Game
 		return data;
 	}
 
+	/// A new sandbox game from the title menu, launched with its starting crew (titleUI.startGame, then
+	/// the setup screen's launch button: playerBuilder.startGame).
+	public static string NewGame(int difficulty = 0)
+	{
+		string data = Start("title", 5);
+		titleUI.self.startGame(difficulty);
+		Frames(60);
+		for (int i = 0; i < 600 && playerBuilder.self.loading; i++) EngineHost.Frame();
+		playerBuilder.self.startGame();
+		for (int i = 0; i < 600 && (playerBuilder.self.loading || meeple.meeps.Count == 0); i++) EngineHost.Frame();
+		return data;
+	}
+
 	public static void Frames(int n) { for (int i = 0; i < n; i++) EngineHost.Frame(); }
 
 	/// A private field of an object, as the scene set it.

@@ -197,6 +197,7 @@ public class FactionHandler : MonoBehaviour {
 			Debug.Log("in tutorial - generating new factions");
 		} else {
 			string[] oldFacts = Directory.GetFiles (path, "[FACTION]*");
+			System.Array.Sort (oldFacts); //in index order, as Windows lists them
 			if (oldFacts.Length == 0) {
 				GenerateMainFactions();
 				SaveFactions (dir);

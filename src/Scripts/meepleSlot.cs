@@ -38,6 +38,8 @@ public class meepleSlot : MonoBehaviour, IPointerClickHandler, IEventSystemHandl
 		{
 			selected = this;
 			builderUI.self.selectMeepleFromList(id);
+			playerBuilder.self.camFollowID = meeple.meeps[id]; // the camera follows the chosen meeple (camUpdate)
+			playerBuilder.self.camUpdate();
 		}
 	}
 

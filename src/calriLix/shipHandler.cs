@@ -565,6 +565,7 @@ public class shipHandler : MonoBehaviour
         //set the ships current location to the building one.
         tempShip.homeBody = dataController.maindata.body;
         tempShip.homeLocation = dataController.maindata.location;
+        tempShip.destinationBody = tempShip.homeBody; tempShip.destinationLocation = tempShip.homeLocation; //docked where it was built
         //store the ship object and create a gameobject connected to it.
         ships.Add(tempShip);
         //now make a real object for it.

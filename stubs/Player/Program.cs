@@ -68,7 +68,9 @@ public static class Program
 		MethodInfo m = t.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
 			.First(x => x.Name == name && x.GetParameters().Length == args.Length);
 		object[] values = m.GetParameters().Select((p, i) => Arg(p.ParameterType, args[i])).ToArray();
-		m.Invoke(m.IsStatic ? null : target, values);
+		// As Unity's event system: a button's exception is logged and the game goes on.
+		try { m.Invoke(m.IsStatic ? null : target, values); }
+		catch (TargetInvocationException e) { Debug.LogError(e.InnerException.GetType().Name + ": " + e.InnerException.Message + " " + e.InnerException.StackTrace?.Split('\n')[0].Trim()); }
 	}
 
 	static object Arg(Type type, string s)
@@ -87,6 +89,7 @@ public static class Program
 		FieldInfo f = t.GetField(name, all);
 		object v = f != null ? f.GetValue(f.IsStatic ? null : target) : t.GetProperty(name, all).GetValue(target);
 		if (v is System.Collections.IEnumerable e && !(v is string)) return string.Join(", ", e.Cast<object>());
+		if (v is UnityEngine.UI.Text text) return text.text; // what the label reads
 		return v == null ? "null" : v.ToString();
 	}
 }

@@ -18,8 +18,23 @@ public static class Scenes
 			typeof(meepleAnimator), typeof(mobAnimator), typeof(terrainGenerator), typeof(bomberHandler), typeof(weaponHandler),
 			typeof(itemComponentHandler), typeof(techTreeLocations), typeof(shipController), typeof(CameraController), typeof(planetHandler),
 			typeof(achievements), typeof(saveAndLoad) };
+		EngineHost.scenes["Intro"] = new[] { typeof(IntroCutscene) };
+		EngineHost.scenes["Outro"] = new[] { typeof(OutroCutscene) };
 		EngineHost.arrays["locHandler.flags"] = 13; // one flag a language
+		// furnitureAnimator's object is not at the scene's root, so its DontDestroyOnLoad keeps nothing: each
+		// "singleplayer" load (a loaded save, another station) gets a new one that loads the assets and the station.
+		EngineHost.nested.Add(typeof(furnitureAnimator));
 		EngineHost.arrays["CameraController.backgrounds"] = 1;
+		foreach (string pool in new[] { "meteors", "largeLasers", "shieldEffects" }) EngineHost.arrays["builderUI." + pool] = 1; // copied as more are needed
+		EngineHost.arrays["RGBPicker.SliderValues"] = EngineHost.arrays["RGBPicker.SliderTextValues"] = 6; // r,g,b of two colours
+		EngineHost.arrays["RGBPicker.HexInput"] = 2;
+		EngineHost.arrays["checklist.checks"] = 14; // the starting station's 14 ticks
+		EngineHost.arrays["playerBuilder.loadedtracks"] = 2; // the game's soundtrack (blank clips; Start plays one and queues the next)
+		EngineHost.arrays["playerBuilder.screenshotHideUI"] = 2; // the UI that right shift + backslash hides for a screenshot
+		EngineHost.arrays["playerBuilder.hideUIgroup"] = 2; // the UI that the dev tools' hide key toggles
+		EngineHost.arrays["tutorial.arrows"] = 24; // the tutorials' pointing arrows 0-23
+		EngineHost.empty.Add("playerBuilder.camFollowID"); // the followed meeple: none until one is chosen
+		EngineHost.empty.Add("meeple.target"); // a meeple's enemy: none until it finds one
 		EngineHost.sceneObjects["highlighter"] = new[] { typeof(SpriteRenderer) };
 		EngineHost.prefabs["changeLogLinePrefab"] = new[] { typeof(changeLogLine) };
 		EngineHost.prefabs["keybindsListItemPrefab"] = new[] { typeof(keyBindLine) };
@@ -28,14 +43,16 @@ public static class Scenes
 		EngineHost.prefabs["Prefabs/planets/MapMarker"] = new[] { typeof(SpriteRenderer), typeof(MapMarker), typeof(oscillator) };
 		EngineHost.prefabs["loadSlotPrefab"] = new[] { typeof(loadSlot) };
 		EngineHost.prefabs["saveSlotPrefab"] = new[] { typeof(saveSlot) };
-		EngineHost.prefabs["ServerLinePrefab"] = new[] { typeof(NetworkServerLine) };
+		EngineHost.prefabs["ServerLinePrefab"] = new[] { typeof(NetworkServerLine), typeof(Image) };
+		EngineHost.prefabs["playerPrefab"] = new[] { typeof(player) };
 		// game scene
 		EngineHost.prefabs["tilePrefabs"] = new[] { typeof(tileObject) };
-		EngineHost.prefabs["furniturePrefab"] = new[] { typeof(SpriteRenderer) };
-		EngineHost.prefabs["meeplePrefab"] = new[] { typeof(SpriteRenderer), typeof(meeple), typeof(meepleAnimator) };
-		EngineHost.prefabs["mobPrefab"] = new[] { typeof(SpriteRenderer), typeof(mob), typeof(mobAnimator) };
+		EngineHost.prefabs["furniturePrefab"] = new[] { typeof(SpriteRenderer), typeof(SoundLibrary) };
+		EngineHost.prefabs["meeplePrefab"] = new[] { typeof(SpriteRenderer), typeof(meeple) };
+		EngineHost.prefabs["mobPrefab"] = new[] { typeof(SpriteRenderer), typeof(mob) };
 		EngineHost.prefabs["bomberPrefab"] = new[] { typeof(SpriteRenderer) };
 		EngineHost.prefabs["ghostCell"] = new[] { typeof(SpriteRenderer) };
+		EngineHost.prefabs["ghostPrefab"] = new[] { typeof(SpriteRenderer) }; // blueprintGhoster
 		EngineHost.prefabs["lanewayGhostPrefab"] = new[] { typeof(SpriteRenderer) };
 		EngineHost.prefabs["jobGridPrefab"] = new[] { typeof(SpriteRenderer) };
 		EngineHost.prefabs["creditIconPrefab"] = new[] { typeof(SpriteRenderer) };
@@ -51,6 +68,7 @@ public static class Scenes
 		for (int i = 0; i < 8; i++) EngineHost.prefabs["Prefabs/ships/ShipType_" + i] = new[] { typeof(SpriteRenderer), typeof(playerShipObject) };
 		EngineHost.prefabs["Prefabs/gas"] = new[] { typeof(SpriteRenderer), typeof(gas) };
 		EngineHost.prefabs["Prefabs/stench"] = new[] { typeof(SpriteRenderer), typeof(gas) };
+		EngineHost.prefabValues["Prefabs/stench"] = go => go.GetComponent<gas>().type = 1; // a stench cloud, not deadly gas
 		EngineHost.prefabs["gasPrefab"] = new[] { typeof(SpriteRenderer), typeof(gas) };
 		EngineHost.prefabs["shipPrefab"] = new[] { typeof(SpriteRenderer), typeof(ship) };
 		EngineHost.prefabs["Prefabs/UIprefabs/helpTip"] = new[] { typeof(tip) };
@@ -82,3 +100,8 @@ public static class Scenes
 		EngineHost.prefabs["ShipConstructionResourceListPrefab"] = new[] { typeof(Text) };
 	}
 }
+
+// "Intro" and "Outro" hold only a cutscene (art and sound: blank here) that ends in the next scene: titleUI.startGame
+// has set the campaign's first station up for "singleplayer"; after the campaign's ending the title menu comes back.
+public class IntroCutscene : MonoBehaviour { void Start() => UnityEngine.SceneManagement.SceneManager.LoadScene("singleplayer"); }
+public class OutroCutscene : MonoBehaviour { void Start() => UnityEngine.SceneManagement.SceneManager.LoadScene("title"); }

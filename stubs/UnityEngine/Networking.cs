@@ -28,12 +28,14 @@ namespace UnityEngine.Networking.Match
 		public int maxSize, currentSize;
 		internal string password;
 		internal int domain;
+		internal NetworkManager host; // the host's manager, where it runs in this process
 	}
 
 	public class NetworkMatch : MonoBehaviour
 	{
 		// The matchmaking server's list: the matches created in this process.
 		static readonly List<MatchInfoSnapshot> matches = new List<MatchInfoSnapshot>();
+		internal static MatchInfoSnapshot Find(MatchInfo info) { return info == null ? null : matches.Find(x => x.networkId == info.networkId); }
 
 		static MatchInfo Info(MatchInfoSnapshot m) { return new MatchInfo { networkId = m.networkId }; }
 
@@ -51,6 +53,7 @@ namespace UnityEngine.Networking.Match
 			if (m.password != (matchPassword ?? "")) { callback(false, "wrong password", null); return; }
 			if (m.currentSize >= m.maxSize) { callback(false, "match is full", null); return; }
 			m.currentSize++;
+			if (m.host != null && m.host.isNetworkActive) Instantiate(m.host.playerPrefab); // the host spawns the new client's player
 			callback(true, "", Info(m));
 		}
 
@@ -70,7 +73,7 @@ namespace UnityEngine.Networking
 
 	public static class NetworkServer
 	{
-		public static bool active { get; private set; }
+		public static bool active { get; internal set; }
 		public static bool Listen(MatchInfo matchInfo, int listenPort) { active = true; return true; }
 	}
 
@@ -83,6 +86,7 @@ namespace UnityEngine.Networking
 		public string matchHost = "localhost";
 		public int matchPort = 443;
 		public NetworkMatch matchMaker;
+		public GameObject playerPrefab; // the player object UNet spawns for each connection
 		internal bool isNetworkActive;
 
 		public void StartMatchMaker()
@@ -94,13 +98,24 @@ namespace UnityEngine.Networking
 		public void StartHost(MatchInfo info)
 		{
 			NetworkServer.Listen(info, 9000);
+			if (NetworkMatch.Find(info) != null) NetworkMatch.Find(info).host = this;
 			StartClient(info);
 		}
 
+		// Once connected and in the (next) scene, UNet spawns the registered player prefab for this end (its
+		// local player). The host's own player object lives in the host's process, where its [Command]s run.
 		public void StartClient(MatchInfo info = null)
 		{
 			isNetworkActive = true;
 			DontDestroyOnLoad(gameObject);
+			StartCoroutine(SpawnPlayer());
+		}
+
+		System.Collections.IEnumerator SpawnPlayer()
+		{
+			do yield return null; while (EngineHost.pendingScene != null); // in the scene the host changes to
+			if (playerPrefab == null) yield break;
+			foreach (NetworkBehaviour b in Instantiate(playerPrefab).GetComponentsInChildren<NetworkBehaviour>()) b.localPlayer = true;
 		}
 
 		public void ServerChangeScene(string newSceneName)
@@ -111,8 +126,9 @@ namespace UnityEngine.Networking
 
 	public class NetworkBehaviour : MonoBehaviour
 	{
-		// This process is the server once it listens, and every player object here is its own.
+		// This process is the server once it listens; the player object spawned for this end is its local player.
 		public bool isServer { get { return NetworkServer.active; } }
-		public bool isLocalPlayer { get { return NetworkManager.singleton != null && NetworkManager.singleton.isNetworkActive; } }
+		internal bool localPlayer;
+		public bool isLocalPlayer { get { return localPlayer; } }
 	}
 }

@@ -42,7 +42,7 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-			if (go) go.transform.root.gameObject.keep = true;
+			if (go && go.transform.parent == null) go.keep = true; // as Unity: a child's call keeps nothing
 		}
 		// Unity's EventSystem.current and NetworkManager.singleton, and the host's `press`, find their object this way.
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
@@ -88,6 +88,9 @@ namespace UnityEngine
 	{
 		internal bool awoken, onEnabled, started;
 		internal readonly List<Coroutine> coroutines = new List<Coroutine>();
+
+		// The frame loop only visits behaviours whose class has Start, Update or LateUpdate.
+		public MonoBehaviour() { if (EngineHost.Looped(GetType())) EngineHost.looped.Add(this); }
 
 		public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine, null);
 		public Coroutine StartCoroutine(string methodName) =>

@@ -2,7 +2,7 @@
 // art, audio and materials come back as blank placeholders named after their path; prefabs as EngineHost registered them.
 // A sprite sheet (LoadAll<Sprite>) is 16 blank slices (4 directions x 4 frames; scaffolding and furniture index up to 15),
 // except the ship sheets of Sprites/ships/, which are 4 (shipHandler.loadShipSprites packs 4 per ship), and the
-// tile sheets Sprites/originals/tile-N, which are 140 (playerBuilder.setTileSprite's neighbour cases go up to 139).
+// tile sheets Sprites/originals/tile-N, which are 140 (playerBuilder.setTileSprite's neighbour cases go up to 139), and the moodlets, 26 (meeple.newMood shows 0-25).
 using System;
 using System.IO;
 using System.Linq;
@@ -18,7 +18,7 @@ namespace UnityEngine
 
 	public static class Resources
 	{
-		public static Object Load(string path) => (Object)EngineHost.Prefab(path) ?? Text(path);
+		public static Object Load(string path) => (Object)EngineHost.Prefab(path) ?? Text(path) ?? (path.StartsWith("Audio/") ? Blank(typeof(AudioClip), path.Substring(path.LastIndexOf('/') + 1)) : null);
 
 		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 		public static Object Load(string path, Type systemTypeInstance)
@@ -37,7 +37,7 @@ namespace UnityEngine
 					.Select(f => (T)(Object)new TextAsset { file = f, name = Path.GetFileNameWithoutExtension(f) }).ToArray();
 			}
 			string sheet = path.Substring(path.LastIndexOf('/') + 1);
-			return Enumerable.Range(0, path.StartsWith("Sprites/ships/") ? 4 : path.StartsWith("Sprites/originals/tile-") ? 140 : 16).Select(i => (T)Blank(typeof(T), sheet + "_" + i)).ToArray();
+			return Enumerable.Range(0, path.StartsWith("Sprites/ships/") ? 4 : path.StartsWith("Sprites/originals/tile-") ? 140 : path == "Sprites/moodlets" ? 26 : 16).Select(i => (T)Blank(typeof(T), sheet + "_" + i)).ToArray();
 		}
 
 		static Object Blank(Type type, string name)

@@ -88,8 +88,7 @@ public class NetworkController : NetworkManager {
         {
             Debug.Log("match successfully joined");
             MatchInfo hostInfo = matchInfo;
-            NetworkServer.Listen(hostInfo, 9000);
-            StartHost(hostInfo);
+            StartClient(hostInfo); //a joiner is the host's client, not a second host
             ServerChangeScene("singleplayer");
         }
         else{

@@ -17,8 +17,8 @@ public class gameData{
 	public bool campaign;
 	public int campaignFlag;
 	public int campaignFlagTimer;
-	public int[] campaignCustom;
-	public string[] campaignStored;
+	public int[] campaignCustom = new int[256]; //as Campaign.custom/stored start: a new game's data is copied into them
+	public string[] campaignStored = new string[64];
 
 	public string stationName = "First Station";
 	public string stationFileName = "0";

@@ -145,7 +145,7 @@ public class inventory : MonoBehaviour{
 
     //the stock a new station starts with, less the harder the game
     public static void AddStarterResources(){
-        int diff = dataController.data.difficulty;
+        int diff = playerBuilder.difficulty; //saveGameData does not carry data.difficulty
         for (int i = 0; i < starterRes.Length; i += 2) {
             editItem(starterRes[i], (starterRes[i + 1] * (5 - diff) + 4) / 5);
         }

@@ -730,7 +730,7 @@ public partial class playerBuilder : MonoBehaviour
                 StopCoroutine(tweenCoroutine);
                 tweenStep = 0;
             }
-            tweenCoroutine = layerTween();
+            tweenCoroutine = tweenCameraAndGrid();
             StartCoroutine(tweenCoroutine);
         }
         //Handle cursor movement

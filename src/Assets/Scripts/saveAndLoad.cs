@@ -683,13 +683,13 @@ public class saveAndLoad : MonoBehaviour
         screenshotFiles = Directory.GetFiles(Application.persistentDataPath, "[MSSSC]*");
         mainDirectory = Path.Combine(Application.persistentDataPath, "SaveFiles");
 
-        if (savefiles.Length == 0)
-        {
-            return;
-        }
         if (!Directory.Exists(mainDirectory))
         {
             Directory.CreateDirectory(mainDirectory);
+        }
+        if (savefiles.Length == 0)
+        {
+            return;
         }
 
         for (int i = 0; i < savefiles.Length; i ++)

@@ -37,6 +37,12 @@ namespace UnityEngine
 		public static Dictionary<string, int> arrays = new Dictionary<string, int>();
 		// A scene object's field name -> the components that object holds, where the code looks them up.
 		public static Dictionary<string, Type[]> sceneObjects = new Dictionary<string, Type[]>();
+		// "Type.field" of a scene reference the scene leaves empty (None), that the code sets itself.
+		public static HashSet<string> empty = new HashSet<string>();
+		// Scene components whose object sits below another scene object (not at the scene's root).
+		public static HashSet<Type> nested = new HashSet<Type>();
+		// A prefab's key -> the values its asset gives its components' fields (e.g. a stench cloud's gas.type).
+		public static Dictionary<string, Action<GameObject>> prefabValues = new Dictionary<string, Action<GameObject>>();
 		public static float step = 1f / 60f;
 		public static Vector3 mousePosition;
 		public static float scroll;
@@ -52,9 +58,9 @@ namespace UnityEngine
 		static int frameCount;
 		static readonly List<MonoBehaviour> sceneComponents = new List<MonoBehaviour>();
 
-		static string FindResources()
+		static string FindResources([System.Runtime.CompilerServices.CallerFilePath] string source = "")
 		{
-			foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
+			foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory(), Path.GetDirectoryName(source) })
 				for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
 					if (Directory.Exists(Path.Combine(d.FullName, "src", "Assets", "Resources"))) return Path.Combine(d.FullName, "src", "Assets", "Resources");
 			return Path.Combine(Directory.GetCurrentDirectory(), "src", "Assets", "Resources");
@@ -69,9 +75,11 @@ namespace UnityEngine
 			sceneName = name;
 			sceneComponents.Clear();
 			var made = new List<MonoBehaviour>();
+			GameObject holder = null;
 			foreach (Type t in scenes[name])
 			{
 				var go = new GameObject(t.Name);
+				if (nested.Contains(t)) go.transform.SetParent((holder ??= new GameObject("SceneObjects")).transform, false);
 				var c = (MonoBehaviour)Activator.CreateInstance(t, true);
 				c.owner = go;
 				go.components.Add(c);
@@ -89,11 +97,12 @@ namespace UnityEngine
 		{
 			foreach (FieldInfo f in Serialized(c.GetType()))
 			{
-				if (f.GetValue(c) != null) continue;
+				if (f.GetValue(c) != null || empty.Contains(c.GetType().Name + "." + f.Name)) continue;
 				Type t = f.FieldType;
 				if (t.IsSZArray) f.SetValue(c, Blanks(t.GetElementType(), arrays.TryGetValue(c.GetType().Name + "." + f.Name, out int n) ? n : 0, f.Name, c, depth));
-				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(t));
+				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, arrays.TryGetValue(c.GetType().Name + "." + f.Name, out int m) ? Activator.CreateInstance(t, Blanks(t.GetGenericArguments()[0], m, f.Name, c, depth)) : Activator.CreateInstance(t)); // a pool the scene holds
 				else if (typeof(Object).IsAssignableFrom(t)) f.SetValue(c, SceneObject(t, f.Name, c, depth));
+				else if (t == typeof(AnimationCurve)) f.SetValue(c, new AnimationCurve()); // a serialized curve is never null
 			}
 		}
 
@@ -140,6 +149,7 @@ namespace UnityEngine
 			templates[key] = go;
 			foreach (Type t in types) go.AddComponent(t);
 			foreach (Component c in go.components.ToArray()) if (!Engine(c.GetType())) Fill(c);
+			if (prefabValues.TryGetValue(key, out Action<GameObject> set)) set(go);
 			return go;
 		}
 
@@ -229,8 +239,13 @@ namespace UnityEngine
 			obj.destroyed = true;
 		}
 
-		static IEnumerable<MonoBehaviour> Live() =>
-			objects.ToArray().Where(go => !go.destroyed && go.activeInHierarchy).SelectMany(go => go.components.OfType<MonoBehaviour>().ToArray());
+		internal static readonly List<MonoBehaviour> looped = new List<MonoBehaviour>();
+		internal static bool Looped(Type t) => Method(t, "Start") != null || Method(t, "Update") != null || Method(t, "LateUpdate") != null;
+		static IEnumerable<MonoBehaviour> Live()
+		{
+			looped.RemoveAll(mb => mb.destroyed);
+			return looped.Where(mb => mb.owner != null && !mb.owner.destroyed && mb.owner.activeInHierarchy).ToArray();
+		}
 
 		// ---- Coroutines ----
 		internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine, string methodName)
@@ -311,6 +326,9 @@ namespace UnityEngine
 			foreach (Object o in destroyQueue.ToArray()) DestroyNow(o);
 			destroyQueue.Clear();
 			if (pendingScene != null) { string s = pendingScene; pendingScene = null; LoadScene(s); }
+			// A frame lets a little real time pass, so that the game's short real-time waits (await Task.Delay)
+			// end within a frame or a few, as they do between Unity's frames.
+			Thread.Sleep(1);
 			context.Pump();
 			keysDown.Clear();
 			keysUp.Clear();
@@ -332,6 +350,7 @@ namespace UnityEngine
 			destroyQueue.Clear();
 			templates.Clear();
 			coroutines.Clear();
+			looped.Clear();
 			sceneComponents.Clear();
 			context.Clear();
 			keys.Clear(); keysDown.Clear(); keysUp.Clear();
@@ -341,6 +360,7 @@ namespace UnityEngine
 			frameCount = 0;
 			Time.time = Time.unscaledNow = Time.deltaTime = Time.unscaledDeltaTime = 0f;
 			Time.timeScale = 1f;
+			Networking.NetworkServer.active = false; // a new process: the matchmaking server's matches stay
 		}
 
 		// ---- Instantiate ----

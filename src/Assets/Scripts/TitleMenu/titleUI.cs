@@ -232,8 +232,7 @@ public class titleUI : NetworkBehaviour {
             Debug.Log("waiting to load");
             MatchInfo hostInfo = matchInfo;
 
-            NetworkServer.Listen(hostInfo, 9000);
-            NetworkManager.singleton.StartHost(hostInfo);
+            NetworkManager.singleton.StartClient(hostInfo); //a joiner is the host's client, not a second host
 
 
 

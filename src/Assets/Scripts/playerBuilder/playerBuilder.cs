@@ -567,6 +567,8 @@ public partial class playerBuilder : MonoBehaviour
                                 
         Debug.Log("loading misc stats");
         LoadMiscStats();
+        runningReset(); //clear the last station's lists and fill asteroidResources, as TA's LoadingCoroutine does
+        if (!jobTasking) inventory.self.setNewGameInv(difficulty); //a new game's starting blueprint: credits by difficulty (as ReCaller's load does)
         Debug.Log("loading planet data");
         LoadPlanetData(); //wouldn't work on planetHandler instance
 

@@ -1,0 +1,150 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class MeepleTests
+{
+	// A new sandbox game with the default blueprint built, then launched with its starting crew.
+	static void NewStation(System.Action setup = null)
+	{
+		Game.Start("title", 5);
+		Random.InitState(7); // the same default blueprint and crew each run
+		titleUI.self.startGame(0);
+		Game.Frames(120);
+		for (int i = 0; i < 600 && playerBuilder.self.loading; i++) Game.Frames(1);
+		setup?.Invoke();
+		blueprints.self.loadDefaultBlueprint();
+		Game.Frames(2);
+		for (int i = 0; i < 600 && playerBuilder.self.loading; i++) Game.Frames(1);
+		playerBuilder.self.startGame();
+		for (int i = 0; i < 600 && (playerBuilder.self.loading || meeple.meeps.Count == 0); i++) Game.Frames(1);
+	}
+
+	static string State() => "speed " + Time.timeScale + (EventSystemHandler.IsInEvent() ? ", event: " + EventSystemHandler.self.dialogueText.text : "");
+
+	[Fact]
+	public void HungryTiredAndDirtyMeeplesEatSleepAndUseTheBathroom()
+	{
+		NewStation();
+		meeple hungry = meeple.meeps[0], tired = meeple.meeps[1], dirty = meeple.meeps[2];
+		hungry.hunger = 25;
+		hungry.carriedFood = 10; // meals taken from a dispenser
+		hungry.carriedFoodItem = 29;
+		tired.tiredness = 10;
+		dirty.hygiene = 98;
+		Game.Frames(1200);
+		Assert.True(hungry.hunger > 40, "ate: " + hungry.hunger);
+		Assert.True(tired.tiredness > 30, "slept: " + tired.tiredness);
+		Assert.True(dirty.hygiene < 60, "washed: " + dirty.hygiene);
+		Assert.True(meeple.meeps[3].hunger < 100, State());
+	}
+
+	[Fact]
+	public void StarvingMeepleDiesAndItsWitnessesAreUpset()
+	{
+		NewStation();
+		meeple m = meeple.meeps[0];
+		m.hunger = 1;
+		typeof(meeple).GetField("starving", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(m, 100);
+		foreach (meeple o in meeple.meeps) o.p = new cord(m.p.x, m.p.y, m.p.z);
+		Game.Frames(420);
+		Assert.True(m.dead, State());
+		Assert.Contains(meeple.meeps[1].meepLog, l => l.Contains("Witnessed"));
+		Game.Frames(300);
+		Assert.DoesNotContain(m, meeple.meeps);
+	}
+
+	[Fact]
+	public void JanitorCleansUpPoopAndGainsExperience()
+	{
+		NewStation();
+		meeple m = meeple.meeps[0];
+		foreach (meeple o in meeple.meeps) if (meeple.getJobs(5).Count == 0) o.spawnPoop(); // on a floor, not in a bed
+		Assert.Single(meeple.getJobs(5));
+		builderUI.self.selectMeepleFromList(0);
+		builderUI.self.changeRole(5);
+		Assert.Equal(5, m.role);
+		Game.Frames(1800);
+		Assert.Empty(meeple.getJobs(5));
+		Assert.True(m.jobExp[5] > 0 || m.jobLevels[5] > 0, State());
+	}
+
+	[Fact]
+	public void DoctorTreatsAWound()
+	{
+		NewStation();
+		meeple doctor = meeple.meeps.First(x => x.role == 10), patient = meeple.meeps.First(x => x.role != 10);
+		doctor.medicalSupplies = 5;
+		patient.newInjury(0, 1, 0, 2);
+		Assert.Single(meeple.getJobs(10));
+		Game.Frames(1500);
+		Assert.True(patient.injuries[1][0].All(i => i.healing) || patient.injuries[1][0].Count == 0, State());
+		Assert.Equal(4, doctor.medicalSupplies);
+	}
+
+	[Fact]
+	public void CrewMenuListsSelectsChangesRoleAndDismisses()
+	{
+		NewStation();
+		int n = meeple.meeps.Count;
+		builderUI.self.refreshListOfMeeple();
+		Assert.Equal(n.ToString(), Game.Field<UnityEngine.UI.Text>(builderUI.self, "numberOfMeeple").text);
+		builderUI.self.selectMeepleFromList(1);
+		Assert.Equal(meeple.meeps[1].meepName, Game.Field<UnityEngine.UI.InputField>(builderUI.self, "selectedMeepName").text);
+		builderUI.self.changeRole(7); // officers are appointed, not chosen
+		Assert.NotEqual(7, meeple.meeps[1].role);
+		builderUI.self.dismissMeep(1);
+		Game.Frames(2);
+		Assert.Equal(n - 1, meeple.meeps.Count);
+		Assert.Equal((n - 1).ToString(), Game.Field<UnityEngine.UI.Text>(builderUI.self, "numberOfMeeple").text);
+	}
+
+	[Fact]
+	public void ExperienceRaisesLevelsAndRolesNeedTheirTechAndOfficer()
+	{
+		NewStation();
+		meeple m = meeple.meeps[0];
+		int lvl = m.jobLevels[2];
+		m.addExp(2, (lvl + 1) * 100 * 5 / (5 + m.workEthic) + 1); // engineering: intelligence (workEthic) multiplies the experience
+		Assert.Equal(lvl + 1, m.jobLevels[2]);
+		builderUI.self.selectMeepleFromList(0);
+		int before = m.role;
+		builderUI.self.changeRole(6); // botanist: needs the Botany tech
+		builderUI.self.changeRole(4); // scientist: needs an officer in post 2
+		Assert.Equal(before, m.role);
+		builderUI.self.beginPositionChange(2);
+		Game.Field<System.Collections.Generic.List<meepleSlot>>(builderUI.self, "meepleSlots")[1].OnPointerClick(new UnityEngine.EventSystems.PointerEventData());
+		Assert.Equal(7, meeple.meeps[1].role);
+		builderUI.self.selectMeepleFromList(0);
+		builderUI.self.changeRole(4);
+		Assert.Equal(4, m.role);
+	}
+
+	[Fact]
+	public void ManyWoundsKnockAMeepleOutThenKillIt()
+	{
+		NewStation();
+		meeple m = meeple.meeps[0];
+		for (int i = 0; i <= 5 + m.strengthTrait * 5; i++) m.newInjuryType(1, 0, 0); // bruises: no treatment, one wound each
+		Assert.True(m.unconscious && !m.dead, State());
+		for (int i = 0; i < 5; i++) m.newInjuryType(1, 0, 0);
+		Assert.True(m.dead, State());
+	}
+
+	[Fact]
+	public void StartingCrewSetupSpendsPointsAndLaunchesWithThem()
+	{
+		string name = null;
+		NewStation(() =>
+		{
+			builderUI.self.toggleMeepSetup();
+			builderUI.self.addSelectedMeepTrait(8); // Genius: 5 of 18 points
+			for (int i = 0; i < 4; i++) builderUI.self.increaseSelectedMeepSkill(2); // 2+3+4 points, then 5 is too many
+			Assert.Equal(4, builderUI.self.firstMeepSkills[0, 2]);
+			name = builderUI.self.firstMeepNames[0];
+		});
+		meeple m = meeple.meeps.First(x => x.meepName == name);
+		Assert.Contains(8, m.miscTraits);
+		Assert.Equal(4, m.jobLevels[2]);
+	}
+}

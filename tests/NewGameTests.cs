@@ -1,0 +1,178 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class NewGameTests
+{
+	[Fact]
+	public void NewSandboxGameLaunchesWithItsStartingCrew()
+	{
+		Game.NewGame(0);
+		Assert.False(playerBuilder.self.loading);
+		Assert.NotEmpty(meeple.meeps);
+	}
+
+	// The load sequence waits on real-time delays (Task.Delay), so frames run until it ends, within a real-time bound.
+	static void FramesWhileLoading()
+	{
+		Game.Frames(3);
+		for (var t = System.Diagnostics.Stopwatch.StartNew(); playerBuilder.self.loading && t.ElapsedMilliseconds < 30000;) EngineHost.Frame();
+		Game.Frames(3);
+	}
+
+	// title -> difficulty 3 -> starting blueprint with that difficulty's budget -> default blueprint -> crew set-up -> launch
+	[Fact]
+	public void SandboxGameLaysOutItsStationOnTheDifficultysBudgetThenLaunches()
+	{
+		Game.Start("title");
+		titleUI.self.startGame(3);
+		FramesWhileLoading();
+		Assert.True(playerBuilder.startingBlueprint);
+		Assert.False(playerBuilder.self.jobTasking);
+		Assert.Equal(10000, builderUI.credits);
+		blueprints.self.loadDefaultBlueprint();
+		FramesWhileLoading();
+		int left = builderUI.credits;
+		Assert.InRange(left, 1, 9999);
+		Assert.NotEmpty(checklist.builtItems);
+		builderUI.self.toggleMeepSetup();
+		Assert.True(builderUI.self.meepMenuSetup.activeSelf);
+		playerBuilder.self.startGame();
+		for (int i = 0; i < 600 && (playerBuilder.self.loading || meeple.meeps.Count == 0); i++) EngineHost.Frame();
+		Assert.True(playerBuilder.self.jobTasking);
+		Assert.False(playerBuilder.startingBlueprint);
+		Assert.Equal(builderUI.self.firstMeepNames.Length, meeple.meeps.Count);
+		Assert.Equal(left, builderUI.credits);
+		Assert.Equal((150 * 2 + 4) / 5, inventory.inv[0]); // the starter ice, less at difficulty 3
+	}
+
+	[Fact]
+	public void LaunchAsksToConfirmUntilTheChecklistIsMet()
+	{
+		Game.Start("title");
+		titleUI.self.startGame(0);
+		FramesWhileLoading();
+		playerBuilder.self.launchGameButton();
+		Assert.True(Game.Field<GameObject>(playerBuilder.self, "launchConfirmDialog").activeSelf);
+		Assert.False(builderUI.self.meepMenuSetup.activeSelf);
+		playerBuilder.self.toggleLaunchConfirmDialog();
+		foreach (int item in new[] { 76, 20, 13, 7, 2, 16, 69, 68, 64, 72, 14, 51, 46, 99 }) checklist.addItem(item);
+		Assert.False(checklist.got[0]); // the first tick wants two of item 76
+		checklist.addItem(76);
+		Assert.All(checklist.got, Assert.True);
+		playerBuilder.self.launchGameButton();
+		Assert.False(Game.Field<GameObject>(playerBuilder.self, "launchConfirmDialog").activeSelf);
+		Assert.True(builderUI.self.meepMenuSetup.activeSelf);
+		checklist.clearBuilt();
+	}
+
+	// title -> campaign difficulty panel -> start -> "Intro" -> the first station with flag 1, its event and goal
+	[Fact]
+	public void CampaignGoesThroughTheIntroToItsFirstEventAndGoal()
+	{
+		try
+		{
+			Game.Start("title");
+			TitleMenuController.self.OpenDiffPanelCampaign();
+			titleUI.self.startGame(1);
+			Game.Frames(1);
+			Assert.NotNull(Object.FindObjectOfType<IntroCutscene>());
+			FramesWhileLoading();
+			Assert.NotNull(playerBuilder.self);
+			Assert.True(Campaign.doingCampaign);
+			Assert.Equal(1, Campaign.Flag);
+			Assert.Equal("Sayven", planetHandler.systemLocations[3].bodies[0].bodyName);
+			Assert.Equal("TheEagleHasLanded0", EventSystemHandler.self.currentEvent);
+			Assert.Contains(tipHandler.tips, t => t.campaign && t.txt == "Grow your station.");
+			// flags move only from the current one, and only once a custom requirement is met
+			Campaign.TriggerFlag(0, 5);
+			Campaign.TriggerFlag(1, 2, 0, 3);
+			Assert.Equal(1, Campaign.Flag);
+			Campaign.custom[0] = 3;
+			Campaign.FlagTimer = 7;
+			Campaign.TriggerFlag(1, 2, 0, 3);
+			Assert.Equal(2, Campaign.Flag);
+			Assert.Equal(0, Campaign.FlagTimer);
+		}
+		finally { Campaign.doingCampaign = false; Campaign.Flag = 0; }
+	}
+
+	// title -> tutorials -> Essentials: its station and crew, then its first scripted steps
+	[Fact]
+	public void TutorialStartsAtItsFirstStepAndFollowsThePlayer()
+	{
+		try
+		{
+			Game.Start("title");
+			TitleMenuController.self.OpenTutorials();
+			saveAndLoad.self.startTutorial(1);
+			FramesWhileLoading();
+			Assert.True(tutorial.doingTutorial);
+			Assert.Equal(200, tutorial.node);
+			Assert.Equal(4, meeple.meeps.Count);
+			Assert.True(tutorial.self.menu.activeSelf);
+			Assert.StartsWith("Well well", tutorial.self.menutext.text);
+			tutorial.self.close();
+			tutorial.self.close();
+			Assert.Equal(202, tutorial.node);
+			Assert.True(tutorial.self.tipMenu.activeSelf);
+			EngineHost.SetKey(KeyCode.W, true);
+			Game.Frames(130);
+			EngineHost.SetKey(KeyCode.W, false);
+			Assert.Equal(203, tutorial.node);
+		}
+		finally { tutorial.doingTutorial = false; tutorial.node = 0; }
+	}
+
+	[Fact]
+	public void TutorialStepsMoveOnlyFromTheCurrentStepAndWhenEnoughIsDone()
+	{
+		try
+		{
+			Game.Start("title");
+			saveAndLoad.self.startTutorial(4);
+			FramesWhileLoading();
+			Assert.Equal(500, tutorial.node);
+			tutorial.triggerNode(501, 510);
+			tutorial.editStuff(1, 501, 510, 1);
+			Assert.Equal(500, tutorial.node);
+			tutorial.editStuff(2, 500, 502, 3);
+			Assert.Equal(500, tutorial.node);
+			tutorial.triggerNode(500, 502, 3);
+			Assert.Equal(500, tutorial.node);
+			tutorial.editStuff(1, 500, 502, 3);
+			Assert.Equal(502, tutorial.node);
+			tutorial.doingTutorial = false;
+			tutorial.triggerNode(502, 503);
+			Assert.Equal(502, tutorial.node);
+		}
+		finally { tutorial.doingTutorial = false; tutorial.node = 0; }
+	}
+
+	// a mod in the mods folder and one installed by mod.io: channel, furniture, construction list and job; then the clocks run
+	[Fact]
+	public void GameSceneLoadsModsFromBothModFoldersThenStartsItsClocks()
+	{
+		string data = Game.Start("title");
+		void Write(string path, string text) { Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(data, path))); File.WriteAllText(Path.Combine(data, path), text); }
+		Write("mods/coolant/channels/channelData.txt", "/* a new utility */ {CHANNEL: 7, Coolant, Litres}");
+		Write("mods/coolant/constructionList.txt", "[CATEGORY=4,Mods]{(200,1,-1)(9,x)}");
+		Write("modio/mods/42/lamp/furniture/furnitureStats.txt", "[200,Lamp,3]{WALKABLE}{RECIPE:0,2}");
+		Write("modio/mods/42/lamp/jobs/job_0.txt", "{INPUT: 7}CORD:1,2,3;ROLE:2;LENGTH:5;CREDITS:9;INDOORS{}");
+		titleUI.self.startGame(0);
+		FramesWhileLoading();
+		Assert.Equal("Coolant", playerBuilder.channelName[7]);
+		Assert.Equal("Litres", playerBuilder.channelUnitName[7]);
+		Assert.Equal("Lamp", builderUI.itemNames[200]);
+		Assert.Contains(200, builderUI.walkableFurniture);
+		Assert.Equal(new Vector2Int(1, 2), Assert.Single(builderUI.itemRecipes[200]));
+		Assert.Equal(200, builderUI.category4[builderUI.category4.Count - 1]);
+		Assert.Equal("Mods", builderUI.cat4name);
+		Assert.Equal(7, Assert.Single(playerBuilder.modJobInput));
+		job modJob = Assert.Single(playerBuilder.modJob);
+		Assert.True(modJob.role == 2 && modJob.progress == 5 && modJob.credits == 9 && modJob.indoors && modJob.pos.y == 2);
+		int events = playerBuilder.self.eventClock;
+		Game.Frames(130);
+		Assert.True(playerBuilder.self.eventClock > events);
+	}
+}

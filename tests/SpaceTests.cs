@@ -1,0 +1,305 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class SpaceTests
+{
+	// A docking clamp at (x, 30) on the current layer, opened for trade from the docking menu.
+	static int OpenDock(int x)
+	{
+		playerBuilder.self.CommissionItemChange(x, 30, playerBuilder.self.p.z, 4, 0);
+		builderUI.self.lastSelectedDock = playerBuilder.docks.IndexOf(new cord(x, 30, playerBuilder.self.p.z));
+		builderUI.self.toggleDockingMenu(true);
+		builderUI.self.toggleTrade();
+		return builderUI.self.lastSelectedDock;
+	}
+
+	static void Click(object o) => o.GetType().GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, null);
+
+	static void RunUntil(System.Func<bool> done, int frames = 3000, float speed = 3) { for (int i = 0; i < frames && !done(); i++) { Time.timeScale = speed; Game.Frames(1); } }
+
+	[Fact]
+	public void TraderDocksAndTradesThroughTheTradeMenu()
+	{
+		Game.NewGame(0);
+		playerBuilder.self.CommissionItemChange(30, 30, playerBuilder.self.p.z, 12, 0); // a storage crate
+		int d = OpenDock(20);
+		Assert.Equal(1, playerBuilder.dockStatus[d]);
+		trader.self.SetupNewtrader(playerBuilder.docks[d]);
+		playerShipObject ship = trader.ships.Single();
+		RunUntil(() => ship.canTrade);
+		Assert.True(ship.canTrade);
+		Click(ship);
+		Assert.True(trader.trading && builderUI.self.tradeMenu.activeSelf);
+		traderListItem lead = Game.Field<List<traderListItem>>(builderUI.self, "traderListItems").First(l => l.id == 0);
+		int credits = builderUI.credits, stock = inventory.inv[0], shipStock = ship.res[0], price = ship.price[0];
+		lead.sell();
+		Assert.Equal((credits + price, stock - 1, shipStock + 1), (builderUI.credits, inventory.inv[0], ship.res[0]));
+		lead.buy();
+		Assert.Equal((credits, stock, shipStock), (builderUI.credits, inventory.inv[0], ship.res[0]));
+		builderUI.self.closeTradeMenu();
+		Assert.False(trader.trading);
+	}
+
+	[Fact]
+	public void DockedTraderBringsAMigrantPetitionAndLeavesWhenTheDockCloses()
+	{
+		Game.NewGame(0);
+		builderUI.editRenown(50); // renown above what the crew size asks for
+		trader.self.SetupNewtrader(playerBuilder.docks[OpenDock(20)], 0, 0);
+		RunUntil(() => builderUI.self.migrantPanel.gameObject.activeSelf);
+		Vector3Int id = builderUI.self.awaitingMigrantID;
+		List<string> station = FactionHandler.Factions[id.x].Stations[id.y].meepName;
+		string name = station[id.z];
+		int crew = meeple.meeps.Count, left = station.Count - 1;
+		builderUI.self.acceptMigrant();
+		Assert.Equal((crew + 1, name, left), (meeple.meeps.Count, meeple.meeps.Last().meepName, station.Count));
+		playerShipObject ship = trader.ships.Single();
+		Click(ship);
+		builderUI.self.toggleTrade(); // closing the dock sends the trader away
+		RunUntil(() => !ship.canTrade, 100);
+		Assert.False(ship.canTrade || builderUI.self.tradeMenu.activeSelf);
+	}
+
+	[Fact]
+	public void RaidersBoardAndDropOffsBringWorkersWhileABlockedDockIsClosed()
+	{
+		Game.NewGame(0);
+		int d1 = OpenDock(20), d2 = OpenDock(40), crew = meeple.meeps.Count;
+		trader.self.SetupNewtrader(playerBuilder.docks[d1], 2, 1);
+		trader.self.SetupNewtrader(playerBuilder.docks[d2], 1, 2);
+		playerShipObject raid = trader.ships.Single(s => s.raiding), drop = trader.ships.Single(s => s.dropoff);
+		RunUntil(() => drop.progress >= 895 && raid.progress >= 880);
+		Assert.True(mob.mobs.Count > 0 && mob.mobs.All(m => m.shipOrigin == raid) && raid.waitingFor > 0);
+		Assert.True(meeple.meeps.Count > crew);
+		playerBuilder.self.CommissionItemChange(37, 35, playerBuilder.self.p.z, 12, 0); // a crate in the second dock's laneway
+		trader.self.forceNewtrader();
+		Assert.Equal(0, playerBuilder.dockStatus[d2]);
+	}
+
+	[Fact]
+	public void FactionsGrowOnTheirClockAndAreSavedWithTheGame()
+	{
+		Game.NewGame(0);
+		List<Faction> f = FactionHandler.Factions;
+		int credits = f.Sum(x => x.Credits), pirates = f[3].Alliance;
+		Time.timeScale = 20;
+		Game.Frames(3 * 110); // two growth ticks
+		Assert.True(f.Sum(x => x.Credits) > credits);
+		Assert.True(f[3].Alliance < pirates); // pirates fall out with everyone as time goes by
+		dataController.saveGameDataToFile("space");
+		Game.Frames(5);
+		string dir = Path.Combine(saveAndLoad.mainDirectory, "[SAVE]space");
+		string[] saved = f.Select(JsonUtility.ToJson).ToArray();
+		f[0].Alliance = 7;
+		f.RemoveAt(1);
+		FactionHandler.LoadFactions(dir);
+		Assert.Equal(saved, FactionHandler.Factions.Select(JsonUtility.ToJson).ToArray());
+	}
+
+	[Fact]
+	public void FactionStockSetsPricesAndAFactionWithoutStationsFoundsOne()
+	{
+		Game.NewGame(0);
+		Faction f = FactionHandler.Factions[0];
+		f.Resources[0] = 0;
+		int scarce = FactionHandler.GetFactionPrices(0, out int[] demand)[0];
+		Assert.Equal(3, demand[0]);
+		f.Resources[0] = 1000;
+		Assert.True(FactionHandler.GetFactionPrices(0, out demand)[0] < scarce);
+		Assert.Equal(-3, demand[0]);
+		Assert.Equal(100, FactionHandler.GetResources(0, 10)[0]); // a trader carries a tenth of the stock
+		Assert.Equal(900, f.Resources[0]);
+		f.Stations.Clear();
+		FactionHandler.self.FactionGrowthTick();
+		Assert.NotEmpty(f.Stations);
+		f.requestTimer[0] = true;
+		Time.timeScale = 100;
+		Game.Frames(190); // the request clock clears after 300 s
+		Assert.False(f.requestTimer[0]);
+	}
+
+	// A new game in a process whose earlier games left no ships behind (the ship list is static and
+	// its clock runs before a new game's set-up clears it).
+	static void NewGameWithoutOldShips() { shipHandler.ships.Clear(); Game.NewGame(0); }
+
+	// A ship of the given class built at a new dock: ordered from the docking menu, then the engineer's job done.
+	static playerShip BuildShip(int type)
+	{
+		playerBuilder.self.CommissionItemChange(20, 30, playerBuilder.self.p.z, 4, 0);
+		builderUI.self.lastSelectedDock = playerBuilder.docks.IndexOf(new cord(20, 30, playerBuilder.self.p.z));
+		inventory.addResources(shipHandler.shipRecipe[type]);
+		builderUI.self.toggleDockingMenu(true);
+		builderUI.self.updateShipConstruction(type);
+		builderUI.self.constructShip();
+		playerBuilder.self.changeCell(meeple.jobs[2].Values.SelectMany(j => j).Last(j => j.newCellType == 8));
+		return shipHandler.ships.Last();
+	}
+
+	static (int, int) FreeBody(bool occupied)
+	{
+		for (int l = 1; l < planetHandler.systemLocations.Count; l++)
+			for (int b = 0; b < planetHandler.systemLocations[l].bodies.Count; b++)
+				if ((occupied ? planetHandler.systemLocations[l].bodies[b].occupant >= 3 : planetHandler.systemLocations[l].bodies[b].occupant == 0) && planetHandler.systemLocations[l].bodies[b].minerals.Count > 0) return (l, b);
+		return (-1, -1);
+	}
+
+	[Fact]
+	public void PlayerShipIsBuiltCrewedAndScoutsABody()
+	{
+		NewGameWithoutOldShips();
+		int[] stock = (int[])inventory.inv.Clone();
+		playerShip ship = BuildShip(0);
+		Assert.Equal(stock, inventory.inv);
+		Assert.Equal(3, playerBuilder.dockStatus[builderUI.self.lastSelectedDock]);
+		shipHandler.self.toggleMenu();
+		shipHandler.self.selectShip(shipHandler.ships.IndexOf(ship));
+		Game.Field<RGBPicker>(shipHandler.self, "RGBmain").SetColors(Color.red, Color.blue);
+		shipHandler.self.UpdateShipColorFromRGBPicker();
+		Assert.Equal((Color.red, Color.blue), (ship.primary, ship.secondary));
+		string name = meeple.meeps[0].meepName;
+		shipHandler.self.addNewCrewToShip();
+		builderUI.self.assignCrew(0);
+		Assert.Equal(name, ship.crew.Single().crewName);
+		shipHandler.self.selectShip(shipHandler.ships.IndexOf(ship));
+		shipHandler.self.travelShip();
+		Assert.True(planetHandler.self.mapMenu.activeSelf);
+		(int loc, int body) = FreeBody(false);
+		planetHandler.self.showBodyInfo(loc, body);
+		planetHandler.self.sendShip(0);
+		Assert.Equal(1, ship.travelState);
+		RunUntil(() => ship.travelState == 0, 2000, 30);
+		Assert.Equal((0, loc, body), (ship.travelState, ship.destinationLocation, ship.destinationBody));
+		Assert.True(planetHandler.systemLocations[loc].bodies[body].scouted);
+		playerBuilder.self.addToChannel(ship.dock, 3); // a fuel pipe to the dock
+		int net = playerBuilder.channelID[ship.dock.z, ship.dock.x, ship.dock.y, 3];
+		playerBuilder.channelAmount[3][net] = 100;
+		RunUntil(() => ship.fuel > 0, 200);
+		Assert.Equal((10, 90), (ship.fuel, playerBuilder.channelAmount[3][net]));
+	}
+
+	[Fact]
+	public void ShipInTransitRefusesOrdersAndRaidsAndFailedColoniesComeHome()
+	{
+		NewGameWithoutOldShips();
+		playerShip ship = BuildShip(0);
+		shipHandler.self.toggleMenu();
+		shipHandler.self.selectShip(shipHandler.ships.IndexOf(ship));
+		(int loc, int body) = FreeBody(true);
+		Faction owner = FactionHandler.Factions[planetHandler.systemLocations[loc].bodies[body].occupant - 3];
+		int alliance = owner.Alliance;
+		shipHandler.self.travelShip();
+		planetHandler.self.showBodyInfo(loc, body);
+		planetHandler.self.sendShip(3);
+		RunUntil(() => ship.progress > 0, 200, 30);
+		shipHandler.self.selectShip(shipHandler.ships.IndexOf(ship));
+		shipHandler.self.travelShip();
+		shipHandler.self.addNewCrewToShip();
+		Assert.False(planetHandler.self.mapMenu.activeSelf || builderUI.self.assigningCrew);
+		RunUntil(() => ship.travelState == 2, 2000, 30);
+		Assert.True(owner.Alliance <= alliance - 30); // raiding a station angers its faction
+		RunUntil(() => ship.travelState == 0, 2000, 30);
+		shipHandler.self.selectShip(shipHandler.ships.IndexOf(ship));
+		shipHandler.self.travelShip();
+		planetHandler.self.showBodyInfo(loc, body);
+		planetHandler.self.sendShip(2);
+		RunUntil(() => ship.travelState != 1, 2000, 30);
+		Assert.Equal(2, ship.travelState); // the body is taken: the colony ship turns back
+	}
+
+	[Fact]
+	public void StarMapShowsTheSystemAndTheHyperdriveJumpsToANewOne()
+	{
+		Game.NewGame(0);
+		planetHandler.self.toggleMapMenu();
+		Assert.True(planetHandler.self.mapMenu.activeSelf && planetHandler.self.systemParent.gameObject.activeSelf);
+		int bodies = planetHandler.systemLocations.Sum(l => l.bodies.Count);
+		Assert.Equal(bodies, MapMarker.markers.Count);
+		(int loc, int body) = FreeBody(true);
+		planetHandler.self.showBodyInfo(loc, body);
+		systemBody sb = planetHandler.systemLocations[loc].bodies[body];
+		Assert.Contains(Game.Field<List<planetInfoLine>>(planetHandler.self, "infoLines"), l => l.gameObject.activeSelf && l.value.text == sb.occupantName);
+		systemLocation before = planetHandler.systemLocations[3];
+		playerBuilder.self.hyperCharge = (int)playerBuilder.hyperChargeMax;
+		playerBuilder.self.HyperJumpRandom();
+		Assert.False(planetHandler.self.mapMenu.activeSelf);
+		RunUntil(() => planetHandler.systemLocations[3] != before, 3000, 1);
+		Assert.Equal(0, playerBuilder.self.hyperCharge);
+		Assert.Equal((1, dataController.data.stationFileName), (planetHandler.systemLocations[3].bodies[0].occupant, planetHandler.systemLocations[3].bodies[0].occupantName));
+		for (int i = 0; i < FactionHandler.Factions.Count; i++) // each faction follows with one station
+		{
+			neighbourData st = FactionHandler.Factions[i].Stations.Single();
+			Assert.Equal(3 + i, planetHandler.systemLocations[st.systemLocation].bodies[st.systemBody].occupant);
+		}
+	}
+
+	[Fact]
+	public void ColonyShipFoundsAStationThatTheMapCanSwitchTo()
+	{
+		NewGameWithoutOldShips();
+		playerShip ship = BuildShip(0);
+		playerBuilder.self.CommissionItemChange(30, 30, playerBuilder.self.p.z, 12, 0); // a storage crate
+		builderUI.self.lastSelectedMeep = 0;
+		builderUI.self.changeRole(1); // a miner stays at home
+		shipHandler.self.toggleMenu();
+		shipHandler.self.selectShip(shipHandler.ships.IndexOf(ship));
+		shipHandler.self.addNewCrewToShip();
+		builderUI.self.assignCrew(1);
+		string folder = Path.Combine(blueprints.mainDirectory, "Main"); // a blueprint the player saved
+		Directory.CreateDirectory(folder);
+		File.Copy(Path.Combine(EngineHost.resourcesPath, "default0.json"), Path.Combine(folder, "[BLUEPRINT]base"));
+		blueprints.self.BrowseBlueprintForShip();
+		int[] mats = blueprints.getMaterials(JsonUtility.FromJson<blueprintData>(File.ReadAllText(Path.Combine(folder, "[BLUEPRINT]base"))));
+		for (int i = 0; i < mats.Length; i++) inventory.editItem(i, mats[i]);
+		blueprints.self.selectSlot("base");
+		blueprints.self.UseBlueprintForShip();
+		Assert.NotNull(ship.blueprint);
+		shipHandler.self.selectShip(shipHandler.ships.IndexOf(ship));
+		shipHandler.self.travelShip();
+		(int loc, int body) = FreeBody(false);
+		planetHandler.self.showBodyInfo(loc, body);
+		planetHandler.self.sendShip(2);
+		int known = dataController.previousStations.Count;
+		RunUntil(() => dataController.previousStations.Count > known, 2000, 30);
+		gameData colony = dataController.previousStations.Last();
+		Assert.Equal((1, colony.stationFileName), (planetHandler.systemLocations[loc].bodies[body].occupant, planetHandler.systemLocations[loc].bodies[body].occupantName));
+		planetHandler.self.toggleMapMenu();
+		planetHandler.self.showBodyInfo(loc, body);
+		Assert.True(planetHandler.self.visitButton.activeSelf);
+		playerBuilder last = playerBuilder.self;
+		planetHandler.self.visitStation();
+		RunUntil(() => playerBuilder.self != last && !playerBuilder.self.loading, 600, 1);
+		Game.Frames(100);
+		idleLogic home = playerBuilder.otherstations.Single(o => o.filePath == "0"); // the station left behind works on by itself
+		int stored = home.resources.Sum();
+		RunUntil(() => home.resources.Sum() > stored, 300);
+		Assert.True(home.resources.Sum() > stored);
+		Assert.Equal(colony.stationFileName, dataController.data.stationFileName);
+		Assert.Contains(dataController.previousStations, d => d.stationFileName == "0");
+	}
+
+	[Fact]
+	public void HyperdriveChargesFromPowerWhileClickedToCharge()
+	{
+		Game.NewGame(0);
+		cord h = new cord(30, 30, playerBuilder.self.p.z);
+		playerBuilder.self.CommissionItemChange(h.x, h.y, h.z, 108, 0);
+		playerBuilder.self.addToChannel(h, 1); // a power conduit laid under it
+		Camera cam = CameraController.self.mainCamera; // the mouse over the hyperdrive
+		Vector3 w = playerBuilder.getCellPosition(h.x, h.y, h.z) - cam.transform.position;
+		EngineHost.mousePosition = new Vector3((w.x / (cam.orthographicSize * Screen.width / Screen.height) + 1) / 2 * Screen.width, (w.y / cam.orthographicSize + 1) / 2 * Screen.height);
+		Game.Frames(2);
+		EngineHost.SetMouseButton(0, true); Game.Frames(1); EngineHost.SetMouseButton(0, false);
+		Assert.True(playerBuilder.self.chargingHyperdrive);
+		Game.Frames(30);
+		Assert.Equal(0, playerBuilder.self.hyperCharge); // no power, no charge
+		int net = playerBuilder.channelID[h.z, h.x, h.y, 1];
+		playerBuilder.channelAmount[1][net] = 100;
+		Game.Frames(30);
+		Assert.True(playerBuilder.self.hyperCharge > 0);
+		Assert.Equal(100 - 3 * playerBuilder.self.hyperCharge, playerBuilder.channelAmount[1][net]);
+	}
+}

@@ -1,0 +1,236 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Jobs 20-22: research, rooms/oxygen/utilities/production, gas clouds. A new game with the default blueprint laid out.
+public class StationTests
+{
+	static void Launch()
+	{
+		Game.Start("title", 5);
+		UnityEngine.Random.InitState(1);
+		titleUI.self.startGame(0);
+		Game.Frames(120);
+		Until(() => !playerBuilder.self.loading); // the load sequence awaits real time
+		blueprints.self.loadDefaultBlueprint(); // the setup screen's default blueprint
+		Game.Frames(5);
+		Until(() => !playerBuilder.self.loading);
+		playerBuilder.self.startGame();
+		Game.Frames(5);
+		Until(() => !playerBuilder.self.loading && meeple.meeps.Count > 0);
+		Assert.True(playerBuilder.rooms.Count > 1);
+	}
+
+	static void Until(System.Func<bool> done)
+	{
+		for (var t = System.Diagnostics.Stopwatch.StartNew(); !done() && t.ElapsedMilliseconds < 30000;) EngineHost.Frame();
+	}
+
+	// a free floor cell of the big room (roomy: with free cells all round)
+	static cord FreeCell(bool roomy = true)
+	{
+		int big = Enumerable.Range(0, playerBuilder.rooms.Count).OrderBy(r => -playerBuilder.rooms[r].Count).First();
+		return playerBuilder.rooms[big].Select(c => new cord(c)).First(c => cord.getSurroundingCords(c, roomy ? 1 : 0, 0).All(a => playerBuilder.itemID[a.z, a.x, a.y] == 0 && playerBuilder.roomID[a.z, a.x, a.y] == big));
+	}
+
+	// a lab in the big room, an officer in post 2 (management) and a scientist (meeple 1); the research menu open
+	static meeple LabAndScientist()
+	{
+		Launch();
+		cord lab = FreeCell();
+		playerBuilder.self.CommissionItemChange(lab.x, lab.y, lab.z, 26, 0);
+		builderUI.self.selectMeepleFromList(1);
+		builderUI.self.changeRole(4);
+		Assert.NotEqual(4, meeple.meeps[1].role); // no superior officer yet
+		builderUI.self.beginPositionChange(2);
+		builderUI.self.changePosition(0);
+		builderUI.self.selectMeepleFromList(1);
+		builderUI.self.changeRole(4);
+		builderUI.self.toggleResearchMenu();
+		builderUI.self.setSpeed(3);
+		return meeple.meeps[1];
+	}
+
+	static void Choose(int tech) => Game.Field<System.Collections.Generic.List<researchButton>>(builderUI.self, "researchButtonsByTech")[tech].OnPointerClick(null);
+
+	[Fact]
+	public void ScientistsResearchTheChosenTech()
+	{
+		Assert.Equal(4, LabAndScientist().role);
+		Choose(19);
+		Assert.Equal(19, builderUI.researchAssigned);
+		Game.Frames(600);
+		Assert.True(builderUI.techs[19].progress > 0);
+		Assert.Contains("Rock Crushing " + builderUI.techs[19].progress + " / 100", builderUI.self.techsText.text);
+	}
+
+	[Fact]
+	public void FinishedResearchUnlocksItsSequelsAndAsksForANewOne()
+	{
+		LabAndScientist();
+		Assert.DoesNotContain(20, builderUI.self.GetAvailableTechs()); // Smelting follows Rock Crushing
+		UnityEngine.UI.Button crusher = builderUI.self.cat4parent.GetChild(2).GetComponent<UnityEngine.UI.Button>(); // Rock Crusher needs Rock Crushing
+		crusher.onClick.Invoke();
+		Assert.NotEqual(64, playerBuilder.self.placingNumber);
+		builderUI.self.selectMeepleFromList(2);
+		builderUI.self.changeRole(8); // hazmeep needs Waste Processing
+		Assert.NotEqual(8, meeple.meeps[2].role);
+		Choose(19);
+		builderUI.self.toggleResearchMenu(); // closed: each step of research does not prompt yet
+		builderUI.techs[19].progress = 96;
+		for (int i = 0; i < 1200 && builderUI.techs[19].progress == 96; i++) EngineHost.Frame();
+		Assert.False(builderUI.self.researchNotify.activeSelf);
+		for (int i = 0; i < 1200 && builderUI.researchAssigned != -1; i++) EngineHost.Frame();
+		Assert.True(builderUI.isResearchComplete(19));
+		Assert.True(builderUI.self.researchNotify.activeSelf);
+		Assert.Contains(20, builderUI.self.GetAvailableTechs());
+		crusher.onClick.Invoke();
+		Assert.Equal(64, playerBuilder.self.placingNumber);
+	}
+
+	// a refinery beside a cell of the power cell's network, and a refiner (meeple 2)
+	static void Refinery()
+	{
+		int room = playerBuilder.roomID[FreeCell().z, FreeCell().x, FreeCell().y];
+		cord refinery = playerBuilder.rooms[room].Select(c => new cord(c)).First(c => playerBuilder.itemID[c.z, c.x, c.y] == 0
+			&& cord.adjacentsInArray(c, false).Any(a => playerBuilder.channelID[a.z, a.x, a.y, 1] == 1));
+		playerBuilder.self.CommissionItemChange(refinery.x, refinery.y, refinery.z, 14, 0);
+		Assert.Equal(1, playerBuilder.channelID[refinery.z, refinery.x, refinery.y, 1]);
+		builderUI.self.selectMeepleFromList(2);
+		builderUI.self.changeRole(3);
+		builderUI.self.setSpeed(3);
+	}
+
+	static void Order(int res, string amount, System.Action mode)
+	{
+		if (!inventory.self.inventoryMenu.activeSelf) inventory.self.toggleInventoryMenu();
+		inventory.self.selectResource(res);
+		inventory.self.orderInput.text = amount;
+		mode();
+	}
+
+	[Fact]
+	public void RoomsHoldOxygenAndARefinerMakesWhatIsOrdered()
+	{
+		Launch();
+		Assert.All(Enumerable.Range(1, playerBuilder.rooms.Count - 1), r => Assert.Equal(playerBuilder.rooms[r].Count * 100, playerBuilder.roomOxygen[r]));
+		Assert.Equal(100, playerBuilder.channelAmount[1][1]); // the power cell's network starts full
+		Refinery();
+		int space = inventory.maxStorage;
+		cord crate = FreeCell(false);
+		playerBuilder.self.CommissionItemChange(crate.x, crate.y, crate.z, 8, 0);
+		Assert.Equal(space + 250, inventory.maxStorage);
+		inventory.editItem(10, 4);
+		Order(22, "2", inventory.self.orderAmount);
+		for (int i = 0; i < 3000 && inventory.inv[22] < 12; i++) { EngineHost.Frame(); runTimeLog.self.sendCommand("fill"); }
+		Assert.Equal(12, inventory.inv[22]);
+		Assert.Equal(0, inventory.inv[10]); // 2 Copper each
+		Assert.Equal(0, inventory.manufacturingRequest[22]);
+		Game.Frames(300);
+		Assert.Equal(12, inventory.inv[22]); // the order is done
+	}
+
+	[Fact]
+	public void OrdersWaitForMaterialsAndAMinimumStopsWhenStocked()
+	{
+		Launch();
+		Refinery();
+		cord crate = FreeCell(false);
+		playerBuilder.self.CommissionItemChange(crate.x, crate.y, crate.z, 8, 0);
+		Order(22, "13", inventory.self.orderMinimum); // keep 13 Electronics: 3 more, with no Copper yet
+		Game.Frames(120);
+		Assert.Empty(meeple.getJobs(3));
+		inventory.editItem(10, 4); // Copper for two
+		for (int i = 0; i < 3000 && inventory.inv[22] < 12; i++) { EngineHost.Frame(); runTimeLog.self.sendCommand("fill"); }
+		Assert.Equal(12, inventory.inv[22]);
+		Assert.Empty(meeple.getJobs(3)); // the third waits for Copper
+		inventory.editItem(10, 4);
+		for (int i = 0; i < 3000 && inventory.inv[22] < 13; i++) { EngineHost.Frame(); runTimeLog.self.sendCommand("fill"); }
+		Game.Frames(300);
+		Assert.Equal(13, inventory.inv[22]);
+		Assert.Equal(2, inventory.inv[10]); // stocked: no more made
+	}
+
+	[Fact]
+	public void LifeSupportTurnsPowerIntoRoomOxygen()
+	{
+		Launch();
+		int room = playerBuilder.rooms.Select((r, i) => i).OrderBy(i => -playerBuilder.rooms[i].Count).First();
+		runTimeLog.self.sendCommand("empty");
+		Game.Frames(600);
+		int airless = playerBuilder.roomOxygen[room];
+		Assert.True(airless < playerBuilder.rooms[room].Count * 100); // the crew breathe it, nothing makes more
+		Assert.Equal(0, playerBuilder.channelAmount[1][1]);
+		runTimeLog.self.sendCommand("fill");
+		Game.Frames(30);
+		Assert.True(playerBuilder.roomOxygen[room] > airless);
+		Assert.True(playerBuilder.channelAmount[1][1] < 100);
+	}
+
+	[Fact]
+	public void PowerCellsAddToTheCapacityOfTheNetworkTheyJoin()
+	{
+		Launch();
+		int room = playerBuilder.roomID[FreeCell().z, FreeCell().x, FreeCell().y];
+		System.Func<cord, bool> wired = c => cord.adjacentsInArray(c, false).Any(a => playerBuilder.channelID[a.z, a.x, a.y, 1] == 1);
+		cord near = playerBuilder.rooms[room].Select(c => new cord(c)).First(c => playerBuilder.itemID[c.z, c.x, c.y] == 0 && wired(c));
+		cord far = playerBuilder.rooms[room].Select(c => new cord(c)).Last(c => playerBuilder.itemID[c.z, c.x, c.y] == 0 && !wired(c) && !cord.adjacentsInArray(c, false).Any(a => cord.same(a, near)));
+		cord first = playerBuilder.rooms.SelectMany(r => r).Select(c => new cord(c)).First(c => playerBuilder.itemID[c.z, c.x, c.y] == 20);
+		playerBuilder.self.CommissionItemChange(near.x, near.y, near.z, 20, 0);
+		Assert.Equal(200, playerBuilder.channelMax[1][1]);
+		playerBuilder.self.CommissionItemChange(far.x, far.y, far.z, 20, 0);
+		int own = playerBuilder.channelID[far.z, far.x, far.y, 1];
+		Assert.NotEqual(1, own);
+		Assert.Equal(100, playerBuilder.channelMax[1][own]);
+		Assert.Equal(0, playerBuilder.channelAmount[1][own]); // a new cell starts empty
+		playerBuilder.self.CommissionItemChange(near.x, near.y, near.z, 0, 0); // taken away again
+		Assert.Equal(0, playerBuilder.channelID[near.z, near.x, near.y, 1]);
+		Assert.Equal(100, playerBuilder.channelMax[1][playerBuilder.channelID[first.z, first.x, first.y, 1]]);
+	}
+
+	[Fact]
+	public void AHazmeepCleansAGasCloudAway()
+	{
+		Launch();
+		builderUI.techs[0].progress = builderUI.techs[0].length; // Waste Processing
+		builderUI.self.selectMeepleFromList(3);
+		builderUI.self.changeRole(8);
+		Assert.Equal(8, meeple.meeps[3].role);
+		cord cloud = FreeCell();
+		gas.spawn(cloud, "gas");
+		Game.Frames(2);
+		Assert.Single(meeple.getJobs(cloud, 8));
+		builderUI.self.setSpeed(3);
+		for (int i = 0; i < 3000 && gas.gasses.Count > 0; i++) EngineHost.Frame();
+		Assert.Empty(gas.gasses);
+		Assert.Empty(meeple.getJobs(cloud, 8));
+	}
+
+	[Fact]
+	public void StenchRepulsesTheCrewWhereDeadlyGasKills()
+	{
+		Launch();
+		foreach (meeple m in meeple.meeps) gas.spawn(new cord(m.p), "stench");
+		Game.Frames(130);
+		Assert.Equal(4, meeple.meeps.Count(m => !m.dead));
+		foreach (gas g in gas.gasses.ToList()) g.clean();
+		foreach (meeple m in meeple.meeps) gas.spawn(new cord(m.p), "gas");
+		Game.Frames(130);
+		Assert.True(meeple.meeps.Count(m => !m.dead) < 4);
+	}
+
+	[Fact]
+	public void GasSpreadsOverTheRoomsFloorOnly()
+	{
+		Launch();
+		int big = playerBuilder.rooms.Select((r, i) => i).OrderBy(i => -playerBuilder.rooms[i].Count).First();
+		cord corner = playerBuilder.rooms[big].Select(c => new cord(c)).OrderBy(c => c.x + c.y).First();
+		gas.spawn(corner, "stench");
+		Game.Frames(1);
+		gas.gasses[0].mitosisRate = 5; // it spreads after 5 s, not 60-90
+		Game.Frames(6 * 60);
+		Assert.True(gas.gasses.Count(g => !cord.same(g.p, corner)) > 0);
+		Assert.All(gas.gasses, g => Assert.Equal(big, playerBuilder.roomID[g.p.z, g.p.x, g.p.y]));
+		Assert.All(gas.gasses, g => Assert.Single(meeple.getJobs(g.p, 8)));
+	}
+}

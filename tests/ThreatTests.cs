@@ -1,0 +1,122 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Events (EventSystemHandler), threats (mobs, bombers, meteors, shields) and notifications (tipHandler).
+public class ThreatTests
+{
+	static EventSystemButton Choice(string title) =>
+		EventSystemHandler.self.btnList.First(b => b.gameObject.activeSelf && b.title.text.StartsWith(title));
+
+	static void WhileLoading() { Game.Frames(2); for (int i = 0; i < 900 && playerBuilder.self.loading; i++) EngineHost.Frame(); }
+
+	/// A sandbox game on the default blueprint, launched with its crew.
+	static void Station()
+	{
+		Game.Start("title");
+		titleUI.self.startGame(0);
+		Game.Frames(120);
+		blueprints.self.loadDefaultBlueprint();
+		WhileLoading();
+		playerBuilder.self.startGame();
+		WhileLoading();
+	}
+
+	[Fact]
+	public void TributeEventPaysTheChosenCredits()
+	{
+		Game.NewGame(0);
+		builderUI.credits = 9000;
+		runTimeLog.self.sendCommand("tribute");
+		Game.Frames(60);
+		Assert.True(EventSystemHandler.IsInEvent());
+		Assert.Contains("900", EventSystemHandler.self.dialogueText.text);
+		Choice("Pay 900").btn.onClick.Invoke();
+		Game.Frames(60);
+		Assert.Equal(8100, builderUI.credits);
+		Assert.False(EventSystemHandler.IsInEvent());
+	}
+
+	// one event at a time; refusing sets the flag; an unknown event opens nothing; with no officer the crew
+	// list and the OfficerRequired event follow 10 s after an event closes
+	[Fact]
+	public void EventsOneAtATimeRefusalFlagAndOfficerCheck()
+	{
+		Game.NewGame(0);
+		EventSystemHandler.LoadEvent("NoSuchEvent");
+		Game.Frames(60);
+		Assert.False(EventSystemHandler.IsInEvent());
+		runTimeLog.self.sendCommand("tribute");
+		Game.Frames(60);
+		EventSystemHandler.LoadEvent("SentientBlob");
+		Assert.Equal("WeDemandTribute0", EventSystemHandler.self.currentEvent);
+		Choice("Refuse").btn.onClick.Invoke();
+		Assert.Equal(2, dataController.data.gameFlags[0]);
+		Assert.True(meeple.NeedOfficer());
+		Game.Frames(660);
+		Assert.Equal("OfficerRequired", EventSystemHandler.self.currentEvent);
+		Assert.True(builderUI.self.meepMenuList.activeSelf);
+	}
+
+	[Fact]
+	public void InvadersFlyInAndShieldsTakeBombsAndMeteors()
+	{
+		Station();
+		cord airlock = playerBuilder.airlocks[0];
+		builderUI.self.setSpeed(4);
+		runTimeLog.self.sendCommand("spawninvade");
+		Assert.Equal(3, mob.mobs.Count);
+		int far = mob.mobs.Sum(m => cord.distance(m.p, airlock));
+		Game.Frames(225);
+		Assert.True(mob.mobs.Sum(m => cord.distance(m.p, airlock)) < far - 10);
+		playerBuilder.shieldPower = 110;
+		runTimeLog.self.sendCommand("bombers 2");
+		runTimeLog.self.sendCommand("meteors 1");
+		Game.Frames(70 * 15); // the bombers' 60 s run at speed 4
+		Assert.DoesNotContain(bomberHandler.self.bombers, b => b.active);
+		Assert.Equal(0, playerBuilder.shieldPower);
+		Assert.Equal(2, achievements.stats.shielded);
+	}
+
+	// a powered large turret shoots a bomber down (3 hits, 10 power each) before it can drop its bomb
+	[Fact]
+	public void APoweredTurretShootsABomberDown()
+	{
+		Station();
+		playerBuilder.self.CommissionItemChange(2, 2, 16, 41, 0);
+		playerBuilder.channelAmount[2][playerBuilder.channelID[16, 2, 2, 2]] = 40;
+		playerBuilder.shieldPower = 0;
+		runTimeLog.self.sendCommand("bombers 1");
+		Game.Frames(5 * 60);
+		Assert.False(bomberHandler.self.bombers[0].active);
+		Assert.Equal(10, playerBuilder.channelAmount[2][playerBuilder.channelID[16, 2, 2, 2]]);
+		Assert.False(builderUI.self.bomberText.activeSelf);
+	}
+
+	// the wiki reminder comes 30 s in; an alert shows once while it stands and goes when clicked; a new campaign
+	// goal replaces the old one and stays when clicked; nothing shows during a tutorial
+	[Fact]
+	public void NotificationsShowOnceAndCampaignGoalsStay()
+	{
+		Game.NewGame(0);
+		builderUI.self.setSpeed(4);
+		Game.Frames(32 * 15);
+		Assert.Contains(tipHandler.tips, t => t.id == 36);
+		tipHandler.addAlert("Injury", "Bob has been injured.");
+		tipHandler.addAlert("Injury", "Ann has been injured.");
+		tip alert = Assert.Single(tipHandler.tips, t => t.title == "Injury");
+		Assert.Equal("<color=red>Injury</color>", alert.header.text);
+		alert.OnPointerClick(null);
+		Assert.DoesNotContain(tipHandler.tips, t => t.title == "Injury");
+		tipHandler.addCampaignTip("Goal", "Grow your station.");
+		tipHandler.addCampaignTip("Goal", "Build a hyperdrive.");
+		tip goal = Assert.Single(tipHandler.tips, t => t.campaign);
+		goal.OnPointerClick(null);
+		Assert.Contains(goal, tipHandler.tips);
+		Assert.Equal("Build a hyperdrive.", goal.txt);
+		tutorial.doingTutorial = true;
+		tipHandler.addWarning("Storage Full", "Build more storage.");
+		tutorial.doingTutorial = false;
+		Assert.DoesNotContain(tipHandler.tips, t => t.title == "Storage Full");
+	}
+}
