@@ -14,6 +14,7 @@ public static class Game
 		string data = Path.Combine(Path.GetTempPath(), "meeple-tests", Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
 		EngineHost.Reset();
+		builderUI.onUI = false; // the pointer's "over the UI" flag (a tutorial message sets it; in play the pointer leaving the UI clears it)
 		Scenes.Register();
 		EngineHost.LoadScene(scene);
 		Frames(frames);

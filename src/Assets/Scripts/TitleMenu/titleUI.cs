@@ -267,6 +267,8 @@ public class titleUI : NetworkBehaviour {
         loadScreen.SetActive(true);
         
         dataController.resetCurrentGameData();
+        saveAndLoad.currentSaveDirectory = string.Empty; //a new game has no save folder yet (not the last loaded or saved one's)
+        dataController.previousStations.Clear(); //nor the last game's other stations
 
         dataController.data = new gameData();
 

@@ -461,6 +461,7 @@ public partial class playerBuilder : MonoBehaviour
         startingCrewListItem.crewListItems.Clear();
         shipHandler.shipObjects.Clear();
         producingItems.Clear();
+        otherstations.Clear(); //startIdleLogicClock adds the other stations anew at each load
         MapMarker.ClearMarkers();
 
         for (int i = 0; i < asteroidResources.Length; i++)
