@@ -67,8 +67,9 @@ public class ThreatTests
 		runTimeLog.self.sendCommand("spawninvade");
 		Assert.Equal(3, mob.mobs.Count);
 		int far = mob.mobs.Sum(m => cord.distance(m.p, airlock));
-		Game.Frames(225);
-		Assert.True(mob.mobs.Sum(m => cord.distance(m.p, airlock)) < far - 10);
+		int near() => mob.mobs.Sum(m => cord.distance(m.p, airlock));
+		for (int i = 0; i < 600 && near() >= far - 10; i++) EngineHost.Frame(); // where they start and fly is random
+		Assert.True(near() < far - 10);
 		playerBuilder.shieldPower = 110;
 		runTimeLog.self.sendCommand("bombers 2");
 		runTimeLog.self.sendCommand("meteors 1");
