@@ -990,7 +990,7 @@ public class mob : MonoBehaviour
 		}
 		doSomething();
 	}
-	bool canGetFoodHere(cord pos)
+	internal static bool canGetFoodHere(cord pos)
     {
 		bool canGet = false;
 		cord[] adj = getImmediateAdjacents(pos);
@@ -1004,7 +1004,7 @@ public class mob : MonoBehaviour
 		}
 		return canGet;
     }
-	cord[] getImmediateAdjacents(cord pos)
+	internal static cord[] getImmediateAdjacents(cord pos)
     {
 		cord[] cords = new cord[6];
 		for (int i = 0; i < cords.Length; i++)
@@ -1025,7 +1025,7 @@ public class mob : MonoBehaviour
 		cords[5].z--;
 		return cords;
 	}
-	bool stationHasFood()
+	internal static bool stationHasFood()
     {
 		bool hasFood = false;
 		for (int i = 0; i < inventory.edibleResources.Count; i++)
@@ -1204,7 +1204,7 @@ public class mob : MonoBehaviour
 		}
 	}
 
-	int getDirectionOfNextCell(cord here, cord there)
+	internal static int getDirectionOfNextCell(cord here, cord there)
     {
 		if (there.x > here.x)
 		{

@@ -240,56 +240,9 @@ public partial class meeple : MonoBehaviour
         }
     }
 
-    cord[] getImmediateAdjacents(cord pos)
-    {
-        cord[] cords = new cord[6];
-        for (int i = 0; i < cords.Length; i++)
-        {
-            cords[i].x = pos.x;
-            cords[i].y = pos.y;
-            cords[i].z = pos.z;
-            if (!playerBuilder.cellInRange(cords[i]))
-            {
-                cords[i] = new cord(pos, 0, 0, 0);
-            }
-        }
-        cords[0].x++;
-        cords[1].x--;
-        cords[2].y++;
-        cords[3].y--;
-        cords[4].z++;
-        cords[5].z--;
-        return cords;
-    }
+    cord[] getImmediateAdjacents(cord pos) => mob.getImmediateAdjacents(pos);
 
-    int getDirectionOfNextCell(cord here, cord there)
-    {
-        if (there.x > here.x)
-        {
-            return 0;
-        }
-        if (there.x < here.x)
-        {
-            return 3;
-        }
-        if (there.y > here.y)
-        {
-            return 1;
-        }
-        if (there.y < here.y)
-        {
-            return 2;
-        }
-        if (there.z > here.z)
-        {
-            return 4;
-        }
-        if (there.z < here.z)
-        {
-            return 5;
-        }
-        return 0;
-    }
+    int getDirectionOfNextCell(cord here, cord there) => mob.getDirectionOfNextCell(here, there);
 
     int getOppositeDirection(int d)
     {
@@ -430,34 +383,9 @@ public partial class meeple : MonoBehaviour
     #endregion
 
     #region food
-    bool canGetFoodHere(cord pos)
-    {
-        bool canGet = false;
-        cord[] adj = getImmediateAdjacents(pos);
-        for (int i = 0; i < 4; i++)
-        {
-            if (playerBuilder.cellInMainRange(adj[i]) && playerBuilder.foodSources.Contains(adj[i]))
-            {
-                canGet = true;
-                break;
-            }
-        }
-        return canGet;
-    }
+    bool canGetFoodHere(cord pos) => mob.canGetFoodHere(pos);
 
-    bool stationHasFood()
-    {
-        bool hasFood = false;
-        for (int i = 0; i < inventory.edibleResources.Count; i++)
-        {
-            if (inventory.inv[inventory.edibleResources[i]] > 0)
-            {
-                hasFood = true;
-                break;
-            }
-        }
-        return hasFood;
-    }
+    bool stationHasFood() => mob.stationHasFood();
 
     IEnumerator getFoodFromAdjacent()
     {
