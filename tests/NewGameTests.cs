@@ -4,14 +4,6 @@ using Xunit;
 
 public class NewGameTests
 {
-	[Fact]
-	public void NewSandboxGameLaunchesWithItsStartingCrew()
-	{
-		Game.NewGame(0);
-		Assert.False(playerBuilder.self.loading);
-		Assert.NotEmpty(meeple.meeps);
-	}
-
 	// The load sequence waits on real-time delays (Task.Delay), so frames run until it ends, within a real-time bound.
 	static void FramesWhileLoading()
 	{

@@ -133,8 +133,7 @@ public class SaveNetTests
 		Assert.True(runTimeLog.self.logMenu.activeSelf);
 		string name = meeple.meeps[0].meepName, at = cord.msg(meeple.meeps[0].p).Replace(" ", "");
 		int credits = builderUI.credits;
-		runTimeLog.self.commandLine.text = "credits 100";
-		runTimeLog.self.sendCommand();
+		Program.Run("type runTimeLog.commandLine credits 100"); // typed into the console's line, then Enter
 		Assert.Equal(credits + 100, builderUI.credits);
 		Assert.Equal("", runTimeLog.self.commandLine.text);
 		string[] cmds = { "test", "spawnmob 1 " + at, "injure " + name, "spawnmeep " + at, "tutorial", "meteors 2", "null", "spawntrader", "renown 5", "res 1 10",

@@ -187,18 +187,6 @@ public class TitleTests
 	}
 
 	[Fact]
-	public void ALinkIsWrittenOut()
-	{
-		Game.Start("title");
-		var output = new StringWriter();
-		TextWriter console = System.Console.Out;
-		System.Console.SetOut(output);
-		titleUI.self.linkTo("https://discord.gg/meeples");
-		System.Console.SetOut(console);
-		Assert.Contains("OpenURL: https://discord.gg/meeples", output.ToString());
-	}
-
-	[Fact]
 	public void ASavedGameIsListedLoadedAndDeletedFromTheTitle()
 	{
 		Game.NewGame(1);

@@ -6,6 +6,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 public static class Program
 {
@@ -45,6 +47,8 @@ public static class Program
 			case "scroll": EngineHost.scroll = Num(w[1]); Frames(1); break;
 			case "press": Press(w[1], w.Skip(2).ToArray()); Frames(1); break;
 			case "show": Console.WriteLine(w[1] + " = " + Show(w[1])); break;
+			case "type": Type(w[1], Rest(line, 2)); Frames(1); break;
+			case "button": Button(Rest(line, 1)); Frames(1); break;
 			default: Console.WriteLine("unknown command: " + w[0]); break;
 		}
 		return true;
@@ -54,20 +58,36 @@ public static class Program
 	static float Num(string s) => float.Parse(s, CultureInfo.InvariantCulture);
 	static KeyCode Key(string s) => (KeyCode)Enum.Parse(typeof(KeyCode), s, true);
 
+	/// The line after its first n words, as typed.
+	static string Rest(string line, int n)
+	{
+		string rest = line.Trim();
+		for (int i = 0; i < n; i++) rest = rest.Contains(' ') ? rest.Substring(rest.IndexOf(' ') + 1).TrimStart() : "";
+		return rest;
+	}
+
+	/// "Type.member" or "Type#N.member": the scene's (Nth shown) instance of the type, and the member's name.
 	static (Type, object, string) Target(string typeDotMember)
 	{
 		int dot = typeDotMember.LastIndexOf('.');
-		Type t = game.GetType(typeDotMember.Substring(0, dot), true);
-		return (t, UnityEngine.Object.FindObjectOfType(t), typeDotMember.Substring(dot + 1));
+		string[] typeAndN = typeDotMember.Substring(0, dot).Split('#');
+		Type t = game.GetType(typeAndN[0], true);
+		int n = typeAndN.Length > 1 ? int.Parse(typeAndN[1]) : 1;
+		return (t, EngineHost.Shown(t).ElementAtOrDefault(n - 1), typeDotMember.Substring(dot + 1));
 	}
 
-	/// What a scene button wired to Type.method does.
+	/// What a scene button wired to Type.method does. A pointer event's data is a left click, as the player's.
 	public static void Press(string typeDotMethod, string[] args)
 	{
 		var (t, target, name) = Target(typeDotMethod);
+		// The method of that name that takes these words (a pointer event's data and left-out optional parameters aside).
 		MethodInfo m = t.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)
-			.First(x => x.Name == name && x.GetParameters().Length == args.Length);
-		object[] values = m.GetParameters().Select((p, i) => Arg(p.ParameterType, args[i])).ToArray();
+			.Where(x => x.Name == name).Select(x => (x, ps: x.GetParameters().Where(p => p.ParameterType != typeof(PointerEventData)).ToArray()))
+			.Where(x => x.ps.Length >= args.Length && x.ps.Skip(args.Length).All(p => p.IsOptional)).OrderBy(x => x.ps.Length).Select(x => x.x).FirstOrDefault();
+		if (m == null) { Console.WriteLine("no method " + typeDotMethod + " takes " + args.Length + " argument(s)"); return; }
+		int next = 0;
+		object[] values = m.GetParameters().Select(p => p.ParameterType == typeof(PointerEventData) ? new PointerEventData { button = PointerEventData.InputButton.Left }
+			: next < args.Length ? Arg(p.ParameterType, args[next++]) : p.DefaultValue).ToArray();
 		// As Unity's event system: a button's exception is logged and the game goes on.
 		try { m.Invoke(m.IsStatic ? null : target, values); }
 		catch (TargetInvocationException e) { Debug.LogError(e.InnerException.GetType().Name + ": " + e.InnerException.Message + " " + e.InnerException.StackTrace?.Split('\n')[0].Trim()); }
@@ -76,20 +96,61 @@ public static class Program
 	static object Arg(Type type, string s)
 	{
 		if (type == typeof(string)) return s;
+		if (type.IsEnum) return Enum.Parse(type, s, true);
+		if (type == typeof(InputField)) return new GameObject("InputField").AddComponent<InputField>().With(s); // the field as the player typed it
 		if (type == typeof(GameObject)) return ((Component)UnityEngine.Object.FindObjectOfType(game.GetType(s, true))).gameObject;
 		if (typeof(Component).IsAssignableFrom(type)) return UnityEngine.Object.FindObjectOfType(game.GetType(s, false) ?? type);
 		return Convert.ChangeType(s, type, CultureInfo.InvariantCulture);
 	}
 
+	const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
 	/// Reads a field or property of the scene's instance.
 	public static string Show(string typeDotMember)
 	{
-		var (t, target, name) = Target(typeDotMember);
-		const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+		Type t; object target; string name;
+		try { (t, target, name) = Target(typeDotMember); }
+		catch (Exception) { return "(no such type)"; }
 		FieldInfo f = t.GetField(name, all);
-		object v = f != null ? f.GetValue(f.IsStatic ? null : target) : t.GetProperty(name, all).GetValue(target);
+		PropertyInfo p = f == null ? t.GetProperty(name, all) : null;
+		if (f == null && p == null) return "(no such member)";
+		bool isStatic = f != null ? f.IsStatic : p.GetMethod.IsStatic;
+		if (!isStatic && target == null) return "(none shown)";
+		object v = f != null ? f.GetValue(isStatic ? null : target) : p.GetValue(target);
 		if (v is System.Collections.IEnumerable e && !(v is string)) return string.Join(", ", e.Cast<object>());
-		if (v is UnityEngine.UI.Text text) return text.text; // what the label reads
+		if (v is Text text) return text.text; // what the label reads
+		if (v is InputField field) return field.text;
 		return v == null ? "null" : v.ToString();
 	}
+
+	/// Types into a text field of the scene's instance: its text, then what typing and pressing Enter run.
+	public static void Type(string typeDotField, string text)
+	{
+		var (t, target, name) = Target(typeDotField);
+		object v = t.GetField(name, all).GetValue(target);
+		if (v is Text label) { label.text = text; return; } // the text that a field shows and its owner reads
+		var field = (InputField)v;
+		field.text = text;
+		field.onValueChanged.Invoke(text);
+		field.onEndEdit.Invoke(text);
+	}
+
+	/// Clicks the shown button whose label reads the text: a text on the button, else on the row that holds it.
+	public static void Button(string label)
+	{
+		foreach (Button b in EngineHost.Shown(typeof(Button)).Cast<Button>())
+		{
+			Text[] texts = b.gameObject.GetComponentsInChildren<Text>();
+			if (texts.Length == 0 && b.transform.parent != null) texts = b.transform.parent.gameObject.GetComponentsInChildren<Text>();
+			if (b.interactable && texts.Any(x => string.Equals(x.text.Trim(), label, StringComparison.OrdinalIgnoreCase)))
+			{
+				try { b.onClick.Invoke(); }
+				catch (Exception e) { Debug.LogError(e.GetType().Name + ": " + e.Message + " " + e.StackTrace?.Split('\n')[0].Trim()); }
+				return;
+			}
+		}
+		Console.WriteLine("no shown button reads " + label);
+	}
+
+	static InputField With(this InputField field, string text) { field.text = text; return field; }
 }

@@ -16,7 +16,7 @@ public static class Scenes
 			typeof(inventory), typeof(tipHandler), typeof(trader), typeof(FactionHandler), typeof(Campaign), typeof(tutorial), typeof(gameUI),
 			typeof(runTimeLog), typeof(EventSystemHandler), typeof(blueprints), typeof(blueprintGhoster), typeof(shipHandler), typeof(checklist),
 			typeof(meepleAnimator), typeof(mobAnimator), typeof(terrainGenerator), typeof(bomberHandler), typeof(weaponHandler),
-			typeof(itemComponentHandler), typeof(techTreeLocations), typeof(shipController), typeof(CameraController), typeof(planetHandler),
+			typeof(itemComponentHandler), typeof(techTreeLocations), typeof(CameraController), typeof(planetHandler),
 			typeof(achievements), typeof(saveAndLoad) };
 		EngineHost.scenes["Intro"] = new[] { typeof(IntroCutscene) };
 		EngineHost.scenes["Outro"] = new[] { typeof(OutroCutscene) };
@@ -33,6 +33,8 @@ public static class Scenes
 		EngineHost.arrays["playerBuilder.screenshotHideUI"] = 2; // the UI that right shift + backslash hides for a screenshot
 		EngineHost.arrays["playerBuilder.hideUIgroup"] = 2; // the UI that the dev tools' hide key toggles
 		EngineHost.arrays["tutorial.arrows"] = 24; // the tutorials' pointing arrows 0-23
+		EngineHost.shown.Add("builderUI.tradeMenuContent"); // the trade menu's rows are made under it
+		EngineHost.wiring[typeof(runTimeLog)] = c => ((runTimeLog)c).commandLine.onEndEdit.AddListener(((runTimeLog)c).sendCommand); // Enter sends the console line
 		EngineHost.empty.Add("playerBuilder.camFollowID"); // the followed meeple: none until one is chosen
 		EngineHost.empty.Add("meeple.target"); // a meeple's enemy: none until it finds one
 		EngineHost.sceneObjects["highlighter"] = new[] { typeof(SpriteRenderer) };
@@ -70,7 +72,6 @@ public static class Scenes
 		EngineHost.prefabs["Prefabs/stench"] = new[] { typeof(SpriteRenderer), typeof(gas) };
 		EngineHost.prefabValues["Prefabs/stench"] = go => go.GetComponent<gas>().type = 1; // a stench cloud, not deadly gas
 		EngineHost.prefabs["gasPrefab"] = new[] { typeof(SpriteRenderer), typeof(gas) };
-		EngineHost.prefabs["shipPrefab"] = new[] { typeof(SpriteRenderer), typeof(ship) };
 		EngineHost.prefabs["Prefabs/UIprefabs/helpTip"] = new[] { typeof(tip) };
 		// UI rows
 		EngineHost.prefabs["inventory.linePrefab"] = new[] { typeof(blueprintTallyLine), typeof(Button) };

@@ -46,14 +46,7 @@ namespace UnityEngine
 		}
 		// Unity's EventSystem.current and NetworkManager.singleton, and the host's `press`, find their object this way.
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-		public static Object FindObjectOfType(Type type)
-		{
-			foreach (GameObject go in EngineHost.objects)
-				if (go.activeInHierarchy)
-					foreach (Component c in go.components)
-						if (type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)) return c;
-			return null;
-		}
+		public static Object FindObjectOfType(Type type) => EngineHost.Shown(type).FirstOrDefault();
 	}
 
 	public class Component : Object

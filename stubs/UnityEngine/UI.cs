@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: UI widgets (UnityEngine.UI) and UnityEvent (UnityEngine.Events).
-// Blank: each widget keeps its values and draws nothing; a button's onClick can be invoked.
+// Blank: each widget keeps its values and draws nothing; a button's onClick and an input field's events can be invoked.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -12,6 +12,15 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction call) { calls.Add(call); }
 		public void RemoveAllListeners() { calls.Clear(); }
 		public void Invoke() { foreach (UnityAction call in calls.ToArray()) call(); }
+	}
+
+	public delegate void UnityAction<T0>(T0 arg0);
+
+	public class UnityEvent<T0>
+	{
+		readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
+		public void AddListener(UnityAction<T0> call) { calls.Add(call); }
+		public void Invoke(T0 arg0) { foreach (UnityAction<T0> call in calls.ToArray()) call(arg0); }
 	}
 }
 
@@ -85,6 +94,11 @@ namespace UnityEngine.UI
 
 	public class InputField : Selectable
 	{
+		// What typing (onValueChanged) and pressing Enter (onEndEdit) run: the host types, the scene wires listeners.
+		public class OnChangeEvent : Events.UnityEvent<string> { }
+		public class SubmitEvent : Events.UnityEvent<string> { }
+		public OnChangeEvent onValueChanged = new OnChangeEvent();
+		public SubmitEvent onEndEdit = new SubmitEvent();
 		public string text = "";
 		public int caretPosition;
 		public void MoveTextEnd(bool shift) { caretPosition = text.Length; }

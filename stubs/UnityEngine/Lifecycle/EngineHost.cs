@@ -41,6 +41,10 @@ namespace UnityEngine
 		public static HashSet<string> empty = new HashSet<string>();
 		// Scene components whose object sits below another scene object (not at the scene's root).
 		public static HashSet<Type> nested = new HashSet<Type>();
+		// A scene component's type -> the listeners its scene wires to its fields' events (e.g. the console's input line).
+		public static Dictionary<Type, Action<Component>> wiring = new Dictionary<Type, Action<Component>>();
+		// "Type.field" of a plain scene object (a content panel that rows are made under) that the scene shows.
+		public static HashSet<string> shown = new HashSet<string>();
 		// A prefab's key -> the values its asset gives its components' fields (e.g. a stench cloud's gas.type).
 		public static Dictionary<string, Action<GameObject>> prefabValues = new Dictionary<string, Action<GameObject>>();
 		public static float step = 1f / 60f;
@@ -87,6 +91,7 @@ namespace UnityEngine
 				sceneComponents.Add(c);
 			}
 			foreach (MonoBehaviour c in made) Fill(c);
+			foreach (MonoBehaviour c in made) if (wiring.TryGetValue(c.GetType(), out Action<Component> wire)) wire(c);
 			foreach (MonoBehaviour c in made) if (!c.awoken && c.gameObject.activeInHierarchy) Wake(c);
 		}
 
@@ -117,7 +122,7 @@ namespace UnityEngine
 				return made;
 			}
 			// A plain scene object (a menu, a panel) starts hidden, as the game's scenes keep them.
-			if (t == typeof(GameObject)) return Prefab(owner.GetType().Name + "." + fieldName) ?? Prefab(fieldName) ?? Child(new GameObject(fieldName) { active = false }, owner);
+			if (t == typeof(GameObject)) return Prefab(owner.GetType().Name + "." + fieldName) ?? Prefab(fieldName) ?? Child(new GameObject(fieldName) { active = shown.Contains(owner.GetType().Name + "." + fieldName) }, owner);
 			if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
 			{
 				var go = new GameObject(fieldName);
@@ -171,6 +176,15 @@ namespace UnityEngine
 			if (collection && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0], false);
 			return !t.IsGenericType && !t.IsArray && !t.IsAbstract && !typeof(Delegate).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false)
 				&& t.Assembly != typeof(object).Assembly;
+		}
+
+		// The shown (active and enabled) components of a type, in the order their objects were made.
+		public static IEnumerable<Component> Shown(Type type)
+		{
+			foreach (GameObject go in objects.ToArray())
+				if (go.activeInHierarchy)
+					foreach (Component c in go.components)
+						if (type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)) yield return c;
 		}
 
 		// ---- Lifecycle ----
