@@ -133,6 +133,31 @@ public class TitleTests
 	}
 
 	[Fact]
+	public void EachOfferedLanguageTranslatesTheTitleAndANewGameInItReachesPlay()
+	{
+		Game.Start("title");
+		var langs = Game.Field<System.Collections.Generic.List<string>>(Object.FindObjectOfType<locHandler>(), "langs");
+		foreach (string lang in langs.FindAll(l => l != "English" && l != "Test"))
+		{
+			Object.FindObjectOfType<locHandler>().changeLanguage(lang);
+			Game.Frames(5);
+			locHandler loc = Object.FindObjectOfType<locHandler>();
+			Assert.Same(Game.Field<Sprite[]>(loc, "flags")[langs.IndexOf(lang)], Game.Field<Image>(loc, "currentflag").sprite);
+			Assert.NotEqual("Setting up first station...", locHandler.getUItranslation("Setting up first station..."));
+			Assert.NotEqual("accidentally injured patient", locHandler.getMeeptranslation("accidentally injured patient"));
+		}
+		titleUI.self.startGame(0);
+		Game.Frames(60);
+		for (int i = 0; i < 600 && playerBuilder.self.loading; i++) Game.Frames(1);
+		playerBuilder.self.startGame();
+		for (int i = 0; i < 600 && (playerBuilder.self.loading || meeple.meeps.Count == 0); i++) Game.Frames(1);
+		Assert.Equal("Az első állomás előkészítése...", playerBuilder.self.loadingText.text);
+		Assert.NotEmpty(meeple.meeps);
+		Object.FindObjectOfType<locHandler>().changeLanguage("English");
+		Game.Frames(5);
+	}
+
+	[Fact]
 	public void AnUnknownOrMissingSavedLanguageFallsBackToEnglish()
 	{
 		Game.Start("title");
