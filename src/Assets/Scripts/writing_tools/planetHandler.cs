@@ -13,6 +13,7 @@ public class planetHandler : MonoBehaviour {
     public static bool InNebula;
     public static float timeCounter; //the orbit clock every oscillator reads
     static string systemName = "Vacarro";
+    static string jumpName; //the name a jump chose for the system it goes to, kept when that system is made
 
     public systemLocation activeLocation; //where the current station is
 
@@ -68,7 +69,8 @@ public class planetHandler : MonoBehaviour {
     static void generateNewSystem(int type, int numberOfLocations, int minMoons) {
         systemLocations.Clear();
         InNebula = type == 1;
-        systemName = newName();
+        systemName = jumpName ?? newName();
+        jumpName = null;
         for (int l = 0; l < numberOfLocations; l++) {
             systemLocation loc = new systemLocation();
             loc.location = l;
@@ -217,24 +219,22 @@ public class planetHandler : MonoBehaviour {
     #endregion
 
     #region travel
+    //the jump names the system it goes to and puts the station at location 3; playerBuilder.generateNewGame then makes that system
     public void JumpToSystem() {
         if (Campaign.doingCampaign && Campaign.Flag == 13) {
-            loadCampaignSystem("Rungora");
+            systemName = "Rungora";
         } else if (Campaign.doingCampaign && Campaign.Flag == 115) {
-            loadCampaignSystem("Erimos");
+            systemName = "Erimos";
         } else if (Campaign.doingCampaign && Campaign.Flag == 212) {
-            loadCampaignSystem("Synnefo");
+            systemName = "Synnefo";
         } else {
-            generateNewRandomSystem(-1, true);
+            systemName = jumpName = newName();
         }
-        systemLocations[3].bodies[0].occupant = 1;
-        systemLocations[3].bodies[0].occupantName = dataController.data.stationFileName;
+        activeLocation = systemLocations[3];
         dataController.data.systemLocation = 3;
         dataController.data.systemBody = 0;
         dataController.maindata.location = 3;
         dataController.maindata.body = 0;
-        FactionHandler.RelocatesStations();
-        generateSystemFromLocations();
     }
 
     //a new station starts its clocks: the orbits restart and the start time is returned
