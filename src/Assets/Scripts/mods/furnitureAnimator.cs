@@ -458,7 +458,7 @@ public partial class furnitureAnimator : MonoBehaviour
                                 bool foundSlot = false;
                                 for (int slot = 0; slot < builderUI.tileNames.Length; slot++)
                                 {
-                                    if (builderUI.tileNames[slot] == null)
+                                    if (builderUI.tileNames[slot] == string.Empty)
                                     {
                                         conflictedTile.Add(tileID);
                                         tileID = slot;
