@@ -7,13 +7,13 @@ namespace UnityEngine
 {
 	public static class Application
 	{
-		// GAME_DATA_PATH, else ~/.meeple-station; created if missing.
+		// GAME_DATA_PATH, else ~/meeple-station (no dot: the game splits mod file paths on it); created if missing.
 		public static string persistentDataPath
 		{
 			get
 			{
 				string path = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
-				if (string.IsNullOrEmpty(path)) path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".meeple-station");
+				if (string.IsNullOrEmpty(path)) path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "meeple-station");
 				Directory.CreateDirectory(path);
 				return path;
 			}
