@@ -190,7 +190,8 @@ public class titleUI : NetworkBehaviour {
 
     public void hostNewGame()
     {
-
+        saveAndLoad.multiplayer = true;
+        startGame(playerBuilder.difficulty);
     }
 
 
@@ -324,6 +325,13 @@ public class titleUI : NetworkBehaviour {
         playerBuilder.difficulty = diff;
 
         FactionHandler.GenerateMainFactions();
+
+        if (saveAndLoad.multiplayer) //hosted (hostNewGame): the match's host loads the scene
+        {
+            saveAndLoad.multiplayer = false;
+            hostMatch();
+            return;
+        }
 
         if (Application.isEditor)
         {
