@@ -241,6 +241,25 @@ public class SaveNetTests
 		Assert.Equal("2/4", ServerList().Single(l => l.serverInfoText.text == match).slotInfo.text);
 	}
 
+	// the multiplayer menu's "host a new game": a new game as startGame sets it up, served as a match
+	[Fact]
+	public void HostingANewGameReachesItsStationWithItsCrewAndOneMatch()
+	{
+		Game.Start("title", 5);
+		titleUI.self.showMultiplayerMenu();
+		string match = titleUI.self.matchName = "New" + System.Guid.NewGuid().ToString("N");
+		titleUI.self.hostNewGame();
+		Loaded(120);
+		blueprints.self.loadDefaultBlueprint();
+		Loaded(300);
+		playerBuilder.self.startGame();
+		LoadedCrew();
+		Assert.True(UnityEngine.Networking.NetworkServer.active && playerBuilder.self.serverHost && player.self.isLocalPlayer);
+		Assert.False(saveAndLoad.multiplayer); // the next game is not hosted unless asked
+		Assert.Equal(4, meeple.meeps.Count);
+		Assert.Equal("1/4", ServerList().Single(l => l.serverInfoText.text == match).slotInfo.text);
+	}
+
 	[Fact]
 	public void JoiningAMatchMakesThisGameTheHostsClient()
 	{

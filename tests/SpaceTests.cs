@@ -236,6 +236,53 @@ public class SpaceTests
 		}
 	}
 
+	// the jump names the system it wakes up in; generateNewGame makes that one system (once: each faction relocates once)
+	[Fact]
+	public void HyperJumpMakesOneSystemTheOneItWakesUpIn()
+	{
+		Game.NewGame(0);
+		var log = new StringWriter();
+		var was = System.Console.Out;
+		System.Console.SetOut(log);
+		try
+		{
+			playerBuilder.self.HyperJumpRandom();
+			RunUntil(() => !builderUI.self.whiteScreen.gameObject.activeSelf && builderUI.self.whiteScreen.color.a < 0.5f, 3000, 1); // the white flash has faded out
+		}
+		finally { System.Console.SetOut(was); }
+		string star = planetHandler.systemLocations[0].bodies[0].bodyName;
+		Assert.Contains(runTimeLog.lines, l => l.txt.text.StartsWith("waking up at " + star + " III"));
+		Assert.Equal(FactionHandler.Factions.Sum(f => f.Stations.Count), log.ToString().Split('\n').Count(l => l.StartsWith("relocated station")));
+	}
+
+	// a mod in the default data folder (no GAME_DATA_PATH): a channel with its icon, furniture asking for a taken id, a new tile and a tile asking for a taken id
+	[Fact]
+	public void ModIdsTakeFreeSlotsAndAChannelIconLoadsFromTheDefaultDataFolder()
+	{
+		string home = Game.Start("title");
+		string was = System.Environment.GetEnvironmentVariable("HOME");
+		System.Environment.SetEnvironmentVariable("HOME", home);
+		System.Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+		try
+		{
+			Assert.Equal(Path.Combine(home, "meeple-station"), Application.persistentDataPath); // a fresh home, not the real one
+			string mod = Path.Combine(Application.persistentDataPath, "mods", "glass");
+			foreach (string dir in new[] { "channels", "furniture", "tiles" }) Directory.CreateDirectory(Path.Combine(mod, dir));
+			File.WriteAllText(Path.Combine(mod, "channels", "channelData.txt"), "{CHANNEL: 7, Coolant, Litres}");
+			File.WriteAllBytes(Path.Combine(mod, "channels", "icon_7.png"), new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R', 0, 0, 0, 16, 0, 0, 0, 16, 8, 6, 0, 0, 0 });
+			File.WriteAllText(Path.Combine(mod, "furniture", "furnitureStats.txt"), "[8,Crate Mk2,1]{WALKABLE}{RECIPE:0,2}");
+			File.WriteAllText(Path.Combine(mod, "tiles", "tileStats.txt"), "[100,Glass Floor]{BUILDALLOW}{RECIPE:0,2}\n[1,Glass Hull]{BUILDALLOW}{RECIPE:0,3}");
+			titleUI.self.startGame(0);
+			Game.Frames(3);
+			for (int i = 0; i < 3000 && playerBuilder.self.loading; i++) Game.Frames(1);
+			Assert.Equal(("Storage Crate", "Crate Mk2"), (builderUI.itemNames[8], builderUI.itemNames[17])); // the first free id, not 0 ("no item")
+			Assert.Equal(("Glass Floor", "Hull", "Glass Hull"), (builderUI.tileNames[100], builderUI.tileNames[1], builderUI.tileNames[9]));
+			Assert.Equal(8, sprites.channelIcons.Count);
+			playerBuilder.self.updateProductionInfo();
+		}
+		finally { System.Environment.SetEnvironmentVariable("HOME", was); }
+	}
+
 	[Fact]
 	public void ColonyShipFoundsAStationThatTheMapCanSwitchTo()
 	{
