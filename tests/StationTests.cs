@@ -196,7 +196,8 @@ public class StationTests
 		builderUI.self.selectMeepleFromList(3);
 		builderUI.self.changeRole(8);
 		Assert.Equal(8, meeple.meeps[3].role);
-		cord cloud = FreeCell();
+		cord cloud = playerBuilder.rooms.SelectMany(r => r).Select(c => new cord(c)).First(c => playerBuilder.itemID[c.z, c.x, c.y] == 0
+			&& playerBuilder.roomID[c.z, c.x, c.y] != 0 && meeple.meeps.All(m => cord.distance(m.p, c) > 1)); // no one stands in the deadly gas
 		gas.spawn(cloud, "gas");
 		Game.Frames(2);
 		Assert.Single(meeple.getJobs(cloud, 8));

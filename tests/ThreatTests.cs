@@ -79,6 +79,48 @@ public class ThreatTests
 		Assert.Equal(2, achievements.stats.shielded);
 	}
 
+	// the station's airlock with its outer piece (in playerBuilder.airlocks) rebuilt on a scaffold tile, placed with the inner piece's
+	// rotation: the game turns it to face the inner one
+	static cord Airlock(out cord outer)
+	{
+		outer = playerBuilder.airlocks[0];
+		cord inner = cord.adjacentsInArray(outer, false).Single(c => playerBuilder.itemID[c.z, c.x, c.y] == 2);
+		Assert.Equal(3, playerBuilder.itemID[outer.z, outer.x, outer.y]);
+		playerBuilder.self.CommissionItemChange(outer.x, outer.y, outer.z, 0, 0);
+		playerBuilder.self.CommissionCellChange(outer.x, outer.y, outer.z, 3);
+		playerBuilder.self.CommissionItemChange(outer.x, outer.y, outer.z, 3, playerBuilder.itemRotation[inner.z, inner.x, inner.y]);
+		Assert.Contains(outer, playerBuilder.airlocks);
+		Assert.Equal(cord.direction(outer, inner), playerBuilder.itemRotation[outer.z, outer.x, outer.y]);
+		builderUI.self.setSpeed(4);
+		return inner;
+	}
+
+	// a meeple sent out takes a suit (standing on the rack), leaves by the inner piece onto the outer one and comes back the same way
+	[Fact]
+	public void AMeepleGoesOutAndComesBackThroughTheAirlock()
+	{
+		Station();
+		cord inner = Airlock(out cord outer);
+		meeple m = meeple.meeps[0];
+		for (int i = 0; i < 3000 && m.indoors; i++) { m.tryToMoveOutdoors(); EngineHost.Frame(); }
+		Assert.True(m.suited && !m.indoors && cord.same(m.p, outer));
+		for (int i = 0; i < 3000 && !m.indoors; i++) { m.tryToMoveIndoors(); EngineHost.Frame(); }
+		Assert.True(m.indoors && cord.same(m.p, inner));
+	}
+
+	// invaders fly onto the outer piece, come in through the inner one, and a guard fights them
+	[Fact]
+	public void InvadersBoardByTheOuterAirlockAndAGuardFightsThem()
+	{
+		Station();
+		cord inner = Airlock(out cord outer);
+		runTimeLog.self.sendCommand("spawninvade");
+		for (int i = 0; i < 3000 && !mob.mobs.Any(m => m.indoors && cord.same(m.p, inner)); i++) EngineHost.Frame();
+		Assert.Contains(mob.mobs, m => m.indoors && cord.same(m.p, inner));
+		for (int i = 0; i < 3000 && mob.mobs.Count == 3 && mob.mobs.All(m => m.health == 4); i++) EngineHost.Frame();
+		Assert.True(mob.mobs.Count < 3 || mob.mobs.Any(m => m.health < 4));
+	}
+
 	// a powered large turret shoots a bomber down (3 hits, 10 power each) before it can drop its bomb
 	[Fact]
 	public void APoweredTurretShootsABomberDown()
