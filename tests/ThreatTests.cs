@@ -121,6 +121,35 @@ public class ThreatTests
 		Assert.True(mob.mobs.Count < 3 || mob.mobs.Any(m => m.health < 4));
 	}
 
+	// a transformer holds what it makes (100): on a powered network it charges the shield generator beside it, whose shield takes a bomb,
+	// and a large turret beside it shoots a bomber down
+	[Fact]
+	public void ATransformerOnPowerChargesTheShieldAndATurret()
+	{
+		Station();
+		playerBuilder.self.CommissionItemChange(20, 20, 16, 20, 0); // a power cell
+		playerBuilder.self.CommissionItemChange(21, 20, 16, 28, 0);
+		playerBuilder.self.CommissionItemChange(22, 20, 16, 30, 0);
+		int advanced = playerBuilder.channelID[16, 21, 20, 2];
+		Assert.Equal(advanced, playerBuilder.channelID[16, 22, 20, 2]);
+		Assert.Equal(100, playerBuilder.channelMax[2][advanced]);
+		runTimeLog.self.sendCommand("fill");
+		playerBuilder.shieldPower = 0;
+		int shielded = achievements.stats.shielded;
+		builderUI.self.setSpeed(4);
+		for (int i = 0; i < 3000 && playerBuilder.shieldPower < 40; i++) EngineHost.Frame();
+		Assert.True(playerBuilder.shieldPower >= 40);
+		runTimeLog.self.sendCommand("bombers 1");
+		for (int i = 0; i < 3000 && bomberHandler.self.bombers.Any(b => b.active); i++) EngineHost.Frame();
+		Assert.Equal(shielded + 1, achievements.stats.shielded);
+		playerBuilder.self.CommissionItemChange(21, 21, 16, 41, 0);
+		Assert.Equal(advanced, playerBuilder.channelID[16, 21, 21, 2]);
+		runTimeLog.self.sendCommand("bombers 1");
+		for (int i = 0; i < 3000 && bomberHandler.self.bombers.Any(b => b.active); i++) EngineHost.Frame();
+		Assert.True(bomberHandler.self.bombers.Last().health <= 0); // shot down, no bomb dropped
+		Assert.Equal(shielded + 1, achievements.stats.shielded);
+	}
+
 	// a powered large turret shoots a bomber down (3 hits, 10 power each) before it can drop its bomb
 	[Fact]
 	public void APoweredTurretShootsABomberDown()
