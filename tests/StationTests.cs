@@ -207,6 +207,35 @@ public class StationTests
 		Assert.Empty(meeple.getJobs(cloud, 8));
 	}
 
+	// on the setup screen a waste pipe is laid at once on a floor cell (10 credits) and joins the toilet beside it; once launched,
+	// a toilet whose waste network is full (nothing holds waste) gives off stench when used
+	[Fact]
+	public void AWastePipeOnTheFloorJoinsTheToiletAndAFullToiletStinks()
+	{
+		Game.Start("title", 5);
+		UnityEngine.Random.InitState(1);
+		titleUI.self.startGame(0);
+		Game.Frames(120);
+		Until(() => !playerBuilder.self.loading);
+		blueprints.self.loadDefaultBlueprint();
+		Game.Frames(5);
+		Until(() => !playerBuilder.self.loading);
+		cord toilet = FreeCell(), pipe = new cord(toilet, 1, 0, 0);
+		playerBuilder.self.CommissionItemChange(toilet.x, toilet.y, toilet.z, 9, 0);
+		int credits = builderUI.credits;
+		playerBuilder.self.tryMouseDown(pipe, 6, 5);
+		Assert.Equal(credits - 10, builderUI.credits);
+		Assert.NotEqual(0, playerBuilder.channelID[pipe.z, pipe.x, pipe.y, 5]);
+		Assert.Equal(playerBuilder.channelID[toilet.z, toilet.x, toilet.y, 5], playerBuilder.channelID[pipe.z, pipe.x, pipe.y, 5]);
+		playerBuilder.self.startGame();
+		Game.Frames(5);
+		Until(() => !playerBuilder.self.loading && meeple.meeps.Count > 0);
+		meeple.meeps[0].hygiene = 90;
+		builderUI.self.setSpeed(4);
+		for (int i = 0; i < 3000 && !gas.gasses.Any(); i++) EngineHost.Frame();
+		Assert.Contains(gas.gasses, g => cord.distance(g.p, toilet) == 1);
+	}
+
 	[Fact]
 	public void StenchRepulsesTheCrewWhereDeadlyGasKills()
 	{
