@@ -54,6 +54,8 @@ public class SpaceTests
 		Vector3Int id = builderUI.self.awaitingMigrantID;
 		List<string> station = FactionHandler.Factions[id.x].Stations[id.y].meepName;
 		string name = station[id.z];
+		Assert.DoesNotContain("$meep", builderUI.self.migrantPanel.migrantEventText.text); // the reason names the meeple
+		Assert.Contains(name, builderUI.self.migrantPanel.migrantEventText.text);
 		int crew = meeple.meeps.Count, left = station.Count - 1;
 		builderUI.self.acceptMigrant();
 		Assert.Equal((crew + 1, name, left), (meeple.meeps.Count, meeple.meeps.Last().meepName, station.Count));
