@@ -79,6 +79,77 @@ public class ThreatTests
 		Assert.Equal(2, achievements.stats.shielded);
 	}
 
+	// the station's airlock with its outer piece (in playerBuilder.airlocks) rebuilt on a scaffold tile, placed with the inner piece's
+	// rotation: the game turns it to face the inner one
+	static cord Airlock(out cord outer)
+	{
+		outer = playerBuilder.airlocks[0];
+		cord inner = cord.adjacentsInArray(outer, false).Single(c => playerBuilder.itemID[c.z, c.x, c.y] == 2);
+		Assert.Equal(3, playerBuilder.itemID[outer.z, outer.x, outer.y]);
+		playerBuilder.self.CommissionItemChange(outer.x, outer.y, outer.z, 0, 0);
+		playerBuilder.self.CommissionCellChange(outer.x, outer.y, outer.z, 3);
+		playerBuilder.self.CommissionItemChange(outer.x, outer.y, outer.z, 3, playerBuilder.itemRotation[inner.z, inner.x, inner.y]);
+		Assert.Contains(outer, playerBuilder.airlocks);
+		Assert.Equal(cord.direction(outer, inner), playerBuilder.itemRotation[outer.z, outer.x, outer.y]);
+		builderUI.self.setSpeed(4);
+		return inner;
+	}
+
+	// a meeple sent out takes a suit (standing on the rack), leaves by the inner piece onto the outer one and comes back the same way
+	[Fact]
+	public void AMeepleGoesOutAndComesBackThroughTheAirlock()
+	{
+		Station();
+		cord inner = Airlock(out cord outer);
+		meeple m = meeple.meeps[0];
+		for (int i = 0; i < 3000 && m.indoors; i++) { m.tryToMoveOutdoors(); EngineHost.Frame(); }
+		Assert.True(m.suited && !m.indoors && cord.same(m.p, outer));
+		for (int i = 0; i < 3000 && !m.indoors; i++) { m.tryToMoveIndoors(); EngineHost.Frame(); }
+		Assert.True(m.indoors && cord.same(m.p, inner));
+	}
+
+	// invaders fly onto the outer piece, come in through the inner one, and a guard fights them
+	[Fact]
+	public void InvadersBoardByTheOuterAirlockAndAGuardFightsThem()
+	{
+		Station();
+		cord inner = Airlock(out cord outer);
+		runTimeLog.self.sendCommand("spawninvade");
+		for (int i = 0; i < 3000 && !mob.mobs.Any(m => m.indoors && cord.same(m.p, inner)); i++) EngineHost.Frame();
+		Assert.Contains(mob.mobs, m => m.indoors && cord.same(m.p, inner));
+		for (int i = 0; i < 3000 && mob.mobs.Count == 3 && mob.mobs.All(m => m.health == 4); i++) EngineHost.Frame();
+		Assert.True(mob.mobs.Count < 3 || mob.mobs.Any(m => m.health < 4));
+	}
+
+	// a transformer holds what it makes (100): on a powered network it charges the shield generator beside it, whose shield takes a bomb,
+	// and a large turret beside it shoots a bomber down
+	[Fact]
+	public void ATransformerOnPowerChargesTheShieldAndATurret()
+	{
+		Station();
+		playerBuilder.self.CommissionItemChange(20, 20, 16, 20, 0); // a power cell
+		playerBuilder.self.CommissionItemChange(21, 20, 16, 28, 0);
+		playerBuilder.self.CommissionItemChange(22, 20, 16, 30, 0);
+		int advanced = playerBuilder.channelID[16, 21, 20, 2];
+		Assert.Equal(advanced, playerBuilder.channelID[16, 22, 20, 2]);
+		Assert.Equal(100, playerBuilder.channelMax[2][advanced]);
+		runTimeLog.self.sendCommand("fill");
+		playerBuilder.shieldPower = 0;
+		int shielded = achievements.stats.shielded;
+		builderUI.self.setSpeed(4);
+		for (int i = 0; i < 3000 && playerBuilder.shieldPower < 40; i++) EngineHost.Frame();
+		Assert.True(playerBuilder.shieldPower >= 40);
+		runTimeLog.self.sendCommand("bombers 1");
+		for (int i = 0; i < 3000 && bomberHandler.self.bombers.Any(b => b.active); i++) EngineHost.Frame();
+		Assert.Equal(shielded + 1, achievements.stats.shielded);
+		playerBuilder.self.CommissionItemChange(21, 21, 16, 41, 0);
+		Assert.Equal(advanced, playerBuilder.channelID[16, 21, 21, 2]);
+		runTimeLog.self.sendCommand("bombers 1");
+		for (int i = 0; i < 3000 && bomberHandler.self.bombers.Any(b => b.active); i++) EngineHost.Frame();
+		Assert.True(bomberHandler.self.bombers.Last().health <= 0); // shot down, no bomb dropped
+		Assert.Equal(shielded + 1, achievements.stats.shielded);
+	}
+
 	// a powered large turret shoots a bomber down (3 hits, 10 power each) before it can drop its bomb
 	[Fact]
 	public void APoweredTurretShootsABomberDown()
