@@ -139,6 +139,20 @@ public class SpaceTests
 		return shipHandler.ships.Last();
 	}
 
+	// A blueprint the player saved, its materials bought and loaded into the selected ship's hold.
+	static void LoadBlueprint(playerShip ship)
+	{
+		string folder = Path.Combine(blueprints.mainDirectory, "Main");
+		Directory.CreateDirectory(folder);
+		File.Copy(Path.Combine(EngineHost.resourcesPath, "default0.json"), Path.Combine(folder, "[BLUEPRINT]base"), true);
+		blueprints.self.BrowseBlueprintForShip();
+		int[] mats = blueprints.getMaterials(JsonUtility.FromJson<blueprintData>(File.ReadAllText(Path.Combine(folder, "[BLUEPRINT]base"))));
+		for (int i = 0; i < mats.Length; i++) inventory.editItem(i, mats[i]);
+		blueprints.self.selectSlot("base");
+		blueprints.self.UseBlueprintForShip();
+		Assert.NotNull(ship.blueprint);
+	}
+
 	static (int, int) FreeBody(bool occupied)
 	{
 		for (int l = 1; l < planetHandler.systemLocations.Count; l++)
@@ -174,11 +188,42 @@ public class SpaceTests
 		RunUntil(() => ship.travelState == 0, 2000, 30);
 		Assert.Equal((0, loc, body), (ship.travelState, ship.destinationLocation, ship.destinationBody));
 		Assert.True(planetHandler.systemLocations[loc].bodies[body].scouted);
-		playerBuilder.self.addToChannel(ship.dock, 3); // a fuel pipe to the dock
+		playerBuilder.self.CommissionItemChange(ship.dock.x + 1, ship.dock.y, ship.dock.z, 46, 0); // a fuel tank on the dock's network makes fuel
 		int net = playerBuilder.channelID[ship.dock.z, ship.dock.x, ship.dock.y, 3];
-		playerBuilder.channelAmount[3][net] = 100;
-		RunUntil(() => ship.fuel > 0, 200);
-		Assert.Equal((10, 90), (ship.fuel, playerBuilder.channelAmount[3][net]));
+		Assert.Equal((net, 0), (playerBuilder.channelID[ship.dock.z, ship.dock.x + 1, ship.dock.y, 3], playerBuilder.channelAmount[3][net]));
+		RunUntil(() => ship.fuel > 0, 600);
+		Assert.Equal(10, ship.fuel);
+	}
+
+	// The dock is outdoors: the engineer takes a suit from the rack (standing on it), goes out by the airlock and builds the ordered ship.
+	[Fact]
+	public void OrderedShipIsBuiltByAnEngineerWhoSuitsUpAtTheRack()
+	{
+		shipHandler.ships.Clear();
+		Game.Start("title", 5);
+		titleUI.self.startGame(0);
+		RunUntil(() => playerBuilder.self != null && !playerBuilder.self.loading, 1200, 1);
+		Game.Frames(60);
+		blueprints.self.loadDefaultBlueprint(); // a station with an airlock and a suit rack
+		RunUntil(() => !playerBuilder.self.loading, 1200, 1);
+		playerBuilder.self.startGame();
+		RunUntil(() => !playerBuilder.self.loading && meeple.meeps.Count > 0, 1200, 1);
+		builderUI.self.selectMeepleFromList(0);
+		builderUI.self.changeRole(2);
+		playerBuilder.self.CommissionItemChange(22, 30, 16, 12, 0); // storage for the stock the crew starts with
+		inventory.self.updateStorage();
+		meeple engineer = meeple.meeps[0];
+		playerBuilder.self.CommissionItemChange(20, 30, 16, 4, 0);
+		builderUI.self.lastSelectedDock = playerBuilder.docks.IndexOf(new cord(20, 30, 16));
+		inventory.addResources(shipHandler.shipRecipe[0]);
+		builderUI.self.toggleDockingMenu(true);
+		builderUI.self.updateShipConstruction(0);
+		builderUI.self.constructShip();
+		RunUntil(() => engineer.suited, 600);
+		Assert.Contains(playerBuilder.getItemID(engineer.p), builderUI.suitableFurniture);
+		RunUntil(() => shipHandler.ships.Count > 0, 3000, 10);
+		Assert.Equal(("Pelican", new cord(20, 30, 16)), (shipHandler.ships.Single().shipName, shipHandler.ships.Single().dock));
+		Assert.False(engineer.indoors);
 	}
 
 	[Fact]
@@ -203,6 +248,7 @@ public class SpaceTests
 		Assert.True(owner.Alliance <= alliance - 30); // raiding a station angers its faction
 		RunUntil(() => ship.travelState == 0, 2000, 30);
 		shipHandler.self.selectShip(shipHandler.ships.IndexOf(ship));
+		LoadBlueprint(ship);
 		shipHandler.self.travelShip();
 		planetHandler.self.showBodyInfo(loc, body);
 		planetHandler.self.sendShip(2);
@@ -248,18 +294,15 @@ public class SpaceTests
 		shipHandler.self.selectShip(shipHandler.ships.IndexOf(ship));
 		shipHandler.self.addNewCrewToShip();
 		builderUI.self.assignCrew(1);
-		string folder = Path.Combine(blueprints.mainDirectory, "Main"); // a blueprint the player saved
-		Directory.CreateDirectory(folder);
-		File.Copy(Path.Combine(EngineHost.resourcesPath, "default0.json"), Path.Combine(folder, "[BLUEPRINT]base"));
-		blueprints.self.BrowseBlueprintForShip();
-		int[] mats = blueprints.getMaterials(JsonUtility.FromJson<blueprintData>(File.ReadAllText(Path.Combine(folder, "[BLUEPRINT]base"))));
-		for (int i = 0; i < mats.Length; i++) inventory.editItem(i, mats[i]);
-		blueprints.self.selectSlot("base");
-		blueprints.self.UseBlueprintForShip();
-		Assert.NotNull(ship.blueprint);
-		shipHandler.self.selectShip(shipHandler.ships.IndexOf(ship));
 		shipHandler.self.travelShip();
 		(int loc, int body) = FreeBody(false);
+		planetHandler.self.showBodyInfo(loc, body);
+		planetHandler.self.sendShip(2);
+		Assert.Equal(0, ship.travelState); // no blueprint: no colony
+		planetHandler.self.toggleMapMenu();
+		LoadBlueprint(ship);
+		shipHandler.self.selectShip(shipHandler.ships.IndexOf(ship));
+		shipHandler.self.travelShip();
 		planetHandler.self.showBodyInfo(loc, body);
 		planetHandler.self.sendShip(2);
 		int known = dataController.previousStations.Count;

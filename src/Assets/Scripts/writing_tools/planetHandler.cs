@@ -245,6 +245,10 @@ public class planetHandler : MonoBehaviour {
 
     //map button: the selected ship flies to the viewed body
     public void sendShip(int objective) {
+        if (objective == 2 && !shipHandler.self.CheckShipBlueprintStable(shipHandler.self.currentShip)) {
+            builderUI.self.showCursorInfo("NO STABLE BLUEPRINT", Color.red);
+            return;
+        }
         shipHandler.ships[shipHandler.self.currentShip].setDestination(new Vector3Int(currentViewedSystem, currentViewedLocation, currentViewedBody), objective);
     }
 
