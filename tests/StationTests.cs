@@ -26,11 +26,12 @@ public class StationTests
 		for (var t = System.Diagnostics.Stopwatch.StartNew(); !done() && t.ElapsedMilliseconds < 30000;) EngineHost.Frame();
 	}
 
-	// a free floor cell of the big room (roomy: with free cells all round)
-	static cord FreeCell(bool roomy = true)
+	// a free floor cell of the big room (roomy: with free cells all round; unmanned: no meeple stands on it)
+	static cord FreeCell(bool roomy = true, bool unmanned = false)
 	{
 		int big = Enumerable.Range(0, playerBuilder.rooms.Count).OrderBy(r => -playerBuilder.rooms[r].Count).First();
-		return playerBuilder.rooms[big].Select(c => new cord(c)).First(c => cord.getSurroundingCords(c, roomy ? 1 : 0, 0).All(a => playerBuilder.itemID[a.z, a.x, a.y] == 0 && playerBuilder.roomID[a.z, a.x, a.y] == big));
+		return playerBuilder.rooms[big].Select(c => new cord(c)).First(c => cord.getSurroundingCords(c, roomy ? 1 : 0, 0).All(a => playerBuilder.itemID[a.z, a.x, a.y] == 0 && playerBuilder.roomID[a.z, a.x, a.y] == big)
+			&& !(unmanned && meeple.meeps.Any(m => m.p.Equals(c))));
 	}
 
 	// a lab in the big room, an officer in post 2 (management) and a scientist (meeple 1); the research menu open
@@ -196,7 +197,7 @@ public class StationTests
 		builderUI.self.selectMeepleFromList(3);
 		builderUI.self.changeRole(8);
 		Assert.Equal(8, meeple.meeps[3].role);
-		cord cloud = FreeCell();
+		cord cloud = FreeCell(false, true); // nobody stands in the deadly cloud
 		gas.spawn(cloud, "gas");
 		Game.Frames(2);
 		Assert.Single(meeple.getJobs(cloud, 8));
