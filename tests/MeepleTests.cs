@@ -39,6 +39,22 @@ public class MeepleTests
 		Assert.True(meeple.meeps[3].hunger < 100, State());
 	}
 
+	// Game time at speed 3 until done: the console refills the rooms' oxygen each minute and an event is closed as it opens
+	static void Play(int frames, System.Func<bool> done)
+	{
+		builderUI.self.setSpeed(3);
+		for (int i = 1; i <= frames && !done(); i++)
+		{
+			Game.Frames(1);
+			if (i % 1200 == 0) runTimeLog.self.sendCommand("oxygen");
+			if (EventSystemHandler.IsInEvent())
+			{
+				EventSystemHandler.self.EventButtonFunction(-1, null);
+				builderUI.self.setSpeed(3);
+			}
+		}
+	}
+
 	[Fact]
 	public void StarvingMeepleDiesAndItsWitnessesAreUpset()
 	{
@@ -52,6 +68,17 @@ public class MeepleTests
 		Assert.Contains(meeple.meeps[1].meepLog, l => l.Contains("Witnessed"));
 		Game.Frames(300);
 		Assert.DoesNotContain(m, meeple.meeps);
+	}
+
+	// Four crew, one toilet: whoever comes to it while it is in use waits for it instead of being stuck "USING BATHROOM"
+	[Fact]
+	public void CrewShareOneToilet()
+	{
+		NewStation();
+		Assert.Single(playerBuilder.bathrooms);
+		foreach (meeple o in meeple.meeps) o.hygiene = 60; // the need clock's value five minutes into a new game
+		Play(3600, () => meeple.meeps.All(o => o.hygiene < 50));
+		Assert.All(meeple.meeps, o => Assert.True(o.hygiene < 50, o.meepName + ": " + o.currentAction));
 	}
 
 	[Fact]

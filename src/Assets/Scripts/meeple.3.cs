@@ -373,7 +373,7 @@ public partial class meeple : MonoBehaviour
         cord[] adj = getImmediateAdjacents(pos);
         for (int i = 0; i < 4; i++)
         {
-            if (playerBuilder.cellInMainRange(adj[i]) && builderUI.bathrooms.Contains(playerBuilder.itemID[adj[i].z, adj[i].x, adj[i].y]))
+            if (playerBuilder.cellInMainRange(adj[i]) && builderUI.bathrooms.Contains(playerBuilder.itemID[adj[i].z, adj[i].x, adj[i].y]) && !meeps.Exists(m => cord.same(m.currentBathroom, adj[i])))
             {
                 return true;
             }
