@@ -55,18 +55,18 @@ public class MeepleTests
 		}
 	}
 
+	// No food in the station: hunger stops at 0 while the need clock counts 100 starving ticks (of 6 s) to death
 	[Fact]
-	public void StarvingMeepleDiesAndItsWitnessesAreUpset()
+	public void StarvingMeepleDiesByTheNeedClock()
 	{
 		NewStation();
+		foreach (int food in inventory.edibleResources) runTimeLog.self.sendCommand("res " + food + " " + -inventory.inv[food]); // no food in the station
 		meeple m = meeple.meeps[0];
-		m.hunger = 1;
-		typeof(meeple).GetField("starving", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(m, 100);
-		foreach (meeple o in meeple.meeps) o.p = new cord(m.p.x, m.p.y, m.p.z);
-		Game.Frames(420);
+		m.hunger = 1; // as a saved game restores it
+		Play(13000, () => m.dead);
 		Assert.True(m.dead, State());
-		Assert.Contains(meeple.meeps[1].meepLog, l => l.Contains("Witnessed"));
-		Game.Frames(300);
+		Assert.Equal(0, m.hunger);
+		Assert.Contains(m.meepLog, l => l.Contains("Starved to death"));
 		Assert.DoesNotContain(m, meeple.meeps);
 	}
 

@@ -5,7 +5,8 @@ using UnityEngine;
 // The meeple's needs, carried things and clocks, its start, and the job registry (meeple.jobs) that the other pieces share.
 public partial class meeple : MonoBehaviour
 {
-    public int hunger = 100;
+    int _hunger = 100;
+    public int hunger { get { return _hunger; } set { _hunger = Mathf.Max(value, 0); } }
     public int tiredness = 100;
     public int oxygen = 10;
     public int hygiene;
