@@ -81,6 +81,19 @@ public class MeepleTests
 		Assert.All(meeple.meeps, o => Assert.True(o.hygiene < 50, o.meepName + ": " + o.currentAction));
 	}
 
+	// A friendly chat adds 1 to a relation (a quarrel takes 2 to 6): after one chat the crew panel shows an acquaintance, not a best buddy
+	[Fact]
+	public void CrewPanelLabelsRelationsOnTheScaleChatsAddUpTo()
+	{
+		NewStation();
+		Play(3600, () => meeple.meeps.Any(o => o.relations.Contains(1)));
+		meeple m = meeple.meeps.First(o => o.relations.Contains(1));
+		int k = m.relations.IndexOf(1);
+		builderUI.self.selectMeepleFromList(m.meepID);
+		string line = Game.Field<UnityEngine.UI.Text>(builderUI.self, "selectedMeepRelationships").text.Split('\n')[k];
+		Assert.Equal(meeple.meeps.First(o => o.uniqueID == m.knownMeeple[k]).meepName + ": knows name", line);
+	}
+
 	[Fact]
 	public void JanitorCleansUpPoopAndGainsExperience()
 	{
