@@ -94,6 +94,18 @@ public class MeepleTests
 		Assert.Equal(meeple.meeps.First(o => o.uniqueID == m.knownMeeple[k]).meepName + ": knows name", line);
 	}
 
+	// A cleaned-up stench cloud leaves its cell an empty list of hazmeep jobs (gas.clean): a meteor there still breaks the cell
+	[Fact]
+	public void MeteorBreaksTheCellOfACleanedStenchCloud()
+	{
+		NewStation();
+		cord at = new cord(meeple.meeps[0].p);
+		gas.spawn(at, "stench");
+		gas.gasses.Last().clean();
+		Assert.True(System.Threading.Tasks.Task.Run(() => playerBuilder.self.meteorHit(at)).Wait(10000), "the game froze");
+		Assert.Equal(0, playerBuilder.cellID[at.z, at.x, at.y]);
+	}
+
 	[Fact]
 	public void JanitorCleansUpPoopAndGainsExperience()
 	{

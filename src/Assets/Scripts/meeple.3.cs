@@ -669,7 +669,7 @@ public partial class meeple : MonoBehaviour
     {
         for (int r = 0; r < jobs.Length; r++)
         {
-            while ((role == -1 || role == r) && jobs[r].ContainsKey(pos))
+            while ((role == -1 || role == r) && getFirstJob(pos, r) != null)
             {
                 cancelTask(new jobID(pos, r, jobs[r][pos].Count - 1));
             }
