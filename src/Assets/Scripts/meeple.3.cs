@@ -5,7 +5,8 @@ using UnityEngine;
 // The meeple's needs, carried things and clocks, its start, and the job registry (meeple.jobs) that the other pieces share.
 public partial class meeple : MonoBehaviour
 {
-    public int hunger = 100;
+    int _hunger = 100;
+    public int hunger { get { return _hunger; } set { _hunger = Mathf.Max(value, 0); } }
     public int tiredness = 100;
     public int oxygen = 10;
     public int hygiene;
@@ -373,7 +374,7 @@ public partial class meeple : MonoBehaviour
         cord[] adj = getImmediateAdjacents(pos);
         for (int i = 0; i < 4; i++)
         {
-            if (playerBuilder.cellInMainRange(adj[i]) && builderUI.bathrooms.Contains(playerBuilder.itemID[adj[i].z, adj[i].x, adj[i].y]))
+            if (playerBuilder.cellInMainRange(adj[i]) && builderUI.bathrooms.Contains(playerBuilder.itemID[adj[i].z, adj[i].x, adj[i].y]) && !meeps.Exists(m => cord.same(m.currentBathroom, adj[i])))
             {
                 return true;
             }
@@ -668,7 +669,7 @@ public partial class meeple : MonoBehaviour
     {
         for (int r = 0; r < jobs.Length; r++)
         {
-            while ((role == -1 || role == r) && jobs[r].ContainsKey(pos))
+            while ((role == -1 || role == r) && getFirstJob(pos, r) != null)
             {
                 cancelTask(new jobID(pos, r, jobs[r][pos].Count - 1));
             }
