@@ -62,6 +62,8 @@ public class TitleTests
 		Assert.Equal(KeyCode.G, options.moveLeft);
 		Assert.Equal("G", line.txt.text);
 		Assert.False(Game.Field<Animator>(TitleMenuController.self, "keybindAnim").GetBool("isOpen"));
+		Game.Field<System.Collections.Generic.List<keyBindLine>>(options.self, "keyBindLines")[25].bindKey(); // the meeple menu's key
+		EngineHost.SetKey(KeyCode.N, true); Game.Frames(1); EngineHost.SetKey(KeyCode.N, false);
 		TitleMenuController.self.CloseOptionsPanel();
 		Assert.True(File.Exists(Settings));
 		options.self.resetDefaultBindings();
@@ -70,6 +72,7 @@ public class TitleTests
 		Assert.Equal("A", line.txt.text);
 		Reload();
 		Assert.Equal(KeyCode.G, options.moveLeft);
+		Assert.Equal(KeyCode.N, options.meepKey);
 		Assert.False(options.autosaving);
 		Assert.Equal(0.8f, options.masterVolume);
 		Assert.Equal("G", Game.Field<System.Collections.Generic.List<keyBindLine>>(options.self, "keyBindLines")[0].txt.text);

@@ -76,6 +76,13 @@ public class dataController : MonoBehaviour {
             options.cancelkey = optdata.cancelkey;
             options.rotateKey = optdata.rotateKey;
             options.toggleTradeAirlock = optdata.toggleTradeAirlock;
+            options.refinerykey = optdata.refinerykey;
+            options.researchkey = optdata.researchkey;
+            options.mapkey = optdata.mapkey;
+            options.meepKey = optdata.meepKey;
+            options.hierarchykey = optdata.hierarchykey;
+            options.blueprintKey = optdata.blueprintKey;
+            options.shipmenuKey = optdata.shipmenuKey;
             options.showTips = optdata.showTips;
 
             options.autosaving = optdata.autosaving;
@@ -128,6 +135,13 @@ public class dataController : MonoBehaviour {
         optdata.cancelkey = options.cancelkey;
         optdata.rotateKey = options.rotateKey;
         optdata.toggleTradeAirlock = options.toggleTradeAirlock;
+        optdata.refinerykey = options.refinerykey;
+        optdata.researchkey = options.researchkey;
+        optdata.mapkey = options.mapkey;
+        optdata.meepKey = options.meepKey;
+        optdata.hierarchykey = options.hierarchykey;
+        optdata.blueprintKey = options.blueprintKey;
+        optdata.shipmenuKey = options.shipmenuKey;
         optdata.showTips = options.showTips;
 
         optdata.autosaving = options.autosaving;

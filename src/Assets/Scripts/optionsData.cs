@@ -47,6 +47,13 @@ public class optionsData {
 	public KeyCode cancelkey = KeyCode.X;
 	public KeyCode rotateKey = KeyCode.R;
 	public KeyCode toggleTradeAirlock = KeyCode.T;
+	public KeyCode refinerykey = KeyCode.I;
+	public KeyCode researchkey = KeyCode.F;
+	public KeyCode mapkey = KeyCode.L;
+	public KeyCode meepKey = KeyCode.M;
+	public KeyCode hierarchykey = KeyCode.P;
+	public KeyCode blueprintKey = KeyCode.Y;
+	public KeyCode shipmenuKey = KeyCode.O;
 
 	public Vector2Int lastResolution;
 	public int customHeight = 1536;
