@@ -184,6 +184,27 @@ public class SaveNetTests
 		Assert.NotNull(titleUI.self);
 	}
 
+	[Fact]
+	public void MenuKeysOpenTheirMenusAndSpeedKeysStepThroughTheSpeeds()
+	{
+		Launch();
+		(KeyCode, System.Func<GameObject>)[] menus = { (KeyCode.B, () => builderUI.self.buildMenu), (KeyCode.M, () => builderUI.self.meepMenuList),
+			(KeyCode.I, () => inventory.self.inventoryMenu), (KeyCode.F, () => builderUI.self.researchMenu), (KeyCode.P, () => builderUI.self.hierarchyMenu),
+			(KeyCode.L, () => planetHandler.self.mapMenu), (KeyCode.Y, () => blueprints.self.menu), (KeyCode.O, () => shipHandler.self.listMenu) };
+		foreach (var (key, menu) in menus)
+		{
+			Key(key);
+			Assert.True(menu().activeSelf, key + " opens its menu");
+			Key(key);
+			Assert.False(menu().activeSelf, key + " closes its menu");
+		}
+		builderUI.self.setSpeed(1);
+		Key(KeyCode.Equals); Key(KeyCode.Equals); Key(KeyCode.Equals);
+		Assert.Equal(3f, Time.timeScale); // the fastest of the speed buttons
+		Key(KeyCode.Minus);
+		Assert.Equal(2f, Time.timeScale);
+	}
+
 	static System.Collections.Generic.List<NetworkServerLine> ServerList()
 	{
 		var nc = Object.FindObjectOfType<NetworkController>();

@@ -33,6 +33,7 @@ public static class Scenes
 		EngineHost.arrays["playerBuilder.screenshotHideUI"] = 2; // the UI that right shift + backslash hides for a screenshot
 		EngineHost.arrays["playerBuilder.hideUIgroup"] = 2; // the UI that the dev tools' hide key toggles
 		EngineHost.arrays["tutorial.arrows"] = 24; // the tutorials' pointing arrows 0-23
+		EngineHost.arrays["builderUI.clockState"] = 4; // the speed buttons: pause, 1, 2 and 3
 		EngineHost.empty.Add("playerBuilder.camFollowID"); // the followed meeple: none until one is chosen
 		EngineHost.empty.Add("meeple.target"); // a meeple's enemy: none until it finds one
 		EngineHost.sceneObjects["highlighter"] = new[] { typeof(SpriteRenderer) };

@@ -91,6 +91,7 @@ namespace UnityEngine
 		public static float Abs(float f) => Math.Abs(f);
 		public static int Abs(int i) => Math.Abs(i);
 		public static int Min(int a, int b) => Math.Min(a, b);
+		public static float Min(float a, float b) => Math.Min(a, b);
 		public static int Max(int a, int b) => Math.Max(a, b);
 		public static float Max(float a, float b) => Math.Max(a, b);
 		public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;

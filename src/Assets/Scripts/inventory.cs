@@ -123,6 +123,9 @@ public class inventory : MonoBehaviour{
     public static void editItem(int id, int amount, bool counted = false){
         inv[id] += amount;
         storage += amount;
+        if (id == 23 && amount > 0) {
+            tutorial.editStuff(amount, 613, 614, 10);
+        }
         if (counted) {
             if (amount > 0) {
                 achievements.stats.procured[id] += amount;

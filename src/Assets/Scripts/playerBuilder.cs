@@ -54,6 +54,7 @@ public partial class playerBuilder : MonoBehaviour
                         if (trader.isDockable(pos))
                         {                            
                             tutorial.triggerNode(67, 68);
+                            tutorial.triggerNode(615, 616);
                             builderUI.self.toggleDockingMenu(); //Open it                    
                         }
                         else

@@ -237,6 +237,10 @@ public partial class playerBuilder : MonoBehaviour
                 tutorial.triggerNode(12, 13);
                 tutorial.triggerNode(24, 25);
             }
+            if (num == 6 && placingNumber == 6)
+                tutorial.triggerNode(306, 307);
+            if (num == 6 && placingNumber == 5)
+                tutorial.triggerNode(316, 317);
             if (num != 3)
                 showingUtilities = true;
             if (placingNumber > 0)

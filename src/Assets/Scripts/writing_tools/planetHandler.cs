@@ -246,6 +246,9 @@ public class planetHandler : MonoBehaviour {
     //map button: the selected ship flies to the viewed body
     public void sendShip(int objective) {
         shipHandler.ships[shipHandler.self.currentShip].setDestination(new Vector3Int(currentViewedSystem, currentViewedLocation, currentViewedBody), objective);
+        if (objective == 3) {
+            tutorial.triggerNode(639, 640);
+        }
     }
 
     //map button: go to the player's station on the viewed body
@@ -455,6 +458,9 @@ public class planetHandler : MonoBehaviour {
             addInfoLine("Station", dataController.getStationByFileName(sb.occupantName).stationName);
         } else if (sb.occupant >= 3) {
             addInfoLine(FactionHandler.Factions[sb.occupant - 3].FactionName, sb.occupantName);
+            if (sb.occupant - 3 == 3) {
+                tutorial.triggerNode(638, 639);
+            }
         }
         if (sb.debris >= 0) {
             addInfoLine("Debris", "Wreckage detected");
