@@ -133,8 +133,7 @@ public class SaveNetTests
 		Assert.True(runTimeLog.self.logMenu.activeSelf);
 		string name = meeple.meeps[0].meepName, at = cord.msg(meeple.meeps[0].p).Replace(" ", "");
 		int credits = builderUI.credits;
-		runTimeLog.self.commandLine.text = "credits 100";
-		runTimeLog.self.sendCommand();
+		Program.Run("type runTimeLog.commandLine credits 100"); // typed into the console's line, then Enter
 		Assert.Equal(credits + 100, builderUI.credits);
 		Assert.Equal("", runTimeLog.self.commandLine.text);
 		string[] cmds = { "test", "spawnmob 1 " + at, "injure " + name, "spawnmeep " + at, "tutorial", "meteors 2", "null", "spawntrader", "renown 5", "res 1 10",
@@ -260,6 +259,25 @@ public class SaveNetTests
 		Assert.Contains("sending gameData", log.ToString());
 		Assert.Contains("not syncing, i am the server", log.ToString());
 		Assert.Equal("2/4", ServerList().Single(l => l.serverInfoText.text == match).slotInfo.text);
+	}
+
+	// the multiplayer menu's "host a new game": a new game as startGame sets it up, served as a match
+	[Fact]
+	public void HostingANewGameReachesItsStationWithItsCrewAndOneMatch()
+	{
+		Game.Start("title", 5);
+		titleUI.self.showMultiplayerMenu();
+		string match = titleUI.self.matchName = "New" + System.Guid.NewGuid().ToString("N");
+		titleUI.self.hostNewGame();
+		Loaded(120);
+		blueprints.self.loadDefaultBlueprint();
+		Loaded(300);
+		playerBuilder.self.startGame();
+		LoadedCrew();
+		Assert.True(UnityEngine.Networking.NetworkServer.active && playerBuilder.self.serverHost && player.self.isLocalPlayer);
+		Assert.False(saveAndLoad.multiplayer); // the next game is not hosted unless asked
+		Assert.Equal(4, meeple.meeps.Count);
+		Assert.Equal("1/4", ServerList().Single(l => l.serverInfoText.text == match).slotInfo.text);
 	}
 
 	[Fact]
