@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -137,6 +138,42 @@ public class NewGameTests
 			tutorial.doingTutorial = false;
 			tutorial.triggerNode(502, 503);
 			Assert.Equal(502, tutorial.node);
+		}
+		finally { tutorial.doingTutorial = false; tutorial.node = 0; }
+	}
+
+	static void Key(KeyCode k) { EngineHost.SetKey(k, true); Game.Frames(1); EngineHost.SetKey(k, false); Game.Frames(1); }
+
+	// Essentials: the meeple and build menus by their keys, a role, the suit rack's slot, then the cell the step points at
+	[Fact]
+	public void TutorialMenuStepsMoveOnWithTheKeysAndPlaceWhereShown()
+	{
+		try
+		{
+			Game.Start("title");
+			saveAndLoad.self.startTutorial(1);
+			FramesWhileLoading();
+			EngineHost.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2); // at rest on the view, where the step centres its cell
+			tutorial.self.triggerNode(210); // as the console's tutnode: the steps before are the camera's
+			tutorial.self.close();
+			builderUI.self.hoverOffUI();
+			Assert.Equal(211, tutorial.node);
+			Key(KeyCode.M);
+			Assert.Equal(212, tutorial.node);
+			builderUI.self.selectMeepleFromList(0);
+			builderUI.self.toggleRolesMenu();
+			Assert.Equal(214, tutorial.node);
+			builderUI.self.changeRole(2);
+			tutorial.self.close();
+			Key(KeyCode.B);
+			Assert.Equal(217, tutorial.node);
+			builderUI.self.cat3parent.GetChild(8).GetComponent<UnityEngine.UI.Button>().onClick.Invoke(); // the suit rack
+			Assert.Equal(218, tutorial.node);
+			builderUI.self.hoverOffUI();
+			Game.Frames(30);
+			Key(KeyCode.Mouse0);
+			Assert.Equal(219, tutorial.node);
+			Assert.Contains(meeple.jobs[2].Values.SelectMany(l => l), j => j.pos.Equals(new cord(34, 31, 15)) && j.newCell == 7);
 		}
 		finally { tutorial.doingTutorial = false; tutorial.node = 0; }
 	}

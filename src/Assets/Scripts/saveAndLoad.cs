@@ -461,6 +461,8 @@ public class saveAndLoad : MonoBehaviour
         loadScreen.SetActive(true);
         int node = (id * 100)+100;
 
+        playerBuilder.startingBlueprint = false;
+
         dataController.data = new gameData();
         dataController.resetCurrentGameData();
 
