@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -44,6 +45,7 @@ public class NewGameTests
 		Game.Start("title");
 		titleUI.self.startGame(0);
 		FramesWhileLoading();
+		checklist.clearBuilt(); // its lists are static: a default blueprint laid out in an earlier game is still in them
 		playerBuilder.self.launchGameButton();
 		Assert.True(Game.Field<GameObject>(playerBuilder.self, "launchConfirmDialog").activeSelf);
 		Assert.False(builderUI.self.meepMenuSetup.activeSelf);
@@ -56,6 +58,45 @@ public class NewGameTests
 		Assert.False(Game.Field<GameObject>(playerBuilder.self, "launchConfirmDialog").activeSelf);
 		Assert.True(builderUI.self.meepMenuSetup.activeSelf);
 		checklist.clearBuilt();
+	}
+
+	// Each default blueprint ticks the whole checklist, so the launch opens the crew set-up, and lays every floor cell in a room.
+	// The last one launched runs: a power source charges the network that the life support draws from, the storage holds
+	// more than the stock, and no meeple indoors stands outside a room (meeple.cs logs "room == 0").
+	[Fact]
+	public void DefaultBlueprintsLaunchReadyAndTheirStationRuns()
+	{
+		Game.Start("title");
+		UnityEngine.Random.InitState(1);
+		titleUI.self.startGame(0);
+		FramesWhileLoading();
+		for (int i = 0; i < 6; i++)
+		{
+			blueprints.self.loadDefaultBlueprint();
+			FramesWhileLoading();
+			playerBuilder.self.launchGameButton();
+			Assert.False(Game.Field<GameObject>(playerBuilder.self, "launchConfirmDialog").activeSelf);
+			Assert.True(builderUI.self.meepMenuSetup.activeSelf);
+			builderUI.self.toggleMeepSetup();
+			for (int x = 16; x < 48; x++)
+				for (int y = 16; y < 48; y++)
+					Assert.True(playerBuilder.cellID[16, x, y] == 0 || playerBuilder.roomID[16, x, y] != 0);
+		}
+		Assert.Equal(6, Game.Field<System.Collections.Generic.List<int>>(blueprints.self, "lastExamples").Distinct().Count());
+		playerBuilder.self.startGame();
+		for (int i = 0; i < 600 && (playerBuilder.self.loading || meeple.meeps.Count == 0); i++) EngineHost.Frame();
+		builderUI.self.setSpeed(3);
+		int power = playerBuilder.channelAmount[1].Sum(), rises = 0;
+		for (int i = 0; i < 3000; i++)
+		{
+			EngineHost.Frame();
+			Assert.True(playerBuilder.channelAmount[1].Sum() > 0);
+			rises += playerBuilder.channelAmount[1].Sum() > power ? 1 : 0;
+			power = playerBuilder.channelAmount[1].Sum();
+			Assert.All(meeple.meeps, m => Assert.True(m.dead || !m.indoors || playerBuilder.roomID[m.p.z, m.p.x, m.p.y] != 0));
+		}
+		Assert.True(rises > 0);
+		Assert.True(inventory.maxStorage > inventory.storage);
 	}
 
 	// title -> campaign difficulty panel -> start -> "Intro" -> the first station with flag 1, its event and goal

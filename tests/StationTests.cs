@@ -26,11 +26,12 @@ public class StationTests
 		for (var t = System.Diagnostics.Stopwatch.StartNew(); !done() && t.ElapsedMilliseconds < 30000;) EngineHost.Frame();
 	}
 
-	// a free floor cell of the big room (roomy: with free cells all round)
+	// a free floor cell of the big room, where no meeple stands (roomy: with free cells all round)
 	static cord FreeCell(bool roomy = true)
 	{
 		int big = Enumerable.Range(0, playerBuilder.rooms.Count).OrderBy(r => -playerBuilder.rooms[r].Count).First();
-		return playerBuilder.rooms[big].Select(c => new cord(c)).First(c => cord.getSurroundingCords(c, roomy ? 1 : 0, 0).All(a => playerBuilder.itemID[a.z, a.x, a.y] == 0 && playerBuilder.roomID[a.z, a.x, a.y] == big));
+		return playerBuilder.rooms[big].Select(c => new cord(c)).First(c => cord.getSurroundingCords(c, roomy ? 1 : 0, 0).All(a => playerBuilder.itemID[a.z, a.x, a.y] == 0 && playerBuilder.roomID[a.z, a.x, a.y] == big)
+			&& !meeple.meeps.Any(m => cord.same(m.p, c)));
 	}
 
 	// a lab in the big room, an officer in post 2 (management) and a scientist (meeple 1); the research menu open
@@ -88,13 +89,10 @@ public class StationTests
 		Assert.Equal(64, playerBuilder.self.placingNumber);
 	}
 
-	// a refinery beside a cell of the power cell's network, and a refiner (meeple 2)
+	// the station's refinery, on the power cell's network, and a refiner (meeple 2)
 	static void Refinery()
 	{
-		int room = playerBuilder.roomID[FreeCell().z, FreeCell().x, FreeCell().y];
-		cord refinery = playerBuilder.rooms[room].Select(c => new cord(c)).First(c => playerBuilder.itemID[c.z, c.x, c.y] == 0
-			&& cord.adjacentsInArray(c, false).Any(a => playerBuilder.channelID[a.z, a.x, a.y, 1] == 1));
-		playerBuilder.self.CommissionItemChange(refinery.x, refinery.y, refinery.z, 14, 0);
+		cord refinery = builderUI.refineries.Single();
 		Assert.Equal(1, playerBuilder.channelID[refinery.z, refinery.x, refinery.y, 1]);
 		builderUI.self.selectMeepleFromList(2);
 		builderUI.self.changeRole(3);
@@ -156,15 +154,19 @@ public class StationTests
 	{
 		Launch();
 		int room = playerBuilder.rooms.Select((r, i) => i).OrderBy(i => -playerBuilder.rooms[i].Count).First();
+		cord solar = playerBuilder.producingItems.First(c => playerBuilder.itemID[c.z, c.x, c.y] == 22);
+		cord support = playerBuilder.producingItems.First(c => playerBuilder.itemID[c.z, c.x, c.y] == 13);
+		playerBuilder.self.CommissionItemChange(solar.x, solar.y, solar.z, 0, 0); // the solar panel away: nothing charges the network
+		int net = playerBuilder.channelID[support.z, support.x, support.y, 1];
 		runTimeLog.self.sendCommand("empty");
 		Game.Frames(600);
 		int airless = playerBuilder.roomOxygen[room];
 		Assert.True(airless < playerBuilder.rooms[room].Count * 100); // the crew breathe it, nothing makes more
-		Assert.Equal(0, playerBuilder.channelAmount[1][1]);
+		Assert.Equal(0, playerBuilder.channelAmount[1][net]);
 		runTimeLog.self.sendCommand("fill");
 		Game.Frames(30);
 		Assert.True(playerBuilder.roomOxygen[room] > airless);
-		Assert.True(playerBuilder.channelAmount[1][1] < 100);
+		Assert.True(playerBuilder.channelAmount[1][net] < 100);
 	}
 
 	[Fact]

@@ -179,6 +179,7 @@ public class TitleTests
 		Animator Anim(string name) => Game.Field<Animator>(menu, name);
 		menu.OpenSandbox();
 		Assert.False(Anim("mainAnim").GetBool("isOpen"));
+		achievements.stats = new statsData(); // nothing counted yet: the stats are static, and the stations of other tests make power
 		achievements.stats.unique[1] = true;
 		menu.OpenAchievePanel();
 		achievements.stats.unique[1] = false;
