@@ -154,9 +154,9 @@ public class StationTests
 	{
 		Launch();
 		int room = playerBuilder.rooms.Select((r, i) => i).OrderBy(i => -playerBuilder.rooms[i].Count).First();
-		cord solar = playerBuilder.producingItems.First(c => playerBuilder.itemID[c.z, c.x, c.y] == 22);
 		cord support = playerBuilder.producingItems.First(c => playerBuilder.itemID[c.z, c.x, c.y] == 13);
-		playerBuilder.self.CommissionItemChange(solar.x, solar.y, solar.z, 0, 0); // the solar panel away: nothing charges the network
+		foreach (cord solar in playerBuilder.producingItems.Where(c => playerBuilder.itemID[c.z, c.x, c.y] == 76).ToList())
+			playerBuilder.self.CommissionItemChange(solar.x, solar.y, solar.z, 0, 0); // the solar panels away: nothing charges the network
 		int net = playerBuilder.channelID[support.z, support.x, support.y, 1];
 		runTimeLog.self.sendCommand("empty");
 		Game.Frames(600);
