@@ -97,6 +97,41 @@ public class NewGameTests
 		finally { Campaign.doingCampaign = false; Campaign.Flag = 0; }
 	}
 
+	// "Grow your station.": the station's second rank (renown, as building and docked traders earn it) brings the
+	// scientist and the research goal; "Collect 100 units of Element 115": the 100th unit in store sends for the temple
+	[Fact]
+	public void CampaignGoalsMoveOnWhenTheStationGrowsARankAndHoldsTheElement()
+	{
+		try
+		{
+			Game.Start("title");
+			TitleMenuController.self.OpenDiffPanelCampaign();
+			titleUI.self.startGame(0);
+			FramesWhileLoading();
+			EventSystemHandler.self.EventButtonFunction(-1, ""); // the event's OK
+			builderUI.self.setSpeed(1);
+			builderUI.editRenown(builderUI.ranks[2] - 1);
+			Game.Frames(130);
+			Assert.Equal(1, Campaign.Flag);
+			builderUI.editRenown(1);
+			Game.Frames(70);
+			Assert.Equal(2, Campaign.Flag);
+			Assert.Equal("TheEagleHasLanded1", EventSystemHandler.self.currentEvent);
+			Assert.Contains(tipHandler.tips, t => t.campaign && t.txt.StartsWith("Research Waste Processing"));
+			Campaign.Flag = 302;
+			EventSystemHandler.self.EventButtonFunction(-1, "");
+			builderUI.self.setSpeed(1);
+			inventory.editItem(36, 99);
+			Game.Frames(130);
+			Assert.Equal(302, Campaign.Flag);
+			inventory.editItem(36, 1);
+			Game.Frames(70);
+			Assert.Equal(303, Campaign.Flag);
+			Assert.Equal("TheEnigmaticTemple1", EventSystemHandler.self.currentEvent);
+		}
+		finally { Campaign.doingCampaign = false; Campaign.Flag = 0; }
+	}
+
 	// title -> tutorials -> Essentials: its station and crew, then its first scripted steps
 	[Fact]
 	public void TutorialStartsAtItsFirstStepAndFollowsThePlayer()

@@ -210,6 +210,32 @@ public class SpaceTests
 		Assert.Equal(2, ship.travelState); // the body is taken: the colony ship turns back
 	}
 
+	// campaign goal "Raid the hostile station orbiting homeworld": a raid ship reaching that station opens the clash
+	// (205 -> 206) before the raid ends, so that its end is the campaign's (ship kept, 206 -> 207 -> 208 -> 209)
+	[Fact]
+	public void CampaignRaidReachingTheHomeworldStationOpensTheClash()
+	{
+		try
+		{
+			NewGameWithoutOldShips();
+			FactionHandler.AddStationToBody(0, 4, 3, 2); // as flag 203 adds it
+			Campaign.doingCampaign = true;
+			Campaign.Flag = 205;
+			dataController.data.gameFlags[0] = dataController.data.gameFlags[1] = 1; // the first squid attacks, met in act II
+			playerShip ship = BuildShip(0);
+			shipHandler.self.toggleMenu();
+			shipHandler.self.selectShip(shipHandler.ships.IndexOf(ship));
+			shipHandler.self.travelShip();
+			planetHandler.self.showBodyInfo(4, 0);
+			planetHandler.self.sendShip(3);
+			RunUntil(() => ship.travelState == 3, 2000, 30);
+			Assert.Equal(206, Campaign.Flag);
+			Assert.Equal(ship.shipName, Campaign.stored[22]);
+			Assert.Equal("AClashAmidstTheStars0", EventSystemHandler.self.currentEvent);
+		}
+		finally { Campaign.doingCampaign = false; Campaign.Flag = 0; }
+	}
+
 	[Fact]
 	public void StarMapShowsTheSystemAndTheHyperdriveJumpsToANewOne()
 	{

@@ -920,6 +920,11 @@ public class shipHandler : MonoBehaviour
                     {
                         ships[id].progress = 10;
                     }
+                    if (Campaign.Flag == 205 && ships[id].destinationLocation == 4 && ships[id].destinationBody == 0)
+                    {
+                        Campaign.stored[22] = ships[id].shipName;
+                        Campaign.TriggerFlag(205, 206);
+                    }
                     break;
                 }
         }

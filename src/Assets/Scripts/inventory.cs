@@ -15,9 +15,9 @@ public class inventory : MonoBehaviour{
         "Aluminium Ore", "Iron Ore", "Copper", "Titanium Ore", "Gold Ore", "Silicon", "Copper Wire", "Aluminium",
         "Steel", "Titanium", "Gold", "Plastic", "Hydrogen", "Diamond", "Electronics", "Processor",
         "Battery", "Fuel Cell", "Simple Meal", "Quality Meal", "Gourmet Meal", "Vegetables", "Fish", "Meat",
-        "Algae", "Computer Core", "Herbs", "Medicine" };
-    public static int[] resGroups = { 0, 1, 0, 0, 0, 0, 0, 2, 1, 1, 1, 1, 1, 1, 2, 2, 2, 2, 2, 2, 1, 2, 3, 3, 3, 3, 4, 4, 4, 4, 4, 4, 4, 3, 4, 5 };
-    public static int[] resValues = { 3, 4, 2, 3, 2, 4, 5, 10, 4, 4, 5, 7, 9, 6, 12, 10, 10, 16, 20, 12, 5, 45, 25, 70, 60, 30, 12, 25, 45, 5, 8, 10, 4, 150, 6, 40 };
+        "Algae", "Computer Core", "Herbs", "Medicine", "Element 115" };
+    public static int[] resGroups = { 0, 1, 0, 0, 0, 0, 0, 2, 1, 1, 1, 1, 1, 1, 2, 2, 2, 2, 2, 2, 1, 2, 3, 3, 3, 3, 4, 4, 4, 4, 4, 4, 4, 3, 4, 5, 0 };
+    public static int[] resValues = { 3, 4, 2, 3, 2, 4, 5, 10, 4, 4, 5, 7, 9, 6, 12, 10, 10, 16, 20, 12, 5, 45, 25, 70, 60, 30, 12, 25, 45, 5, 8, 10, 4, 150, 6, 40, 50 };
     public static int[] resVariance;
     static string[] groupOrigin = { "Mined from asteroids.", "Crushed out of raw minerals by a Rock Crusher.", "Smelted at a Smelter by Refiners.",
         "Manufactured at a Refinery by Refiners.", "Grown by Botanists, caught in fish tanks or cooked at a Kitchen by Chefs.", "Made by Doctors." };

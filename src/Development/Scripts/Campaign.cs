@@ -382,6 +382,10 @@ public class Campaign : MonoBehaviour
     {
         yield return new WaitForSeconds(1);
         FlagTimer++;
+        if (Flag == 1 && builderUI.rank > 1)
+        {
+            TriggerFlag(1, 2);
+        }
         if (Flag == 2 && FlagTimer % 60 == 0)
         {
             TriggerFlag(2, 3, 0, 3);
@@ -407,6 +411,11 @@ public class Campaign : MonoBehaviour
         {
             FlagTimer = 0;
             TriggerFlag(204, 205);
+        }
+
+        if (Flag == 302 && inventory.inv[36] >= 100)
+        {
+            TriggerFlag(302, 303);
         }
 
         if (Flag >= 100 && FlagTimer > 45 && dataController.data.gameFlags[0] == 0)
