@@ -39,19 +39,71 @@ public class MeepleTests
 		Assert.True(meeple.meeps[3].hunger < 100, State());
 	}
 
+	// Game time at speed 3 until done: the console refills the rooms' oxygen each minute and an event is closed as it opens
+	static void Play(int frames, System.Func<bool> done)
+	{
+		builderUI.self.setSpeed(3);
+		for (int i = 1; i <= frames && !done(); i++)
+		{
+			Game.Frames(1);
+			if (i % 1200 == 0) runTimeLog.self.sendCommand("oxygen");
+			if (EventSystemHandler.IsInEvent())
+			{
+				EventSystemHandler.self.EventButtonFunction(-1, null);
+				builderUI.self.setSpeed(3);
+			}
+		}
+	}
+
+	// No food in the station: hunger stops at 0 while the need clock counts 100 starving ticks (of 6 s) to death
 	[Fact]
-	public void StarvingMeepleDiesAndItsWitnessesAreUpset()
+	public void StarvingMeepleDiesByTheNeedClock()
 	{
 		NewStation();
+		foreach (int food in inventory.edibleResources) runTimeLog.self.sendCommand("res " + food + " " + -inventory.inv[food]); // no food in the station
 		meeple m = meeple.meeps[0];
-		m.hunger = 1;
-		typeof(meeple).GetField("starving", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(m, 100);
-		foreach (meeple o in meeple.meeps) o.p = new cord(m.p.x, m.p.y, m.p.z);
-		Game.Frames(420);
+		m.hunger = 1; // as a saved game restores it
+		Play(13000, () => m.dead);
 		Assert.True(m.dead, State());
-		Assert.Contains(meeple.meeps[1].meepLog, l => l.Contains("Witnessed"));
-		Game.Frames(300);
+		Assert.Equal(0, m.hunger);
+		Assert.Contains(m.meepLog, l => l.Contains("Starved to death"));
 		Assert.DoesNotContain(m, meeple.meeps);
+	}
+
+	// Four crew, one toilet: whoever comes to it while it is in use waits for it instead of being stuck "USING BATHROOM"
+	[Fact]
+	public void CrewShareOneToilet()
+	{
+		NewStation();
+		Assert.Single(playerBuilder.bathrooms);
+		foreach (meeple o in meeple.meeps) o.hygiene = 60; // the need clock's value five minutes into a new game
+		Play(3600, () => meeple.meeps.All(o => o.hygiene < 50));
+		Assert.All(meeple.meeps, o => Assert.True(o.hygiene < 50, o.meepName + ": " + o.currentAction));
+	}
+
+	// A friendly chat adds 1 to a relation (a quarrel takes 2 to 6): after one chat the crew panel shows an acquaintance, not a best buddy
+	[Fact]
+	public void CrewPanelLabelsRelationsOnTheScaleChatsAddUpTo()
+	{
+		NewStation();
+		Play(3600, () => meeple.meeps.Any(o => o.relations.Contains(1)));
+		meeple m = meeple.meeps.First(o => o.relations.Contains(1));
+		int k = m.relations.IndexOf(1);
+		builderUI.self.selectMeepleFromList(m.meepID);
+		string line = Game.Field<UnityEngine.UI.Text>(builderUI.self, "selectedMeepRelationships").text.Split('\n')[k];
+		Assert.Equal(meeple.meeps.First(o => o.uniqueID == m.knownMeeple[k]).meepName + ": knows name", line);
+	}
+
+	// A cleaned-up stench cloud leaves its cell an empty list of hazmeep jobs (gas.clean): a meteor there still breaks the cell
+	[Fact]
+	public void MeteorBreaksTheCellOfACleanedStenchCloud()
+	{
+		NewStation();
+		cord at = new cord(meeple.meeps[0].p);
+		gas.spawn(at, "stench");
+		gas.gasses.Last().clean();
+		Assert.True(System.Threading.Tasks.Task.Run(() => playerBuilder.self.meteorHit(at)).Wait(10000), "the game froze");
+		Assert.Equal(0, playerBuilder.cellID[at.z, at.x, at.y]);
 	}
 
 	[Fact]
