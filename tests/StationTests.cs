@@ -195,16 +195,15 @@ public class StationTests
 	{
 		Launch();
 		builderUI.techs[0].progress = builderUI.techs[0].length; // Waste Processing
-		builderUI.self.selectMeepleFromList(3);
-		builderUI.self.changeRole(8);
-		Assert.Equal(8, meeple.meeps[3].role);
+		for (int i = 0; i < meeple.meeps.Count; i++) { builderUI.self.selectMeepleFromList(i); builderUI.self.changeRole(8); } // gas kills no hazmeep (a crew member lost in it with no officer pauses the game)
+		Assert.All(meeple.meeps, m => Assert.Equal(8, m.role));
 		cord cloud = FreeCell(false); // nobody stands in the deadly cloud
 		gas.spawn(cloud, "gas");
 		Game.Frames(2);
 		Assert.Single(meeple.getJobs(cloud, 8));
 		builderUI.self.setSpeed(3);
-		for (int i = 0; i < 3000 && gas.gasses.Count > 0; i++) EngineHost.Frame();
-		Assert.Empty(gas.gasses);
+		for (int i = 0; i < 3000 && gas.gasses.Any(g => g.type == 0); i++) EngineHost.Frame(); // the toilet's stench may come and go
+		Assert.DoesNotContain(gas.gasses, g => g.type == 0);
 		Assert.Empty(meeple.getJobs(cloud, 8));
 	}
 
