@@ -70,6 +70,7 @@ public class ThreatTests
 		int near() => mob.mobs.Sum(m => cord.distance(m.p, airlock));
 		for (int i = 0; i < 600 && near() >= far - 10; i++) EngineHost.Frame(); // where they start and fly is random
 		Assert.True(near() < far - 10);
+		foreach (mob m in mob.mobs.ToArray()) m.die(); // on board they would kill crew, and a death with no officer pauses the game
 		playerBuilder.shieldPower = 110;
 		runTimeLog.self.sendCommand("bombers 2");
 		runTimeLog.self.sendCommand("meteors 1");
@@ -79,33 +80,32 @@ public class ThreatTests
 		Assert.Equal(2, achievements.stats.shielded);
 	}
 
-	// the station's airlock with its outer piece (in playerBuilder.airlocks) rebuilt on a scaffold tile, placed with the inner piece's
-	// rotation: the game turns it to face the inner one
+	// the station's airlock: the outer piece (in playerBuilder.airlocks) stands outside the hull beside the inner one, turned toward it
 	static cord Airlock(out cord outer)
 	{
 		outer = playerBuilder.airlocks[0];
 		cord inner = cord.adjacentsInArray(outer, false).Single(c => playerBuilder.itemID[c.z, c.x, c.y] == 2);
 		Assert.Equal(3, playerBuilder.itemID[outer.z, outer.x, outer.y]);
-		playerBuilder.self.CommissionItemChange(outer.x, outer.y, outer.z, 0, 0);
-		playerBuilder.self.CommissionCellChange(outer.x, outer.y, outer.z, 3);
-		playerBuilder.self.CommissionItemChange(outer.x, outer.y, outer.z, 3, playerBuilder.itemRotation[inner.z, inner.x, inner.y]);
-		Assert.Contains(outer, playerBuilder.airlocks);
 		Assert.Equal(cord.direction(outer, inner), playerBuilder.itemRotation[outer.z, outer.x, outer.y]);
 		builderUI.self.setSpeed(4);
 		return inner;
 	}
 
-	// a meeple sent out takes a suit (standing on the rack), leaves by the inner piece onto the outer one and comes back the same way
+	// an engineer sent to build a scaffold two cells out takes a suit, leaves by the inner piece onto the outer one, builds it from
+	// outside and flies back onto the outer piece to come in
 	[Fact]
-	public void AMeepleGoesOutAndComesBackThroughTheAirlock()
+	public void AnEngineerBuildsOutsideAndComesBackThroughTheAirlock()
 	{
 		Station();
-		cord inner = Airlock(out cord outer);
+		cord inner = Airlock(out cord outer), site = new cord(outer, 2 * (outer.x - inner.x), 2 * (outer.y - inner.y), 0);
+		builderUI.self.selectMeepleFromList(0);
+		builderUI.self.changeRole(2);
 		meeple m = meeple.meeps[0];
-		for (int i = 0; i < 3000 && m.indoors; i++) { m.tryToMoveOutdoors(); EngineHost.Frame(); }
-		Assert.True(m.suited && !m.indoors && cord.same(m.p, outer));
-		for (int i = 0; i < 3000 && !m.indoors; i++) { m.tryToMoveIndoors(); EngineHost.Frame(); }
-		Assert.True(m.indoors && cord.same(m.p, inner));
+		meeple.addJob(new job(site, 2, 5, 3, 0)); // the scaffold tile's job (as a click on the cell makes it)
+		for (int i = 0; i < 3000 && playerBuilder.cellID[site.z, site.x, site.y] != 3; i++) EngineHost.Frame();
+		Assert.True(m.suited && !m.indoors && playerBuilder.cellID[site.z, site.x, site.y] == 3);
+		for (int i = 0; i < 3000 && !m.indoors; i++) EngineHost.Frame();
+		Assert.True(m.indoors && playerBuilder.roomID[m.p.z, m.p.x, m.p.y] != 0);
 	}
 
 	// invaders fly onto the outer piece, come in through the inner one, and a guard fights them
@@ -117,7 +117,7 @@ public class ThreatTests
 		runTimeLog.self.sendCommand("spawninvade");
 		for (int i = 0; i < 3000 && !mob.mobs.Any(m => m.indoors && cord.same(m.p, inner)); i++) EngineHost.Frame();
 		Assert.Contains(mob.mobs, m => m.indoors && cord.same(m.p, inner));
-		for (int i = 0; i < 3000 && mob.mobs.Count == 3 && mob.mobs.All(m => m.health == 4); i++) EngineHost.Frame();
+		for (int i = 0; i < 3000 && mob.mobs.Count == 3 && mob.mobs.All(m => m.health == 4); i++) { if (Time.timeScale == 0) builderUI.self.setSpeed(4); EngineHost.Frame(); } // a crew member killed with no officer pauses the game: play on
 		Assert.True(mob.mobs.Count < 3 || mob.mobs.Any(m => m.health < 4));
 	}
 
