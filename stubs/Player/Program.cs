@@ -90,7 +90,7 @@ public static class Program
 			: next < args.Length ? Arg(p.ParameterType, args[next++]) : p.DefaultValue).ToArray();
 		// As Unity's event system: a button's exception is logged and the game goes on.
 		try { m.Invoke(m.IsStatic ? null : target, values); }
-		catch (TargetInvocationException e) { Debug.LogError(e.InnerException.GetType().Name + ": " + e.InnerException.Message + " " + e.InnerException.StackTrace?.Split('\n')[0].Trim()); }
+		catch (TargetInvocationException e) { Logged(e.InnerException); }
 	}
 
 	static object Arg(Type type, string s)
@@ -131,8 +131,8 @@ public static class Program
 		if (v is Text label) { label.text = text; return; } // the text that a field shows and its owner reads
 		var field = (InputField)v;
 		field.text = text;
-		field.onValueChanged.Invoke(text);
-		field.onEndEdit.Invoke(text);
+		try { field.onValueChanged.Invoke(text); field.onEndEdit.Invoke(text); }
+		catch (Exception e) { Logged(e); }
 	}
 
 	/// Clicks the shown button whose label reads the text: a text on the button, else on the row that holds it.
@@ -145,12 +145,15 @@ public static class Program
 			if (b.interactable && texts.Any(x => string.Equals(x.text.Trim(), label, StringComparison.OrdinalIgnoreCase)))
 			{
 				try { b.onClick.Invoke(); }
-				catch (Exception e) { Debug.LogError(e.GetType().Name + ": " + e.Message + " " + e.StackTrace?.Split('\n')[0].Trim()); }
+				catch (Exception e) { Logged(e); }
 				return;
 			}
 		}
 		Console.WriteLine("no shown button reads " + label);
 	}
+
+	// As Unity's event system: what a button or a field's listener throws is logged as one line and the game goes on.
+	static void Logged(Exception e) => Debug.LogError(e.GetType().Name + ": " + e.Message + " " + e.StackTrace?.Split('\n')[0].Trim());
 
 	static InputField With(this InputField field, string text) { field.text = text; return field; }
 }
