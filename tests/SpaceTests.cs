@@ -403,9 +403,11 @@ public class SpaceTests
 	public void HyperdriveChargesFromPowerWhileClickedToCharge()
 	{
 		Game.NewGame(0);
+		planetHandler.systemLocations[3].bodies[0].meteors = false; // no meteor shakes the camera under the mouse
 		cord h = new cord(30, 30, playerBuilder.self.p.z);
 		playerBuilder.self.CommissionItemChange(h.x, h.y, h.z, 108, 0);
 		playerBuilder.self.addToChannel(h, 1); // a power conduit laid under it
+		while (!CameraController.self.canMove) Game.Frames(1); // a shake in progress ends
 		Camera cam = CameraController.self.mainCamera; // the mouse over the hyperdrive
 		Vector3 w = playerBuilder.getCellPosition(h.x, h.y, h.z) - cam.transform.position;
 		EngineHost.mousePosition = new Vector3((w.x / (cam.orthographicSize * Screen.width / Screen.height) + 1) / 2 * Screen.width, (w.y / cam.orthographicSize + 1) / 2 * Screen.height);
