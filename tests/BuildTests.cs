@@ -133,7 +133,7 @@ public class BuildTests
 		Assert.Equal(credits - inventory.getCost(builderUI.itemRecipes[13]), builderUI.credits);
 		Click(new cord(28, 28, 16)); // no floor there: refused
 		Assert.Equal(0, playerBuilder.itemID[16, 28, 28]);
-		Slot(0, 7); // Rigging outside, a power line along it
+		Slot(0, 6); // Rigging outside, a power line along it
 		Drag(new cord(28, 28, 16), new cord(28, 30, 16));
 		Slot(1, 0);
 		credits = builderUI.credits;

@@ -350,7 +350,7 @@ public class SpaceTests
 			Game.Frames(3);
 			for (int i = 0; i < 3000 && playerBuilder.self.loading; i++) Game.Frames(1);
 			Assert.Equal(("Storage Crate", "Crate Mk2"), (builderUI.itemNames[8], builderUI.itemNames[17])); // the first free id, not 0 ("no item")
-			Assert.Equal(("Glass Floor", "Hull", "Glass Hull"), (builderUI.tileNames[100], builderUI.tileNames[1], builderUI.tileNames[9]));
+			Assert.Equal(("Glass Floor", "Hull", "Glass Hull"), (builderUI.tileNames[100], builderUI.tileNames[1], builderUI.tileNames[5]));
 			Assert.Equal(8, sprites.channelIcons.Count);
 			playerBuilder.self.updateProductionInfo();
 		}
