@@ -120,6 +120,7 @@ public static class Program
 		if (v is System.Collections.IEnumerable e && !(v is string)) return string.Join(", ", e.Cast<object>());
 		if (v is Text text) return text.text; // what the label reads
 		if (v is InputField field) return field.text;
+		if (v is GameObject go) return go.name + (go.activeInHierarchy ? " (shown)" : " (hidden)"); // a menu, as the player sees it
 		if (v != null && v.GetType().IsValueType && v.GetType().GetMethod("ToString", System.Type.EmptyTypes).DeclaringType == typeof(ValueType)) // a plain struct (a cell): its fields
 			return "(" + string.Join(", ", v.GetType().GetFields().Select(x => x.Name + " " + x.GetValue(v))) + ")";
 		return v == null ? "null" : v.ToString();
