@@ -217,6 +217,25 @@ public class NewGameTests
 		finally { tutorial.doingTutorial = false; tutorial.node = 0; }
 	}
 
+	// Essentials, step 230: a chair put by the dining table is walked onto and eaten at (the meeple sits on it)
+	[Fact]
+	public void TutorialChairByTheTableIsSatOnToEat()
+	{
+		try
+		{
+			Game.Start("title");
+			saveAndLoad.self.startTutorial(1);
+			FramesWhileLoading();
+			playerBuilder.self.CommissionItemChange(34, 36, 15, 15, 2); // the table is at 35,36
+			meeple m = meeple.meeps[0];
+			m.hunger = 25;
+			m.carriedFoodItem = 29; // a meal from the dispenser, none to eat standing up
+			Game.Frames(1200);
+			Assert.True(m.hunger > 40, "ate: " + m.hunger + " at " + m.p.x + "," + m.p.y);
+		}
+		finally { tutorial.doingTutorial = false; tutorial.node = 0; }
+	}
+
 	static void Key(KeyCode k) { EngineHost.SetKey(k, true); Game.Frames(1); EngineHost.SetKey(k, false); Game.Frames(1); }
 
 	// Essentials: the meeple and build menus by their keys, a role, the suit rack's slot, then the cell the step points at
