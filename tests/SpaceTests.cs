@@ -407,8 +407,11 @@ public class SpaceTests
 		cord h = new cord(30, 30, playerBuilder.self.p.z);
 		playerBuilder.self.CommissionItemChange(h.x, h.y, h.z, 108, 0);
 		playerBuilder.self.addToChannel(h, 1); // a power conduit laid under it
-		while (!CameraController.self.canMove) Game.Frames(1); // a shake in progress ends
-		Camera cam = CameraController.self.mainCamera; // the mouse over the hyperdrive
+		Camera cam = CameraController.self.mainCamera; // the mouse over the hyperdrive, once the camera stands still (a shake or the autozoom's blend ends)
+		Vector3 was = Vector3.zero;
+		for (int i = 0; i < 100 && (!was.Equals(cam.transform.position + new Vector3(0, 0, cam.orthographicSize)) || !CameraController.self.canMove); i++, Game.Frames(5))
+			was = cam.transform.position + new Vector3(0, 0, cam.orthographicSize);
+		EngineHost.mousePosition = Vector3.zero; Game.Frames(2); // the mouse comes from elsewhere: hovering onto the cell shows its tooltip
 		Vector3 w = playerBuilder.getCellPosition(h.x, h.y, h.z) - cam.transform.position;
 		EngineHost.mousePosition = new Vector3((w.x / (cam.orthographicSize * Screen.width / Screen.height) + 1) / 2 * Screen.width, (w.y / cam.orthographicSize + 1) / 2 * Screen.height);
 		Game.Frames(2);
