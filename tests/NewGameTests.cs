@@ -30,11 +30,14 @@ public class NewGameTests
 		Assert.NotEmpty(checklist.builtItems);
 		builderUI.self.toggleMeepSetup();
 		Assert.True(builderUI.self.meepMenuSetup.activeSelf);
+		builderUI.self.selectSetupMeep(1);
+		Game.Field<UnityEngine.UI.InputField>(builderUI.self, "meepSetupName").onEndEdit.Invoke("Zara"); // the name typed at set-up
 		playerBuilder.self.startGame();
 		for (int i = 0; i < 600 && (playerBuilder.self.loading || meeple.meeps.Count == 0); i++) EngineHost.Frame();
 		Assert.True(playerBuilder.self.jobTasking);
 		Assert.False(playerBuilder.startingBlueprint);
 		Assert.Equal(builderUI.self.firstMeepNames.Length, meeple.meeps.Count);
+		Assert.Equal("Zara", meeple.meeps[1].meepName);
 		Assert.Equal(left, builderUI.credits);
 		Assert.Equal((150 * 2 + 4) / 5, inventory.inv[0]); // the starter ice, less at difficulty 3
 	}

@@ -32,6 +32,12 @@ public static class Program
 	{
 		string[] w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		if (w.Length == 0 || w[0].StartsWith("#")) return true;
+		try { return Command(line, w); }
+		catch (Exception e) { Console.WriteLine(line.Trim() + ": " + (e.InnerException ?? e).Message); return true; } // a word the game has not (a type, a number): one line, the run goes on
+	}
+
+	static bool Command(string line, string[] w)
+	{
 		switch (w[0])
 		{
 			case "quit": return false;
@@ -85,6 +91,7 @@ public static class Program
 			.Where(x => x.Name == name).Select(x => (x, ps: x.GetParameters().Where(p => p.ParameterType != typeof(PointerEventData)).ToArray()))
 			.Where(x => x.ps.Length >= args.Length && x.ps.Skip(args.Length).All(p => p.IsOptional)).OrderBy(x => x.ps.Length).Select(x => x.x).FirstOrDefault();
 		if (m == null) { Console.WriteLine("no method " + typeDotMethod + " takes " + args.Length + " argument(s)"); return; }
+		if (!m.IsStatic && target == null) { Console.WriteLine(typeDotMethod + ": (none shown)"); return; }
 		int next = 0;
 		object[] values = m.GetParameters().Select(p => p.ParameterType == typeof(PointerEventData) ? new PointerEventData { button = PointerEventData.InputButton.Left }
 			: next < args.Length ? Arg(p.ParameterType, args[next++]) : p.DefaultValue).ToArray();
@@ -117,13 +124,20 @@ public static class Program
 		bool isStatic = f != null ? f.IsStatic : p.GetMethod.IsStatic;
 		if (!isStatic && target == null) return "(none shown)";
 		object v = f != null ? f.GetValue(isStatic ? null : target) : p.GetValue(target);
-		if (v is System.Collections.IEnumerable e && !(v is string)) return string.Join(", ", e.Cast<object>());
+		if (v is System.Collections.IEnumerable e && !(v is string)) return string.Join(", ", e.Cast<object>().Select(Item));
 		if (v is Text text) return text.text; // what the label reads
 		if (v is InputField field) return field.text;
 		if (v is GameObject go) return go.name + (go.activeInHierarchy ? " (shown)" : " (hidden)"); // a menu, as the player sees it
 		if (v != null && v.GetType().IsValueType && v.GetType().GetMethod("ToString", System.Type.EmptyTypes).DeclaringType == typeof(ValueType)) // a plain struct (a cell): its fields
 			return "(" + string.Join(", ", v.GetType().GetFields().Select(x => x.Name + " " + x.GetValue(v))) + ")";
 		return v == null ? "null" : v.ToString();
+	}
+
+	/// A list's item as read: a destroyed object is null, as in Unity; an object made without a scene object by its type.
+	static string Item(object o)
+	{
+		if (o is UnityEngine.Object u && u == null) return "null";
+		return o is Component c && c.gameObject == null ? c.GetType().Name : o?.ToString() ?? "null";
 	}
 
 	/// Types into a text field of the scene's instance: its text, then what typing and pressing Enter run.

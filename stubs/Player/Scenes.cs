@@ -36,6 +36,7 @@ public static class Scenes
 		EngineHost.arrays["builderUI.clockState"] = 4; // the speed buttons: pause, 1, 2 and 3
 		EngineHost.shown.Add("builderUI.tradeMenuContent"); // the trade menu's rows are made under it
 		EngineHost.wiring[typeof(runTimeLog)] = c => ((runTimeLog)c).commandLine.onEndEdit.AddListener(((runTimeLog)c).sendCommand); // Enter sends the console line
+		EngineHost.wiring[typeof(builderUI)] = c => ((InputField)typeof(builderUI).GetField("meepSetupName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(c)).onEndEdit.AddListener(((builderUI)c).editSetupMeepName); // the crew set-up's name field
 		EngineHost.empty.Add("playerBuilder.camFollowID"); // the followed meeple: none until one is chosen
 		EngineHost.empty.Add("meeple.target"); // a meeple's enemy: none until it finds one
 		EngineHost.sceneObjects["highlighter"] = new[] { typeof(SpriteRenderer) };
