@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -369,6 +370,17 @@ public class planetHandler : MonoBehaviour {
         }
         if (dataController.data.systemLocation < systemLocations.Count) {
             activeLocation = systemLocations[dataController.data.systemLocation];
+        }
+        if (playerBuilder.self.loading) { //a load builds the system before it loads the factions the markers read (startLoadSequence)
+            StartCoroutine(updateMapMarkersAfterLoad());
+        } else {
+            UpdateMapMarkers();
+        }
+    }
+
+    IEnumerator updateMapMarkersAfterLoad() {
+        while (playerBuilder.self.loading) {
+            yield return null;
         }
         UpdateMapMarkers();
     }
