@@ -63,6 +63,10 @@ public partial class playerBuilder : MonoBehaviour {
 
 		loading = true;
 
+        //the kept station's items register again below: their lists start empty, as runningReset leaves them for a load
+        airlocks.Clear(); seating.Clear(); pillboxes.Clear(); crates.Clear(); hyperdrives.Clear(); relays.Clear(); cutoffItems.Clear(); consumptives.Clear();
+        foodSources.Clear(); bathrooms.Clear(); bins.Clear(); suits.Clear(); medicalSupplies.Clear(); medicalBeds.Clear(); oreDetectors.Clear(); desks.Clear();
+
 		for (int i = 0; i < dataController.data.cellID.Count; i++) {
 			CommissionCellChange(dataController.data.cellxcord[i],dataController.data.cellycord[i],dataController.data.cellzcord[i],dataController.data.cellID[i]);
 		}
