@@ -361,7 +361,7 @@ public partial class playerBuilder : MonoBehaviour {
         startIdleLogicClock();
         for (int i = 0; i < dataController.previousStations.Count; i ++) {
             planetHandler.systemLocations[dataController.previousStations[i].systemLocation].bodies[dataController.previousStations[i].systemBody].occupant = 1;
-            planetHandler.systemLocations[dataController.previousStations[i].systemLocation].bodies[dataController.previousStations[i].systemBody].occupantName=dataController.previousStations[i].stationName;
+            planetHandler.systemLocations[dataController.previousStations[i].systemLocation].bodies[dataController.previousStations[i].systemBody].occupantName=dataController.previousStations[i].stationFileName;
         }
     }
 
