@@ -297,11 +297,13 @@ public class SpaceTests
 		systemBody sb = planetHandler.systemLocations[loc].bodies[body];
 		Assert.Contains(Game.Field<List<planetInfoLine>>(planetHandler.self, "infoLines"), l => l.gameObject.activeSelf && l.value.text == sb.occupantName);
 		systemLocation before = planetHandler.systemLocations[3];
+		playerBuilder.self.CommissionItemChange(30, 30, playerBuilder.self.p.z, 108, 0); // a hyperdrive, kept by the jump
 		playerBuilder.self.hyperCharge = (int)playerBuilder.hyperChargeMax;
 		playerBuilder.self.HyperJumpRandom();
 		Assert.False(planetHandler.self.mapMenu.activeSelf);
 		RunUntil(() => planetHandler.systemLocations[3] != before, 3000, 1);
 		Assert.Equal(0, playerBuilder.self.hyperCharge);
+		Assert.Equal(new cord(30, 30, playerBuilder.self.p.z), playerBuilder.hyperdrives.Single()); // listed once: the reload of the kept station registers it anew
 		Assert.Equal((1, dataController.data.stationFileName), (planetHandler.systemLocations[3].bodies[0].occupant, planetHandler.systemLocations[3].bodies[0].occupantName));
 		for (int i = 0; i < FactionHandler.Factions.Count; i++) // each faction follows with one station
 		{
@@ -380,6 +382,8 @@ public class SpaceTests
 		shipHandler.self.travelShip();
 		planetHandler.self.showBodyInfo(loc, body);
 		planetHandler.self.sendShip(2);
+		string homeName = dataController.data.stationName, crew = string.Join(",", meeple.meeps.Select(m => m.meepName));
+		cord dock = ship.dock;
 		int known = dataController.previousStations.Count;
 		RunUntil(() => dataController.previousStations.Count > known, 2000, 30);
 		gameData colony = dataController.previousStations.Last();
@@ -397,6 +401,48 @@ public class SpaceTests
 		Assert.True(home.resources.Sum() > stored);
 		Assert.Equal(colony.stationFileName, dataController.data.stationFileName);
 		Assert.Contains(dataController.previousStations, d => d.stationFileName == "0");
+		Assert.Equal(colony.meepName, meeple.meeps.Select(m => m.meepName)); // its crew came with the ship
+		planetHandler.self.toggleMapMenu(); // and back: the map names the station left behind, whose crew and furniture are kept
+		planetHandler.self.showBodyInfo(3, 0);
+		Assert.Contains(Game.Field<List<planetInfoLine>>(planetHandler.self, "infoLines"), l => l.gameObject.activeSelf && l.value.text == homeName);
+		last = playerBuilder.self;
+		planetHandler.self.visitStation();
+		RunUntil(() => playerBuilder.self != last && !playerBuilder.self.loading, 600, 1);
+		Game.Frames(100);
+		Assert.Equal(("0", crew, dock), (dataController.data.stationFileName, string.Join(",", meeple.meeps.Select(m => m.meepName)), playerBuilder.docks.Single()));
+	}
+
+	// a save loaded at a fresh start (no factions in memory): the load builds the system before it loads the factions, the markers once they are loaded
+	[Fact]
+	public void SaveLoadedAtAFreshStartBuildsTheMapWithItsMarkers()
+	{
+		Game.NewGame(0);
+		(int loc, int body) = FreeBody(true);
+		dataController.saveGameDataToFile("map");
+		string save = Path.Combine(saveAndLoad.mainDirectory, "[SAVE]map");
+		Game.Start("title");
+		FactionHandler.Factions.Clear();
+		foreach (string f in Directory.GetFiles(save, "*", SearchOption.AllDirectories))
+		{
+			string to = Path.Combine(saveAndLoad.mainDirectory, "[SAVE]map", Path.GetRelativePath(save, f));
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.Copy(f, to);
+		}
+		var log = new StringWriter();
+		var was = System.Console.Out;
+		System.Console.SetOut(log);
+		try
+		{
+			saveAndLoad.self.toggleLoadMenu();
+			saveAndLoad.self.selectSlot("map");
+			saveAndLoad.self.loadGameButton();
+			RunUntil(() => playerBuilder.self != null && !playerBuilder.self.loading && meeple.meeps.Count > 0, 1200, 1);
+			Game.Frames(2);
+		}
+		finally { System.Console.SetOut(was); }
+		Assert.DoesNotContain("something went wrong", log.ToString());
+		Assert.Equal(planetHandler.systemLocations.Sum(l => l.bodies.Count), MapMarker.markers.Count);
+		Assert.NotNull(MapMarker.markers[new Vector3Int(body, loc, 0)].ren.sprite); // the faction's station icon
 	}
 
 	[Fact]
