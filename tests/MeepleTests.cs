@@ -125,7 +125,10 @@ public class MeepleTests
 	public void DoctorTreatsAWound()
 	{
 		NewStation();
-		meeple doctor = meeple.meeps.First(x => x.role == 10), patient = meeple.meeps.First(x => x.role != 10);
+		builderUI.techs[15].progress = builderUI.techs[15].length; // Medicine: the crew starts as Citizens
+		builderUI.self.selectMeepleFromList(0);
+		builderUI.self.changeRole(10);
+		meeple doctor = meeple.meeps[0], patient = meeple.meeps[1];
 		doctor.medicalSupplies = 5;
 		patient.newInjury(0, 1, 0, 2);
 		Assert.Single(meeple.getJobs(10));

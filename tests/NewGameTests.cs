@@ -35,6 +35,7 @@ public class NewGameTests
 		Assert.True(playerBuilder.self.jobTasking);
 		Assert.False(playerBuilder.startingBlueprint);
 		Assert.Equal(builderUI.self.firstMeepNames.Length, meeple.meeps.Count);
+		Assert.All(meeple.meeps, m => Assert.Equal(-1, builderUI.meepleTechRequired[m.role])); // no role waits on research
 		Assert.Equal(left, builderUI.credits);
 		Assert.Equal((150 * 2 + 4) / 5, inventory.inv[0]); // the starter ice, less at difficulty 3
 	}

@@ -7,14 +7,31 @@ using Xunit;
 
 public class SpaceTests
 {
-	// A docking clamp at (x, 30) on the current layer, opened for trade from the docking menu.
-	static int OpenDock(int x)
+	// A docking clamp at (x, y) on the current layer (or z), opened for trade from the docking menu.
+	static int OpenDock(int x, int y = 30, int rotation = 0, int? z = null)
 	{
-		playerBuilder.self.CommissionItemChange(x, 30, playerBuilder.self.p.z, 4, 0);
-		builderUI.self.lastSelectedDock = playerBuilder.docks.IndexOf(new cord(x, 30, playerBuilder.self.p.z));
+		playerBuilder.self.CommissionItemChange(x, y, z ?? playerBuilder.self.p.z, 4, rotation);
+		builderUI.self.lastSelectedDock = playerBuilder.docks.IndexOf(new cord(x, y, z ?? playerBuilder.self.p.z));
 		builderUI.self.toggleDockingMenu(true);
 		builderUI.self.toggleTrade();
 		return builderUI.self.lastSelectedDock;
+	}
+
+	// The default station with a clamp opened where its blueprint leaves room: a bare cell whose ship lane is clear and whose
+	// spawn point (the side away from the lane, where ships let meeples off) is a free floor cell in a room.
+	internal static cord StationDock()
+	{
+		ThreatTests.Station();
+		foreach (int x in Enumerable.Range(16, 32)) foreach (int y in Enumerable.Range(16, 32)) foreach (int r in Enumerable.Range(0, 4))
+		{
+			cord g = new cord(x, y, 16), s;
+			if (playerBuilder.cellID[16, x, y] != 0 || playerBuilder.itemID[16, x, y] != 0) continue;
+			playerBuilder.itemRotation[16, x, y] = r; // the spawn point and the lane follow the clamp's rotation
+			s = trader.getTraderSpawnPoint(g);
+			if (playerBuilder.roomID[16, s.x, s.y] != 0 && playerBuilder.itemID[16, s.x, s.y] == 0 && trader.isDockable(g))
+				return playerBuilder.docks[OpenDock(x, y, r, 16)];
+		}
+		throw new Xunit.Sdk.XunitException("the default blueprint leaves no docking site");
 	}
 
 	static void Click(object o) => o.GetType().GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, null);
@@ -80,6 +97,23 @@ public class SpaceTests
 		playerBuilder.self.CommissionItemChange(37, 35, playerBuilder.self.p.z, 12, 0); // a crate in the second dock's laneway
 		trader.self.forceNewtrader();
 		Assert.Equal(0, playerBuilder.dockStatus[d2]);
+	}
+
+	// workers dropped off, then a migrant accepted, step off at the default station's dock onto its floor and live there
+	[Fact]
+	public void DropOffsAndAnAcceptedMigrantStepIndoorsAtTheStationsDock()
+	{
+		cord dock = StationDock();
+		int crew = meeple.meeps.Count, f = Enumerable.Range(0, 3).OrderBy(i => -FactionHandler.Factions[i].getPop()).First(); // not the pirates (3): no migrants
+		trader.self.SetupNewtrader(dock, 1, f);
+		RunUntil(() => !trader.self.usedAirlocks.Contains(dock));
+		builderUI.editRenown(200); // renown above what the crew size asks for
+		trader.self.SetupNewtrader(dock, 0, f);
+		RunUntil(() => builderUI.self.migrantPanel.gameObject.activeSelf);
+		builderUI.self.acceptMigrant();
+		RunUntil(() => false, 600); // 30 s: outside, without suits, they would have run out of oxygen
+		Assert.True(meeple.meeps.Count >= crew + 2);
+		Assert.All(meeple.meeps.Skip(crew), m => Assert.True(!m.dead && m.indoors && m.oxygen > 0 && playerBuilder.roomID[m.p.z, m.p.x, m.p.y] != 0));
 	}
 
 	[Fact]

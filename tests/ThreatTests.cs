@@ -11,7 +11,7 @@ public class ThreatTests
 	static void WhileLoading() { Game.Frames(2); for (int i = 0; i < 900 && playerBuilder.self.loading; i++) EngineHost.Frame(); }
 
 	/// A sandbox game on the default blueprint, launched with its crew.
-	static void Station()
+	internal static void Station()
 	{
 		Game.Start("title");
 		titleUI.self.startGame(0);
@@ -114,11 +114,34 @@ public class ThreatTests
 	{
 		Station();
 		cord inner = Airlock(out cord outer);
+		builderUI.techs[16].progress = builderUI.techs[16].length; // Security Force: the crew starts as Citizens
+		for (int i = 1; i < 4; i++) { builderUI.self.selectMeepleFromList(i); builderUI.self.changeRole(9); } // three guards
 		runTimeLog.self.sendCommand("spawninvade");
 		for (int i = 0; i < 3000 && !mob.mobs.Any(m => m.indoors && cord.same(m.p, inner)); i++) EngineHost.Frame();
 		Assert.Contains(mob.mobs, m => m.indoors && cord.same(m.p, inner));
 		for (int i = 0; i < 3000 && mob.mobs.Count == 3 && mob.mobs.All(m => m.health == 4); i++) { if (Time.timeScale == 0) builderUI.self.setSpeed(4); EngineHost.Frame(); } // a crew member killed with no officer pauses the game: play on
 		Assert.True(mob.mobs.Count < 3 || mob.mobs.Any(m => m.health < 4));
+	}
+
+	// raiders step off their ship at the default station's dock, indoors, where a guard fights them
+	[Fact]
+	public void AGuardFightsRaidersBoardingAtTheStationsDock()
+	{
+		cord dock = SpaceTests.StationDock();
+		builderUI.techs[16].progress = builderUI.techs[16].length; // Security Force
+		builderUI.self.selectMeepleFromList(0);
+		builderUI.self.changeRole(9);
+		meeple guard = meeple.meeps[0];
+		trader.self.SetupNewtrader(dock, 2, 0);
+		var raiders = new System.Collections.Generic.List<mob>();
+		for (int i = 0; i < 6000 && !raiders.Any(m => m.dead || m.health < mob.mobHealth[m.mobID]); i++)
+		{
+			Time.timeScale = 3; // a crew member killed with no officer pauses the game: play on
+			EngineHost.Frame();
+			raiders.AddRange(mob.mobs.Where(m => !raiders.Contains(m)));
+		}
+		Assert.Equal(9, guard.role);
+		Assert.Contains(raiders, m => m.dead || m.health < mob.mobHealth[m.mobID]);
 	}
 
 	// a transformer holds what it makes (100): on a powered network it charges the shield generator beside it, whose shield takes a bomb,
