@@ -38,6 +38,7 @@ public class NewGameTests
 		Assert.False(playerBuilder.startingBlueprint);
 		Assert.Equal(builderUI.self.firstMeepNames.Length, meeple.meeps.Count);
 		Assert.Equal("Zara", meeple.meeps[1].meepName);
+		Assert.All(meeple.meeps, m => Assert.Equal(-1, builderUI.meepleTechRequired[m.role])); // no role waits on research
 		Assert.Equal(left, builderUI.credits);
 		Assert.Equal((150 * 2 + 4) / 5, inventory.inv[0]); // the starter ice, less at difficulty 3
 	}
