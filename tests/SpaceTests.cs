@@ -141,6 +141,13 @@ public class SpaceTests
 		return shipHandler.ships.Last();
 	}
 
+	// A fuel tank laid beside the ship's dock, on its fuel network, fills the docked ship.
+	static void Refuel(playerShip ship)
+	{
+		playerBuilder.self.CommissionItemChange(ship.dock.x + 1, ship.dock.y, ship.dock.z, 46, 0);
+		RunUntil(() => ship.fuel == ship.maxFuel, 2000, 30);
+	}
+
 	// A blueprint the player saved, its materials bought and loaded into the selected ship's hold.
 	static void LoadBlueprint(playerShip ship)
 	{
@@ -186,15 +193,18 @@ public class SpaceTests
 		(int loc, int body) = FreeBody(false);
 		planetHandler.self.showBodyInfo(loc, body);
 		planetHandler.self.sendShip(0);
-		Assert.Equal(1, ship.travelState);
+		int cost = shipHandler.GetfuelCost(shipHandler.ships.IndexOf(ship), new Vector3Int(planetHandler.currentViewedSystem, loc, body));
+		Assert.Equal((0, 3, "NOT ENOUGH FUEL (" + cost + ")"), (ship.travelState, playerBuilder.dockStatus[builderUI.self.lastSelectedDock], builderUI.self.cursorInfo.text)); // no fuel: it stays docked
+		playerBuilder.self.CommissionItemChange(ship.dock.x + 1, ship.dock.y, ship.dock.z, 46, 0); // a fuel tank on the dock's network makes fuel
+		int net = playerBuilder.channelID[ship.dock.z, ship.dock.x, ship.dock.y, 3];
+		Assert.Equal(net, playerBuilder.channelID[ship.dock.z, ship.dock.x + 1, ship.dock.y, 3]);
+		RunUntil(() => ship.fuel >= cost, 600);
+		int fuel = ship.fuel;
+		planetHandler.self.sendShip(0);
+		Assert.Equal((1, fuel - cost), (ship.travelState, ship.fuel)); // the trip's fuel is taken
 		RunUntil(() => ship.travelState == 0, 2000, 30);
 		Assert.Equal((0, loc, body), (ship.travelState, ship.destinationLocation, ship.destinationBody));
 		Assert.True(planetHandler.systemLocations[loc].bodies[body].scouted);
-		playerBuilder.self.CommissionItemChange(ship.dock.x + 1, ship.dock.y, ship.dock.z, 46, 0); // a fuel tank on the dock's network makes fuel
-		int net = playerBuilder.channelID[ship.dock.z, ship.dock.x, ship.dock.y, 3];
-		Assert.Equal((net, 0), (playerBuilder.channelID[ship.dock.z, ship.dock.x + 1, ship.dock.y, 3], playerBuilder.channelAmount[3][net]));
-		RunUntil(() => ship.fuel > 0, 600);
-		Assert.Equal(10, ship.fuel);
 	}
 
 	// The dock is outdoors: the engineer takes a suit from the rack (standing on it), goes out by the airlock and builds the ordered ship.
@@ -233,6 +243,7 @@ public class SpaceTests
 	{
 		NewGameWithoutOldShips();
 		playerShip ship = BuildShip(0);
+		Refuel(ship);
 		shipHandler.self.toggleMenu();
 		shipHandler.self.selectShip(shipHandler.ships.IndexOf(ship));
 		(int loc, int body) = FreeBody(true);
@@ -271,6 +282,7 @@ public class SpaceTests
 			Campaign.Flag = 205;
 			dataController.data.gameFlags[0] = dataController.data.gameFlags[1] = 1; // the first squid attacks, met in act II
 			playerShip ship = BuildShip(0);
+			Refuel(ship);
 			shipHandler.self.toggleMenu();
 			shipHandler.self.selectShip(shipHandler.ships.IndexOf(ship));
 			shipHandler.self.travelShip();
@@ -362,6 +374,7 @@ public class SpaceTests
 	{
 		NewGameWithoutOldShips();
 		playerShip ship = BuildShip(0);
+		Refuel(ship);
 		playerBuilder.self.CommissionItemChange(30, 30, playerBuilder.self.p.z, 12, 0); // a storage crate
 		builderUI.self.lastSelectedMeep = 0;
 		builderUI.self.changeRole(1); // a miner stays at home

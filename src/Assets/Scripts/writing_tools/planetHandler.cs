@@ -249,7 +249,14 @@ public class planetHandler : MonoBehaviour {
             builderUI.self.showCursorInfo("NO STABLE BLUEPRINT", Color.red);
             return;
         }
-        shipHandler.ships[shipHandler.self.currentShip].setDestination(new Vector3Int(currentViewedSystem, currentViewedLocation, currentViewedBody), objective);
+        Vector3Int destination = new Vector3Int(currentViewedSystem, currentViewedLocation, currentViewedBody);
+        int fuelCost = shipHandler.GetfuelCost(shipHandler.self.currentShip, destination); //there and back
+        if (shipHandler.ships[shipHandler.self.currentShip].fuel < fuelCost) {
+            builderUI.self.showCursorInfo("NOT ENOUGH FUEL (" + fuelCost + ")", Color.red);
+            return;
+        }
+        shipHandler.ships[shipHandler.self.currentShip].fuel -= fuelCost;
+        shipHandler.ships[shipHandler.self.currentShip].setDestination(destination, objective);
         if (objective == 3) {
             tutorial.triggerNode(639, 640);
         }
