@@ -180,8 +180,8 @@ public class SpaceTests
 		Assert.Equal(3, playerBuilder.dockStatus[builderUI.self.lastSelectedDock]);
 		shipHandler.self.toggleMenu();
 		shipHandler.self.selectShip(shipHandler.ships.IndexOf(ship));
-		Game.Field<RGBPicker>(shipHandler.self, "RGBmain").SetColors(Color.red, Color.blue);
-		shipHandler.self.UpdateShipColorFromRGBPicker();
+		Program.Type("RGBPicker#1.HexInput[0]", "#FF0000"); // the ship page's colour picker, its hex fields typed into
+		Program.Type("RGBPicker#1.HexInput[1]", "#0000FF");
 		Assert.Equal((Color.red, Color.blue), (ship.primary, ship.secondary));
 		string name = meeple.meeps[0].meepName;
 		shipHandler.self.addNewCrewToShip();

@@ -130,9 +130,12 @@ public static class Program
 	public static void Type(string typeDotField, string text)
 	{
 		var (t, target, name) = Target(typeDotField);
-		object v = t.GetField(name, all).GetValue(target);
+		string[] element = name.Split('[', ']'); // "Field[K]": the Kth field of an array (a colour picker's hex fields)
+		object v = t.GetField(element[0], all).GetValue(target);
+		if (v is Array fields) v = fields.GetValue(int.Parse(element[1]));
 		if (v is Text label) { label.text = text; return; } // the text that a field shows and its owner reads
 		var field = (InputField)v;
+		EventSystem.current.SetSelectedGameObject(field.gameObject); // the field clicked into
 		field.text = text;
 		try { field.onValueChanged.Invoke(text); field.onEndEdit.Invoke(text); }
 		catch (Exception e) { Logged(e); }

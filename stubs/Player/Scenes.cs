@@ -28,6 +28,10 @@ public static class Scenes
 		foreach (string pool in new[] { "meteors", "largeLasers", "shieldEffects" }) EngineHost.arrays["builderUI." + pool] = 1; // copied as more are needed
 		EngineHost.arrays["RGBPicker.SliderValues"] = EngineHost.arrays["RGBPicker.SliderTextValues"] = 6; // r,g,b of two colours
 		EngineHost.arrays["RGBPicker.HexInput"] = 2;
+		EngineHost.inside["shipHandler.RGBmain"] = "menu"; // the ship page's colour picker
+		EngineHost.inside["builderUI.constructionColorPicker"] = "dockingConstructionMenu"; // the new ship's colours
+		EngineHost.wiring[typeof(RGBPicker)] = c => { InputField[] hex = (InputField[])typeof(RGBPicker).GetField("HexInput", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(c);
+			for (int i = 0; i < hex.Length; i++) { int n = i; hex[n].onValueChanged.AddListener(_ => ((RGBPicker)c).EditValueFromInput(n)); } }; // a colour's hex field reads what is typed
 		EngineHost.arrays["checklist.checks"] = 14; // the starting station's 14 ticks
 		EngineHost.arrays["playerBuilder.loadedtracks"] = 2; // the game's soundtrack (blank clips; Start plays one and queues the next)
 		EngineHost.arrays["playerBuilder.screenshotHideUI"] = 2; // the UI that right shift + backslash hides for a screenshot

@@ -45,6 +45,8 @@ namespace UnityEngine
 		public static Dictionary<Type, Action<Component>> wiring = new Dictionary<Type, Action<Component>>();
 		// "Type.field" of a plain scene object (a content panel that rows are made under) that the scene shows.
 		public static HashSet<string> shown = new HashSet<string>();
+		// "Type.field" of a blank part that the scene holds inside one of its owner's menus -> that menu's field: shown with the menu.
+		public static Dictionary<string, string> inside = new Dictionary<string, string>();
 		// A prefab's key -> the values its asset gives its components' fields (e.g. a stench cloud's gas.type).
 		public static Dictionary<string, Action<GameObject>> prefabValues = new Dictionary<string, Action<GameObject>>();
 		public static float step = 1f / 60f;
@@ -91,6 +93,7 @@ namespace UnityEngine
 				sceneComponents.Add(c);
 			}
 			foreach (MonoBehaviour c in made) Fill(c);
+			foreach (var part in inside) foreach (MonoBehaviour c in made) if (part.Key.StartsWith(c.GetType().Name + ".")) Inside(c, part.Key.Substring(part.Key.IndexOf('.') + 1), part.Value);
 			foreach (MonoBehaviour c in made) if (wiring.TryGetValue(c.GetType(), out Action<Component> wire)) wire(c);
 			foreach (MonoBehaviour c in made) if (!c.awoken && c.gameObject.activeInHierarchy) Wake(c);
 		}
@@ -131,6 +134,7 @@ namespace UnityEngine
 				if (game) go.active = false;
 				Component made = Child(go, owner).AddComponent(t);
 				if (game && depth < 2) Fill(made, depth + 1);
+				if (game && wiring.TryGetValue(t, out Action<Component> wire)) wire(made); // a part's own fields wired as the scene wires them
 				return made;
 			}
 			return Activator.CreateInstance(t, true) is Object o ? Named(o, fieldName) : null;
@@ -140,6 +144,12 @@ namespace UnityEngine
 			Array a = Array.CreateInstance(t, n);
 			for (int i = 0; i < n; i++) a.SetValue(SceneObject(t, fieldName + i, owner, depth), i);
 			return a;
+		}
+		static void Inside(Component owner, string part, string menu)
+		{
+			var made = (Component)owner.GetType().GetField(part, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
+			made.transform.SetParent(((GameObject)owner.GetType().GetField(menu, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner)).transform, false);
+			made.gameObject.SetActive(true);
 		}
 		static GameObject Child(GameObject go, Component owner) { go.transform.SetParent(owner.transform, false); return go; }
 		static Object Named(Object o, string name) { o.name = name; return o; }
