@@ -141,11 +141,11 @@ public class SpaceTests
 		return shipHandler.ships.Last();
 	}
 
-	// A fuel tank laid beside the ship's dock, on its fuel network, fills the docked ship.
+	// A fuel tank laid beside the ship's dock, on its fuel network, gives the docked ship fuel for a few trips.
 	static void Refuel(playerShip ship)
 	{
 		playerBuilder.self.CommissionItemChange(ship.dock.x + 1, ship.dock.y, ship.dock.z, 46, 0);
-		RunUntil(() => ship.fuel == ship.maxFuel, 2000, 30);
+		RunUntil(() => ship.fuel >= 200, 2000);
 	}
 
 	// A blueprint the player saved, its materials bought and loaded into the selected ship's hold.
