@@ -151,6 +151,7 @@ public class NewGameTests
 			Assert.Equal(2, Campaign.Flag);
 			Assert.Equal("TheEagleHasLanded1", EventSystemHandler.self.currentEvent);
 			Assert.Contains(tipHandler.tips, t => t.campaign && t.txt.StartsWith("Research Waste Processing"));
+			Assert.Equal("Combat Training", builderUI.techs[16].title); // the goal's third research, the one that sends the guard
 			Campaign.Flag = 302;
 			EventSystemHandler.self.EventButtonFunction(-1, "");
 			builderUI.self.setSpeed(1);
