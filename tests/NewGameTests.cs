@@ -237,6 +237,31 @@ public class NewGameTests
 		finally { tutorial.doingTutorial = false; tutorial.node = 0; }
 	}
 
+	// Defence, step 613: the only refiner drops her job on the ordered Advanced Electronics (off to eat: the job is
+	// suspended as unreachable, its materials already taken); the order is still made and the step moves on
+	[Fact]
+	public void TutorialOrderIsMadeWhenItsOnlyRefinerDropsAJob()
+	{
+		try
+		{
+			Game.Start("title");
+			saveAndLoad.self.startTutorial(5);
+			FramesWhileLoading();
+			tutorial.self.triggerNode(613); // as the console's tutnode
+			tutorial.stuff = 0;
+			inventory.self.selectResource(23);
+			inventory.self.orderInput.text = "10";
+			inventory.self.orderAmount();
+			builderUI.self.setSpeed(3);
+			meeple refiner = meeple.meeps.Find(m => m.role == 3);
+			for (int i = 0; i < 3000 && (refiner.currentJob == null || refiner.currentJob.role != 3); i++) EngineHost.Frame();
+			refiner.dropTask("Need to eat");
+			for (int i = 0; i < 6000 && tutorial.node == 613; i++) EngineHost.Frame();
+			Assert.Equal(614, tutorial.node);
+		}
+		finally { tutorial.doingTutorial = false; tutorial.node = 0; }
+	}
+
 	static void Key(KeyCode k) { EngineHost.SetKey(k, true); Game.Frames(1); EngineHost.SetKey(k, false); Game.Frames(1); }
 
 	// Essentials: the meeple and build menus by their keys, a role, the suit rack's slot, then the cell the step points at
