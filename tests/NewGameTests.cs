@@ -155,6 +155,7 @@ public class NewGameTests
 			Assert.Equal(2, Campaign.Flag);
 			Assert.Equal("TheEagleHasLanded1", EventSystemHandler.self.currentEvent);
 			Assert.Contains(tipHandler.tips, t => t.campaign && t.txt.StartsWith("Research Waste Processing"));
+			Assert.Equal("Combat Training", builderUI.techs[16].title); // the goal's third research, the one that sends the guard
 			Campaign.Flag = 302;
 			EventSystemHandler.self.EventButtonFunction(-1, "");
 			builderUI.self.setSpeed(1);
@@ -236,6 +237,31 @@ public class NewGameTests
 			m.carriedFoodItem = 29; // a meal from the dispenser, none to eat standing up
 			Game.Frames(1200);
 			Assert.True(m.hunger > 40, "ate: " + m.hunger + " at " + m.p.x + "," + m.p.y);
+		}
+		finally { tutorial.doingTutorial = false; tutorial.node = 0; }
+	}
+
+	// Defence, step 613: the only refiner drops her job on the ordered Advanced Electronics (off to eat: the job is
+	// suspended as unreachable, its materials already taken); the order is still made and the step moves on
+	[Fact]
+	public void TutorialOrderIsMadeWhenItsOnlyRefinerDropsAJob()
+	{
+		try
+		{
+			Game.Start("title");
+			saveAndLoad.self.startTutorial(5);
+			FramesWhileLoading();
+			tutorial.self.triggerNode(613); // as the console's tutnode
+			tutorial.stuff = 0;
+			inventory.self.selectResource(23);
+			inventory.self.orderInput.text = "10";
+			inventory.self.orderAmount();
+			builderUI.self.setSpeed(3);
+			meeple refiner = meeple.meeps.Find(m => m.role == 3);
+			for (int i = 0; i < 3000 && (refiner.currentJob == null || refiner.currentJob.role != 3); i++) EngineHost.Frame();
+			refiner.dropTask("Need to eat");
+			for (int i = 0; i < 6000 && tutorial.node == 613; i++) EngineHost.Frame();
+			Assert.Equal(614, tutorial.node);
 		}
 		finally { tutorial.doingTutorial = false; tutorial.node = 0; }
 	}
