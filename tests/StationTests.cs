@@ -149,24 +149,30 @@ public class StationTests
 		Assert.Equal(2, inventory.inv[10]); // stocked: no more made
 	}
 
+	// Life support takes water and fills the oxygen line it holds; a vent on that line breathes it into its room. With the water tank gone
+	// the water line holds nothing and life support stops filling the line.
 	[Fact]
-	public void LifeSupportTurnsPowerIntoRoomOxygen()
+	public void LifeSupportFillsTheOxygenLineFromWaterAndAVentBreathesItIntoItsRoom()
 	{
 		Launch();
-		int room = playerBuilder.rooms.Select((r, i) => i).OrderBy(i => -playerBuilder.rooms[i].Count).First();
 		cord support = playerBuilder.producingItems.First(c => playerBuilder.itemID[c.z, c.x, c.y] == 13);
-		foreach (cord solar in playerBuilder.producingItems.Where(c => playerBuilder.itemID[c.z, c.x, c.y] == 76).ToList())
-			playerBuilder.self.CommissionItemChange(solar.x, solar.y, solar.z, 0, 0); // the solar panels away: nothing charges the network
-		int net = playerBuilder.channelID[support.z, support.x, support.y, 1];
-		runTimeLog.self.sendCommand("empty");
-		Game.Frames(600);
-		int airless = playerBuilder.roomOxygen[room];
-		Assert.True(airless < playerBuilder.rooms[room].Count * 100); // the crew breathe it, nothing makes more
-		Assert.Equal(0, playerBuilder.channelAmount[1][net]);
-		runTimeLog.self.sendCommand("fill");
-		Game.Frames(30);
-		Assert.True(playerBuilder.roomOxygen[room] > airless);
-		Assert.True(playerBuilder.channelAmount[1][net] < 100);
+		cord vent = playerBuilder.producingItems.First(c => playerBuilder.itemID[c.z, c.x, c.y] == 99);
+		cord tank = playerBuilder.rooms.SelectMany(r => r).Select(c => new cord(c)).First(c => playerBuilder.itemID[c.z, c.x, c.y] == 47);
+		int air = playerBuilder.channelID[support.z, support.x, support.y, 6], water = playerBuilder.channelID[support.z, support.x, support.y, 4];
+		int room = playerBuilder.roomID[vent.z, vent.x, vent.y];
+		Assert.Equal(air, playerBuilder.channelID[vent.z, vent.x, vent.y, 6]);
+		inventory.editItem(0, -inventory.inv[0]); // no ice: the ice processor makes no more water
+		int litres = playerBuilder.channelAmount[4][water];
+		playerBuilder.channelAmount[6][air] = 0;
+		playerBuilder.roomOxygen[room] = 0;
+		Game.Frames(60);
+		Assert.True(playerBuilder.channelAmount[4][water] < litres);
+		Assert.True(playerBuilder.channelAmount[6][air] > 0);
+		Assert.True(playerBuilder.roomOxygen[room] > 0);
+		playerBuilder.self.CommissionItemChange(tank.x, tank.y, tank.z, 0, 0); // the water tank taken away
+		playerBuilder.channelAmount[6][air] = 0;
+		Game.Frames(60);
+		Assert.Equal(0, playerBuilder.channelAmount[6][air]);
 	}
 
 	[Fact]
