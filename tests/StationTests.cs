@@ -115,7 +115,7 @@ public class StationTests
 		Assert.Equal(100, playerBuilder.channelAmount[1][1]); // the power cell's network starts full
 		Refinery();
 		int space = inventory.maxStorage;
-		cord crate = FreeCell(false);
+		cord crate = FreeCell(); // in the open: a crate in a corridor can shut a meeple in
 		playerBuilder.self.CommissionItemChange(crate.x, crate.y, crate.z, 8, 0);
 		Assert.Equal(space + 250, inventory.maxStorage);
 		inventory.editItem(10, 4);
@@ -133,7 +133,7 @@ public class StationTests
 	{
 		Launch();
 		Refinery();
-		cord crate = FreeCell(false);
+		cord crate = FreeCell(); // in the open: a crate in a corridor can shut a meeple in
 		playerBuilder.self.CommissionItemChange(crate.x, crate.y, crate.z, 8, 0);
 		Order(22, "13", inventory.self.orderMinimum); // keep 13 Electronics: 3 more, with no Copper yet
 		Game.Frames(120);
@@ -239,7 +239,7 @@ public class StationTests
 		meeple.meeps[0].hygiene = 90;
 		builderUI.self.setSpeed(4);
 		for (int i = 0; i < 3000 && !gas.gasses.Any(); i++) EngineHost.Frame();
-		Assert.Contains(gas.gasses, g => cord.distance(g.p, toilet) == 1);
+		Assert.Contains(gas.gasses, g => playerBuilder.bathrooms.Any(b => cord.distance(g.p, b) == 1)); // beside the toilet used: this one or the station's
 	}
 
 	[Fact]
