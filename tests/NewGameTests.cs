@@ -302,6 +302,26 @@ public class NewGameTests
 		finally { tutorial.doingTutorial = false; tutorial.node = 0; }
 	}
 
+	// Management: no ambient meteor shower holes the tutorial's deck (a tutorial sends its own meteors); with seed 1 the
+	// generated system gave the station's body meteors and the first shower, at 220 s, broke 31,35 and 35,37
+	[Fact]
+	public void TutorialDeckIsNotHoledByAmbientMeteors()
+	{
+		try
+		{
+			Random.InitState(1);
+			Game.Start("title");
+			saveAndLoad.self.startTutorial(4);
+			FramesWhileLoading();
+			int[,,] deck = (int[,,])playerBuilder.cellID.Clone();
+			builderUI.self.setSpeed(3);
+			Game.Frames(5400);
+			for (int z = 0; z < 32; z++) for (int x = 16; x < 48; x++) for (int y = 16; y < 48; y++)
+				Assert.True(deck[z, x, y] == 0 || playerBuilder.cellID[z, x, y] != 0, "lost " + x + "," + y + "," + z);
+		}
+		finally { tutorial.doingTutorial = false; tutorial.node = 0; builderUI.self.setSpeed(1); }
+	}
+
 	// a mod in the mods folder and one installed by mod.io: channel, furniture, construction list and job; then the clocks run
 	[Fact]
 	public void GameSceneLoadsModsFromBothModFoldersThenStartsItsClocks()

@@ -127,7 +127,7 @@ public class planetHandler : MonoBehaviour {
         } else if (!gas) {
             main.minerals = newMinerals();
         }
-        main.meteors = type == 2 || Random.value < 0.3f;
+        main.meteors = !tutorial.doingTutorial && (type == 2 || Random.value < 0.3f); //a tutorial sends its own meteors (tutorial.cs startMeteorShower)
         bodies.Add(main);
         int count = Mathf.Max(minMoons, field ? Random.Range(1, 4) : gas ? Random.Range(1, 5) : Random.Range(0, 3));
         float orbit = 7.0001f;
