@@ -154,6 +154,8 @@ public class NewGameTests
 			Game.Frames(70);
 			Assert.Equal(2, Campaign.Flag);
 			Assert.Equal("TheEagleHasLanded1", EventSystemHandler.self.currentEvent);
+			meeple scientist = meeple.meeps[meeple.meeps.Count - 1]; // sent from the map's edge, through space
+			Assert.True(scientist.role == 4 && scientist.suited && !scientist.indoors);
 			Assert.Contains(tipHandler.tips, t => t.campaign && t.txt.StartsWith("Research Waste Processing"));
 			Assert.Equal("Combat Training", builderUI.techs[16].title); // the goal's third research, the one that sends the guard
 			Campaign.Flag = 302;

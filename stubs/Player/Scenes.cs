@@ -37,6 +37,8 @@ public static class Scenes
 		EngineHost.arrays["playerBuilder.screenshotHideUI"] = 2; // the UI that right shift + backslash hides for a screenshot
 		EngineHost.arrays["playerBuilder.hideUIgroup"] = 2; // the UI that the dev tools' hide key toggles
 		EngineHost.arrays["tutorial.arrows"] = 24; // the tutorials' pointing arrows 0-23
+		EngineHost.inside["tutorial.menubtn"] = "menu"; // the tutorial dialog's button, labelled with its answer, shown with the dialog
+		EngineHost.wiring[typeof(tutorial)] = c => ((tutorial)c).menubtn.gameObject.AddComponent<Button>().onClick.AddListener(((tutorial)c).close);
 		EngineHost.arrays["builderUI.clockState"] = 4; // the speed buttons: pause, 1, 2 and 3
 		EngineHost.shown.Add("builderUI.tradeMenuContent"); // the trade menu's rows are made under it
 		EngineHost.wiring[typeof(runTimeLog)] = c => ((runTimeLog)c).commandLine.onEndEdit.AddListener(((runTimeLog)c).sendCommand); // Enter sends the console line
