@@ -869,6 +869,7 @@ public class runTimeLog : MonoBehaviour
 
                 cord meepPos = playerBuilder.self.randomEdgeCord();
                 meeple newMeep = builderUI.self.spawnMeeple(meepPos);
+                newMeep.suited = true; //the map's edge is open space: one who comes from it comes in a suit
                 newMeep.role = prof;
                 newMeep.name = newMeepName;
                 if (prof > 0)
