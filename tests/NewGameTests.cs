@@ -119,6 +119,7 @@ public class NewGameTests
 			Assert.True(Campaign.doingCampaign);
 			Assert.Equal(1, Campaign.Flag);
 			Assert.Equal("Sayven", planetHandler.systemLocations[3].bodies[0].bodyName);
+			Assert.False(planetHandler.systemLocations[3].bodies[0].meteors); // no showers at home: the campaign's threats are its own
 			Assert.Equal("TheEagleHasLanded0", EventSystemHandler.self.currentEvent);
 			Assert.Contains(tipHandler.tips, t => t.campaign && t.txt == "Grow your station.");
 			// flags move only from the current one, and only once a custom requirement is met

@@ -105,6 +105,7 @@ public class planetHandler : MonoBehaviour {
         systemLocations[0].bodies[0].bodyName = name;
         systemLocation wreck = systemLocations[Random.Range(4, 8)]; //always a wreck to scout
         wreck.bodies[Random.Range(0, wreck.bodies.Count)].debris = Random.Range(0, 5);
+        systemLocations[3].bodies[0].meteors = false; //the campaign's home, Sayven: its threats are the story's (Campaign's flags)
         Random.state = state;
     }
 
