@@ -114,7 +114,7 @@ public class ThreatTests
 	{
 		Station();
 		cord inner = Airlock(out cord outer);
-		builderUI.techs[16].progress = builderUI.techs[16].length; // Security Force: the crew starts as Citizens
+		builderUI.techs[16].progress = builderUI.techs[16].length; // Combat Training: the crew starts as Citizens
 		for (int i = 1; i < 4; i++) { builderUI.self.selectMeepleFromList(i); builderUI.self.changeRole(9); } // three guards
 		runTimeLog.self.sendCommand("spawninvade");
 		for (int i = 0; i < 3000 && !mob.mobs.Any(m => m.indoors && cord.same(m.p, inner)); i++) EngineHost.Frame();
@@ -128,7 +128,7 @@ public class ThreatTests
 	public void AGuardFightsRaidersBoardingAtTheStationsDock()
 	{
 		cord dock = SpaceTests.StationDock();
-		builderUI.techs[16].progress = builderUI.techs[16].length; // Security Force
+		builderUI.techs[16].progress = builderUI.techs[16].length; // Combat Training
 		builderUI.self.selectMeepleFromList(0);
 		builderUI.self.changeRole(9);
 		meeple guard = meeple.meeps[0];
