@@ -214,7 +214,7 @@ public class StationTests
 	}
 
 	// on the setup screen a waste pipe is laid at once on a floor cell (10 credits) and joins the toilet beside it; once launched,
-	// a toilet whose waste network is full (nothing holds waste) gives off stench when used
+	// a toilet whose waste network is full (nothing holds waste, or its bins are full) gives off stench when used
 	[Fact]
 	public void AWastePipeOnTheFloorJoinsTheToiletAndAFullToiletStinks()
 	{
@@ -236,10 +236,42 @@ public class StationTests
 		playerBuilder.self.startGame();
 		Game.Frames(5);
 		Until(() => !playerBuilder.self.loading && meeple.meeps.Count > 0);
-		meeple.meeps[0].hygiene = 90;
+		runTimeLog.self.sendCommand("fill"); // the station's waste bin full too
 		builderUI.self.setSpeed(4);
-		for (int i = 0; i < 3000 && !gas.gasses.Any(); i++) EngineHost.Frame();
+		for (int i = 0; i < 6000 && !gas.gasses.Any(); i++) { if (meeple.meeps[0].hygiene < 50) meeple.meeps[0].hygiene = 90; EngineHost.Frame(); } // stench comes of half the uses
 		Assert.Contains(gas.gasses, g => playerBuilder.bathrooms.Any(b => cord.distance(g.p, b) == 1)); // beside the toilet used: this one or the station's
+	}
+
+	// the station's toilet is on the water tank's line and the waste bin's: a use takes water and puts its waste on the bin's line, a janitor
+	// empties his load into the bin, and an Ejector on the line takes waste out of it
+	[Fact]
+	public void ToiletWasteGoesToTheBinsLineAJanitorEmptiesIntoItAndAnEjectorTakesItOut()
+	{
+		Launch();
+		cord toilet = playerBuilder.bathrooms.Single(), bin = playerBuilder.bins.Single();
+		int line = playerBuilder.channelID[bin.z, bin.x, bin.y, 5], water = playerBuilder.channelID[toilet.z, toilet.x, toilet.y, 4];
+		Assert.Equal(line, playerBuilder.channelID[toilet.z, toilet.x, toilet.y, 5]);
+		Assert.Equal(200, playerBuilder.channelMax[5][line]);
+		int litres = playerBuilder.channelAmount[4][water];
+		Assert.True(litres > 100, "the tank's line: " + litres);
+		meeple user = meeple.meeps[0], janitor = meeple.meeps[1];
+		user.hygiene = 90;
+		builderUI.self.setSpeed(3);
+		for (int i = 0; i < 3000 && user.hygiene > 60; i++) EngineHost.Frame();
+		Assert.Equal(10, playerBuilder.channelAmount[5][line]);
+		Assert.DoesNotContain(user.meepLog, l => l.Contains("Bathroom") || l.Contains("lack of water"));
+		builderUI.self.selectMeepleFromList(1);
+		builderUI.self.changeRole(5);
+		janitor.carriedWaste = 9;
+		for (int i = 0; i < 3000 && janitor.carriedWaste > 0; i++) EngineHost.Frame();
+		Assert.Equal(0, janitor.carriedWaste);
+		Assert.True(playerBuilder.channelAmount[5][line] >= 19, "the bin's line: " + playerBuilder.channelAmount[5][line]);
+		cord ejector = playerBuilder.channels[5][line].First(c => playerBuilder.itemID[c.z, c.x, c.y] == 0 && cord.adjacentsInArray(c, false).Any(a => playerBuilder.channelID[a.z, a.x, a.y, 1] == 1));
+		playerBuilder.self.CommissionItemChange(ejector.x, ejector.y, ejector.z, 71, 0);
+		Assert.Equal(1, playerBuilder.channelID[ejector.z, ejector.x, ejector.y, 1]); // on the power line beside it
+		playerBuilder.channelAmount[5][line] = 150;
+		for (int i = 0; i < 3000 && playerBuilder.channelAmount[5][line] >= 150; i++) EngineHost.Frame();
+		Assert.True(playerBuilder.channelAmount[5][line] < 150, "the bin's line: " + playerBuilder.channelAmount[5][line]);
 	}
 
 	[Fact]
