@@ -111,13 +111,14 @@ public class MeepleTests
 	{
 		NewStation();
 		meeple m = meeple.meeps[0];
-		foreach (meeple o in meeple.meeps) if (meeple.getJobs(5).Count == 0) o.spawnPoop(); // on a floor, not in a bed
-		Assert.Single(meeple.getJobs(5));
+		System.Func<System.Collections.Generic.List<job>> poops = () => meeple.getJobs(5).Where(j => j.newCell != 52).ToList(); // not the waste bin's emptying job
+		foreach (meeple o in meeple.meeps) if (poops().Count == 0) o.spawnPoop(); // on a floor, not in a bed
+		Assert.Single(poops());
 		builderUI.self.selectMeepleFromList(0);
 		builderUI.self.changeRole(5);
 		Assert.Equal(5, m.role);
 		Game.Frames(1800);
-		Assert.Empty(meeple.getJobs(5));
+		Assert.Empty(poops());
 		Assert.True(m.jobExp[5] > 0 || m.jobLevels[5] > 0, State());
 	}
 
