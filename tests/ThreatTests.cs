@@ -92,20 +92,23 @@ public class ThreatTests
 	}
 
 	// an engineer sent to build a scaffold two cells out takes a suit, leaves by the inner piece onto the outer one, builds it from
-	// outside and flies back onto the outer piece to come in
+	// outside and flies back onto the outer piece to come in; the inner piece stands in a room of its own behind a bulkhead, so what
+	// the airlock vents is that room and the main room keeps its air
 	[Fact]
 	public void AnEngineerBuildsOutsideAndComesBackThroughTheAirlock()
 	{
 		Station();
 		cord inner = Airlock(out cord outer), site = new cord(outer, 2 * (outer.x - inner.x), 2 * (outer.y - inner.y), 0);
+		int main = Enumerable.Range(0, playerBuilder.rooms.Count).OrderBy(r => -playerBuilder.rooms[r].Count).First(), least = playerBuilder.roomOxygen[main];
 		builderUI.self.selectMeepleFromList(0);
 		builderUI.self.changeRole(2);
 		meeple m = meeple.meeps[0];
 		meeple.addJob(new job(site, 2, 5, 3, 0)); // the scaffold tile's job (as a click on the cell makes it)
-		for (int i = 0; i < 3000 && playerBuilder.cellID[site.z, site.x, site.y] != 3; i++) EngineHost.Frame();
+		for (int i = 0; i < 3000 && playerBuilder.cellID[site.z, site.x, site.y] != 3; i++) { EngineHost.Frame(); least = Mathf.Min(least, playerBuilder.roomOxygen[main]); }
 		Assert.True(m.suited && !m.indoors && playerBuilder.cellID[site.z, site.x, site.y] == 3);
-		for (int i = 0; i < 3000 && !m.indoors; i++) EngineHost.Frame();
+		for (int i = 0; i < 3000 && !m.indoors; i++) { EngineHost.Frame(); least = Mathf.Min(least, playerBuilder.roomOxygen[main]); }
 		Assert.True(m.indoors && playerBuilder.roomID[m.p.z, m.p.x, m.p.y] != 0);
+		Assert.True(least > playerBuilder.rooms[main].Count * 90, "the main room's air fell to " + least);
 	}
 
 	// invaders fly onto the outer piece, come in through the inner one, and a guard fights them
