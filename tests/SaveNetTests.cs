@@ -80,6 +80,25 @@ public class SaveNetTests
 		Assert.Equal(4, meeple.meeps.Count);
 	}
 
+	// A loaded officer holds their post at once: a Scientist (under post 2) is allowed with the hierarchy menu never opened
+	[Fact]
+	public void LoadedOfficerPostAllowsItsRolesAtOnce()
+	{
+		Launch();
+		builderUI.self.beginPositionChange(2);
+		builderUI.self.changePosition(0);
+		Save("Posts");
+		builderUI.self.selectMeepleFromList(0);
+		builderUI.self.changeRole(0); // the post left vacant before the load
+		saveAndLoad.self.selectSlot("Posts");
+		saveAndLoad.self.loadGameButtonInGame();
+		saveAndLoad.self.confirmLoad();
+		LoadedCrew();
+		builderUI.self.selectMeepleFromList(1);
+		builderUI.self.changeRole(4);
+		Assert.Equal(4, meeple.meeps[1].role);
+	}
+
 	[Fact]
 	public void SaveMenuRefusesBadNamesAndAsksBeforeOverwriting()
 	{

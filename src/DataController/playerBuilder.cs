@@ -409,6 +409,7 @@ public partial class playerBuilder : MonoBehaviour {
         if (dataController.data.meeprole.Count > 0) {
             spawnLoadedMeeples(); 
         }
+        builderUI.self.updateHierarchy(); //the officer posts of the loaded crew
         if (dataController.data.gasses.Count > 0) {
             loadGasses();
         }
