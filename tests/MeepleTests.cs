@@ -154,6 +154,20 @@ public class MeepleTests
 		Assert.Equal((n - 1).ToString(), Game.Field<UnityEngine.UI.Text>(builderUI.self, "numberOfMeeple").text);
 	}
 
+	// The crew list's house icon marks a meeple with no bed (tutorial 4: "Homeless Meeple have a house icon"); a bed assigned in quarters clears it
+	[Fact]
+	public void HouseIconMarksTheHomeless()
+	{
+		NewStation();
+		builderUI.self.refreshListOfMeeple();
+		meepleSlot slot = Game.Field<System.Collections.Generic.List<meepleSlot>>(builderUI.self, "meepleSlots")[0];
+		Assert.True(slot.houseIcon.activeSelf);
+		cord bed = cord.getSurroundingCords(meeple.meeps[0].p, 20, 0).First(c => builderUI.sleepableFurniture.Contains(playerBuilder.itemID[c.z, c.x, c.y]));
+		playerBuilder.self.tryMouseDown(bed, 0, 0); // a click on the bed opens its quarters
+		slot.OnPointerClick(new UnityEngine.EventSystems.PointerEventData());
+		Assert.False(slot.houseIcon.activeSelf);
+	}
+
 	[Fact]
 	public void ExperienceRaisesLevelsAndRolesNeedTheirTechAndOfficer()
 	{
