@@ -16,6 +16,7 @@ public class ThreatTests
 		Game.Start("title");
 		titleUI.self.startGame(0);
 		Game.Frames(120);
+		WhileLoading(); // the new game's load sequence awaits real time: a blueprint asked for while it runs is not laid
 		blueprints.self.loadDefaultBlueprint();
 		WhileLoading();
 		playerBuilder.self.startGame();
