@@ -60,6 +60,7 @@ public class MeepleTests
 	public void StarvingMeepleDiesByTheNeedClock()
 	{
 		NewStation();
+		planetHandler.systemLocations[3].bodies[0].meteors = false; // no ambient shower holes the room it starves in (its air lost, it suffocates first)
 		foreach (int food in inventory.edibleResources) runTimeLog.self.sendCommand("res " + food + " " + -inventory.inv[food]); // no food in the station
 		meeple m = meeple.meeps[0];
 		m.hunger = 1; // as a saved game restores it

@@ -103,6 +103,32 @@ public class NewGameTests
 		Assert.True(inventory.maxStorage > inventory.storage);
 	}
 
+	// A research desk on any one centre cell of a default blueprint's main room (where the campaign's first research goes) leaves
+	// the food dispenser a way in: the crew's path to it (findFoodDispenser's) is found from the room's far side
+	[Fact]
+	public void DefaultBlueprintsLeaveTheFoodDispenserAWayInPastADeskOnACentreCell()
+	{
+		Game.Start("title");
+		titleUI.self.startGame(0);
+		FramesWhileLoading();
+		for (int i = 0; i < 6; i++)
+		{
+			blueprints.self.loadDefaultBlueprint();
+			FramesWhileLoading();
+			var room = playerBuilder.rooms.OrderBy(r => -r.Count).First().Select(c => new cord(c)).ToList();
+			cord food = room.Single(c => playerBuilder.itemID[c.z, c.x, c.y] == 51);
+			foreach ((int x, int y) in new[] { (32, 32), (32, 33), (33, 32), (33, 33) })
+			{
+				playerBuilder.self.CommissionItemChange(x, y, 16, 97, 0);
+				cord from = room.Where(c => pathfinding.checkCellWalkable(c)).OrderBy(c => -cord.distance(c, food)).First();
+				var path = pathfinding.getPath(from, new[] { food }, true);
+				for (int f = 0; f < 600 && !path.IsCompleted; f++) EngineHost.Frame();
+				Assert.True(path.Result.Length > 0, "default" + Game.Field<System.Collections.Generic.List<int>>(blueprints.self, "lastExamples").Last() + ": a desk on " + x + "," + y);
+				playerBuilder.self.CommissionItemChange(x, y, 16, 0, 0);
+			}
+		}
+	}
+
 	// title -> campaign difficulty panel -> start -> "Intro" -> the first station with flag 1, its event and goal
 	[Fact]
 	public void CampaignGoesThroughTheIntroToItsFirstEventAndGoal()
