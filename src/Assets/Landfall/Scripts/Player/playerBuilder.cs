@@ -269,7 +269,7 @@ public partial class playerBuilder : MonoBehaviour {
 
             bool wall = LwallID[num3, num1, num2] > 0;
             bool wall2 = RwallID[num3, num1, num2] > 0;
-            bool wall3 = num2 + 1 < 64 && (LwallID[num3, num1, num2 + 1] > 0 || RwallID[num3, num1 + 1, num2] > 0);
+            bool wall3 = num2 + 1 < 64 && (LwallID[num3, num1, num2 + 1] > 0 || (num1 + 1 < 64 && RwallID[num3, num1 + 1, num2] > 0));
 
 
 
