@@ -59,6 +59,11 @@ public class locHandler : MonoBehaviour
         {
             string langPath = System.IO.Path.Combine(Application.persistentDataPath, "langs");
 
+            //load english first, so a message file the test language lacks stays in english
+            currentLanguage = "English";
+            initialise();
+            currentLanguage = "Test";
+
             //revert back to english if the folder doesn't exist
             if (!Directory.Exists(langPath))
             {
@@ -490,7 +495,7 @@ public class locHandler : MonoBehaviour
             for (int i = 0; i < msgs.Length; i++)
             {
                 msgs[i] = msgToRef(msgs[i]);
-                refs = refs + '@' + System.Environment.NewLine + msgs[i];
+                refs = refs + (i > 0 ? "@" : string.Empty) + System.Environment.NewLine + msgs[i];
             }
             string refpath = Path.Combine(langPath, "UI_refs.txt");
             File.WriteAllText(refpath, refs);
@@ -515,7 +520,7 @@ public class locHandler : MonoBehaviour
             for (int i = 0; i < msgs.Length; i++)
             {
                 msgs[i] = msgToRef(msgs[i]);
-                refs = refs + '@' + System.Environment.NewLine + msgs[i];
+                refs = refs + (i > 0 ? "@" : string.Empty) + System.Environment.NewLine + msgs[i];
             }
             string refpath = Path.Combine(langPath, "Meeps_refs.txt");
             File.WriteAllText(refpath, refs);
@@ -540,7 +545,7 @@ public class locHandler : MonoBehaviour
             for (int i = 0; i < msgs.Length; i++)
             {
                 msgs[i] = msgToRef(msgs[i]);
-                refs = refs + '@' + System.Environment.NewLine + msgs[i];
+                refs = refs + (i > 0 ? "@" : string.Empty) + System.Environment.NewLine + msgs[i];
             }
             string refpath = Path.Combine(langPath, "TIPS_refs.txt");
             File.WriteAllText(refpath, refs);
@@ -565,7 +570,7 @@ public class locHandler : MonoBehaviour
             for (int i = 0; i < msgs.Length; i++)
             {
                 msgs[i] = msgToRef(msgs[i]);
-                refs = refs + '@' + System.Environment.NewLine + msgs[i];
+                refs = refs + (i > 0 ? "@" : string.Empty) + System.Environment.NewLine + msgs[i];
             }
             string refpath = Path.Combine(langPath, "input_refs.txt");
             File.WriteAllText(refpath, refs);
