@@ -295,7 +295,7 @@ public partial class meeple : MonoBehaviour
                     }
                 }
             }
-            else
+            else if (roomOxygen >= 100 && playerBuilder.roomOxygen[space] > 0)
             {
                 playerBuilder.roomOxygen[space] -= 1;
             }
@@ -719,7 +719,7 @@ public partial class meeple : MonoBehaviour
             mood = 0;
         }
         this.mood(mood, "Witnessed " + deathee + " die");
-        stress += mood;
+        stress -= mood;
         newMood(13);
     }
 
