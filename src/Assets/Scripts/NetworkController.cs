@@ -42,7 +42,7 @@ public class NetworkController : NetworkManager {
             if(i < lines.Count){
                 lines[i].gameObject.SetActive(true);
             }else{
-                GameObject go = Instantiate(ServerLinePrefab, transform.position, Quaternion.identity);
+                GameObject go = Instantiate(ServerLinePrefab, viewport, false);
                 lines.Add(go.GetComponent<NetworkServerLine>());
             }
             lines[i].Populate(matches[i], i % 2 == 0 ? odd : even );
