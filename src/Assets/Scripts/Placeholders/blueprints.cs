@@ -477,7 +477,7 @@ public class blueprints : MonoBehaviour
     }
     void updatehighlight() {
         for (int i = 0; i < blueprintFolders.Count; i++) {
-            if (blueprintFolders[i].bg.activeSelf || blueprintFolders[i].defaultName != selectedFolder) {
+            if (blueprintFolders[i].defaultName != selectedFolder) {
                 blueprintFolders[i].bg.SetActive(false);
             }
             else if (blueprintFolders[i].defaultName == selectedFolder) {
