@@ -852,6 +852,7 @@ public partial class playerBuilder : MonoBehaviour {
                     }
                 }
                 l.maxStorage = maxstor;
+                l.storage = sto;
                 otherstations.Add(l);
             }
         }
