@@ -264,7 +264,7 @@ public partial class playerBuilder : MonoBehaviour {
                         camFollowID = null;
                         canHorizontal = true;
                     }
-                    if (options.fullscreen && options.mousescroll && builderUI.self.researchMenu != null && !builderUI.self.researchMenu.activeSelf && inventory.self.inventoryMenu != null && !inventory.self.inventoryMenu.activeSelf && planetHandler.self.mapMenu != null && !planetHandler.self.mapMenu.activeSelf) {
+                    if (options.fullscreen && options.mousescroll && builderUI.self.researchMenu != null && !builderUI.self.researchMenu.activeSelf && inventory.self.inventoryMenu != null && !inventory.self.inventoryMenu.activeSelf && (planetHandler.self == null || (planetHandler.self.mapMenu != null && !planetHandler.self.mapMenu.activeSelf))) {
                         Vector2 mousePosition = Input.mousePosition;
                         if (moveX == 0) {
                             if (mousePosition.x > Screen.width * 0.99f) {
