@@ -693,6 +693,9 @@ public class dataController : MonoBehaviour {
                     logicData.meepConfidence.RemoveAt(p);
                     logicData.meepTrait1.RemoveAt(p);
                     logicData.meepTrait2.RemoveAt(p);
+                    logicData.meepStress.RemoveAt(p);
+                    logicData.meepJobLevels.RemoveAt(p);
+                    logicData.meepJobExp.RemoveAt(p);
                     logicData.meepUniqueID.RemoveAt(p);
                 }
             }
