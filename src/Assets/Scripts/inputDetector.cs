@@ -30,6 +30,7 @@ public class inputDetector : MonoBehaviour{
                 return;
             }
         }
+        selected = false;
     }
 
     public static void deselect() {
