@@ -698,7 +698,7 @@ public partial class meeple : MonoBehaviour
         cord[] adjacent = playerBuilder.self.GetAdjacentCords(p, false);
         for (int i = 0; i < adjacent.Length; i++)
         {
-            if (pathfinding.checkCellWalkable(new cord(adjacent[i].z, adjacent[i].x, adjacent[i].y), role))
+            if (pathfinding.checkCellWalkable(new cord(adjacent[i].x, adjacent[i].y, adjacent[i].z), role))
             {
                 exit = adjacent[i];
                 break;
