@@ -316,7 +316,7 @@ public partial class meeple : MonoBehaviour
             bool blocked = false;
             for (int j = 0; j < meeps.Count; j++)
             {
-                if (cord.same(meeps[j].pillbox, playerBuilder.pillboxes[i]))
+                if (meeps[j] != this && cord.same(meeps[j].pillbox, playerBuilder.pillboxes[i]))
                 {
                     blocked = true;
                     break;
