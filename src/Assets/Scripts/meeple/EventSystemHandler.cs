@@ -477,6 +477,9 @@ public class EventSystemHandler : MonoBehaviour {
             if(node.actions.Count > i) {
                 btnList[id].action = node.actions[i];
             }
+            else {
+                btnList[id].action = string.Empty;
+            }
 
             btnList[id].btn.onClick.RemoveAllListeners();
             btnList[id].btn.onClick.AddListener(() => {
