@@ -43,11 +43,19 @@ public class dialog : MonoBehaviour {
 
             self.img.color = Color.clear;
 
+        } else {
+
+            self.img.color = Color.white;
+
         }
 
         if (icon2 == null) {
 
             self.profile.color = Color.clear;
+
+        } else {
+
+            self.profile.color = Color.white;
 
         }
 
