@@ -397,7 +397,7 @@ public class options : MonoBehaviour {
         else {
             timerMenu.SetActive(false);
         }
-        resolution = new Vector2Int(Screen.currentResolution.width, Screen.currentResolution.height);
+        resolution = new Vector2Int(Screen.width, Screen.height);
     }
 
     IEnumerator resolutionTimeout() {
