@@ -1324,7 +1324,8 @@ public partial class furnitureAnimator : MonoBehaviour
                             }
                             else
                             {
-                                sprites.furnIcons[actId] = slicedSprites[2];
+                                if (slicedSprites.Length > 0)
+                                    sprites.furnIcons[actId] = slicedSprites[Math.Min(2, slicedSprites.Length - 1)];
                             }
                             for (int i = 0; i < slicedSprites.Length; i++)
                             {
