@@ -8,7 +8,7 @@ public class nameList : MonoBehaviour{
     public static void initialise() {
         TextAsset file = Resources.Load<TextAsset>("namelist");
         string text = file.text;
-        allNames = text.Replace("\n", "$").Replace("\r", "$").Replace("\r\n", "$").Replace(System.Environment.NewLine, "$").Split('$');
+        allNames = text.Replace("\n", "$").Replace("\r", "$").Replace("\r\n", "$").Replace(System.Environment.NewLine, "$").Split(new[] { '$' }, System.StringSplitOptions.RemoveEmptyEntries);
     }
 
     public static string getRandomName() {
