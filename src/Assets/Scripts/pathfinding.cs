@@ -1110,7 +1110,7 @@ public class pathfinding : MonoBehaviour
                             // indoor checks called based on whether the two tiles are level or not (walk vs climb)
                             if (headPossible[i].z == activeTail.z)
                             {
-                                if (checkCellWalkable(headPossible[i], head, clearance))
+                                if (checkCellWalkable(activeTail, head, clearance))
                                 {
                                     cord[] OUTPUTSAMELEVEL = mergeDualPath(pathA, pathB);
                                     return OUTPUTSAMELEVEL;
@@ -1225,7 +1225,7 @@ public class pathfinding : MonoBehaviour
                     bool checkTrue = false;
                     if (indoors)
                     {
-                        if (checkTrue && activeTail.z == NewActiveTailSet[i].z)
+                        if (activeTail.z == NewActiveTailSet[i].z)
                         {
                             checkTrue = checkCellWalkable(activeTail, NewActiveTailSet[i], clearance);
                         }
@@ -1303,7 +1303,7 @@ public class pathfinding : MonoBehaviour
                             // indoor checks called based on whether the two tiles are level or not (walk vs climb)
                             if (headPossible[i].z == activeTail.z)
                             {
-                                if (checkCellWalkable(headPossible[i], head, clearance))
+                                if (checkCellWalkable(activeTail, head, clearance))
                                 {
                                     cord[] OUTPUTSAMELEVEL = mergeDualPath(pathA, pathB);
                                     return OUTPUTSAMELEVEL;
@@ -1418,7 +1418,7 @@ public class pathfinding : MonoBehaviour
                     bool checkTrue = false;
                     if (indoors)
                     {
-                        if (checkTrue && activeTail.z == NewActiveTailSet[i].z)
+                        if (activeTail.z == NewActiveTailSet[i].z)
                         {
                             checkTrue = checkCellWalkable(activeTail, NewActiveTailSet[i], clearance);
                         }
@@ -1641,7 +1641,7 @@ public class pathfinding : MonoBehaviour
                 bool checkTrue = false;
                 if (indoors)
                 {
-                    if (checkTrue && latest.z == NextStep[i].z)
+                    if (latest.z == NextStep[i].z)
                     {
                         checkTrue = checkCellWalkable(latest, NextStep[i], clearance);
                     }
