@@ -24,9 +24,9 @@ public class player : NetworkBehaviour
             if (isServer) playerBuilder.self.serverHost = true;
             else playerBuilder.self.serverHost = false;
         }
-        else
+        else if (isServer)
         {
-            //if i'm not the local player, but i am the server, that's fine, cause i already got my data synced.. but if i'm not the server, then i need to sync cause im a new client, that joined from somewhere
+            //if i'm not the local player, but i am the server, a new client joined from somewhere: sync my gameData with it (a client has no data to send)
             self.CmdSyncGameData();
         }
     }
