@@ -97,7 +97,7 @@ public partial class playerBuilder : MonoBehaviour
 		} else if(cellJob.newCellType == 7)
         {
 			// 7 - utility none
-			if (cellJob.newCell > 0)
+			if (cellJob.newCell == 0)
 			{
 				// delete cell from ALL channels if this is the material stripper
 				for (int i = 1; i < channels.Length; i++)
