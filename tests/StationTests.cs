@@ -191,9 +191,11 @@ public class StationTests
 		Assert.NotEqual(1, own);
 		Assert.Equal(100, playerBuilder.channelMax[1][own]);
 		Assert.Equal(0, playerBuilder.channelAmount[1][own]); // a new cell starts empty
+		playerBuilder.channelAmount[1][1] = 150;
 		playerBuilder.self.CommissionItemChange(near.x, near.y, near.z, 0, 0); // taken away again
 		Assert.Equal(0, playerBuilder.channelID[near.z, near.x, near.y, 1]);
 		Assert.Equal(100, playerBuilder.channelMax[1][playerBuilder.channelID[first.z, first.x, first.y, 1]]);
+		Assert.Equal(100, playerBuilder.channelAmount[1][playerBuilder.channelID[first.z, first.x, first.y, 1]]); // the stored power stays, up to what is left to hold it
 	}
 
 	[Fact]

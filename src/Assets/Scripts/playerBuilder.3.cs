@@ -23,19 +23,29 @@ public partial class playerBuilder : MonoBehaviour {
             channelAmount[id][num] = channelMax[id][num];
         }
     }
+    private int restoreChannelAmount(cord c, int num, int stored) {
+        int nid = channelID[c.z, c.x, c.y, num];
+        int give = Mathf.Clamp(channelMax[num][nid] - channelAmount[num][nid], 0, stored);
+        channelAmount[num][nid] += give;
+        return stored - give;
+    }
     #endregion
 
     #region spatialPartitioning
     //This is called on bulkheads and doors, their adjacents, and their opposite-adjacents in makeJobs. Fundemental to directing all pathfinding after the world gets more complex than just a few flat planes.
     public void splitChannel(List<cord> pos, int num) {
         int id=channelID[pos[0].z, pos[0].x, pos[0].y, num];
+        int stored = channelAmount[num][id];
+        channelAmount[num][id] = 0;
         channels[num][id].Clear();
         collateChannel(pos[0], num, 0);
+        stored = restoreChannelAmount(pos[0], num, stored);
         for (int a = 0; a < pos.Count; a++) {
             if (channelID[pos[a].z, pos[a].x, pos[a].y, num] != 0) {
                 if (channelID[pos[a].z, pos[a].x, pos[a].y, num] == id) {
                     channels[num][channelID[pos[a].z, pos[a].x, pos[a].y, num]].Clear();
                     collateChannel(pos[a], num, 0);
+                    stored = restoreChannelAmount(pos[a], num, stored);
                 }
             }
         }
@@ -205,6 +215,8 @@ public partial class playerBuilder : MonoBehaviour {
         hoveringOnRoom = -1;
         rooms.Clear();
         roomOxygen.Clear();
+        roomIsRecreational.Clear();
+        roomIsBreached.Clear();
 
         rooms.Add(new List<cord>());
         roomOxygen.Add(0);
@@ -577,7 +589,7 @@ public partial class playerBuilder : MonoBehaviour {
             guessed = true;
             if (cellType == 1) {
                 if (builderUI.fixedRotation.Contains(cellChange)) {
-                    rotation = 0;
+                    rot = 0;
                 }
             }
         }
@@ -713,7 +725,7 @@ public partial class playerBuilder : MonoBehaviour {
                         if (cellChange == 7 && tutorial.node == 218) {
                             if (!(cord.same(pos, new cord(34, 31, 15)))) {
                                 tutorial.showDialog("Pay attention! put it where I showed you.", "Fine");
-                                pos = new cord(31, 34, 15);
+                                pos = new cord(34, 31, 15);
                                 goToCord(pos);
                                 builderUI.self.cellFlash(pos, Color.red, 18);
                                 return;
