@@ -140,6 +140,8 @@ public class BuildTests
 		Drag(new cord(28, 28, 16), new cord(28, 30, 16));
 		Assert.All(new[] { 28, 29, 30 }, y => Assert.NotEqual(0, playerBuilder.channelID[16, 28, y, 1]));
 		Assert.Equal(credits - 3 * inventory.getCost(builderUI.channelRecipes[1]), builderUI.credits);
+		Drag(new cord(28, 28, 16), new cord(28, 30, 16)); // the line is laid already: nothing more to pay
+		Assert.Equal(credits - 3 * inventory.getCost(builderUI.channelRecipes[1]), builderUI.credits);
 		Slot(1, 9);
 		builderUI.credits = 10; // too poor for a second one
 		Click(new cord(30, 30, 16));

@@ -95,7 +95,7 @@ public partial class playerBuilder : MonoBehaviour
                         {
                             if (cellID[(int)pos.z, (int)pos.x, (int)pos.y] != 0)
                             { //Account for replacing old tile
-                                blueprints.editResourceTally(num, type, false);
+                                blueprints.editResourceTally(cellID[(int)pos.z, (int)pos.x, (int)pos.y], type, false);
                             }
                             blueprints.editResourceTally(num, type, true);
                             CommissionCellChange((int)pos.x, (int)pos.y, (int)pos.z, num);
@@ -354,7 +354,8 @@ public partial class playerBuilder : MonoBehaviour
                     {
                         affordable = false;
                     }
-                    if (affordable)
+                    if (affordable && (builderUI.utilityItems.Contains((int)getItemID(pos)) || builderUI.utilityTiles.Contains((int)getCellID(pos)))
+                        && channelID[(int)pos.z, (int)pos.x, (int)pos.y, num] == 0)
                     {
                         builderUI.credits -= cost;
                         builderUI.self.updateBuildingCredits();
