@@ -151,6 +151,7 @@ public class runTimeLog : MonoBehaviour
     {
         while (lines.Count > 99)
         {
+            if (lines[0] != null) Destroy(lines[0].gameObject);
             lines.RemoveAt(0);
         }
 
