@@ -151,6 +151,9 @@ public class BuildTests
 		Assert.Equal(0, playerBuilder.itemID[16, 31, 31]);
 		Assert.False(checklist.got[2]);
 		Assert.Equal(10 + inventory.getCost(builderUI.itemRecipes[13]), builderUI.credits);
+		EngineHost.SetKey(KeyCode.LeftControl, true); Key(KeyCode.S); EngineHost.SetKey(KeyCode.LeftControl, false); // no autosave before the launch
+		Game.Frames(10);
+		Assert.False(Directory.Exists(Path.Combine(saveAndLoad.mainDirectory, "[SAVE]Autosave")));
 	}
 
 	[Fact]

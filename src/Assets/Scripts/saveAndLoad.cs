@@ -616,7 +616,7 @@ public class saveAndLoad : MonoBehaviour
     {
         if (Input.GetKeyDown(KeyCode.S))
         {
-            if (Input.GetKey(KeyCode.LeftControl) || Input.GetKey(KeyCode.RightControl) || Input.GetKey(KeyCode.LeftCommand) || Input.GetKey(KeyCode.RightCommand))
+            if ((Input.GetKey(KeyCode.LeftControl) || Input.GetKey(KeyCode.RightControl) || Input.GetKey(KeyCode.LeftCommand) || Input.GetKey(KeyCode.RightCommand)) && TitleMenuController.self == null && playerBuilder.startingBlueprint == false)
             {
                 writeAutosave();
             }
@@ -696,7 +696,7 @@ public class saveAndLoad : MonoBehaviour
 
         for (int i = 0; i < savefiles.Length; i ++)
         {
-            string fileName = Path.Combine(mainDirectory, Path.GetFileName(savefiles[i]).Replace("[MSSAVE]", "[SAVE]"));
+            string fileName = Path.Combine(mainDirectory, Path.GetFileName(savefiles[i]).Replace("[MSSAVE]", "[SAVE]").Replace(".json", string.Empty));
             Directory.CreateDirectory(fileName);
             Directory.CreateDirectory(Path.Combine(fileName, "Galaxy"));
             Directory.CreateDirectory(Path.Combine(fileName, "Others"));
