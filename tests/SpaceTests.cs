@@ -97,6 +97,11 @@ public class SpaceTests
 		playerBuilder.self.CommissionItemChange(37, 35, playerBuilder.self.p.z, 12, 0); // a crate in the second dock's laneway
 		trader.self.forceNewtrader();
 		Assert.Equal(0, playerBuilder.dockStatus[d2]);
+		int raiders = mob.mobs.Count, meeps = meeple.meeps.Count; // a load brings the docked ships back without a second boarding or drop-off
+		dataController.saveGameData(false);
+		trader.self.loadTradeShips();
+		RunUntil(() => false, 100);
+		Assert.True(mob.mobs.Count <= raiders && meeple.meeps.Count == meeps);
 	}
 
 	// workers dropped off, then a migrant accepted, step off at the default station's dock onto its floor and live there

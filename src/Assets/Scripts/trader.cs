@@ -573,7 +573,11 @@ public class trader : MonoBehaviour
                 factions.Add(i);
             }
         }
-        if (factions.Count == 0 && faction == -1) return;
+        if (factions.Count == 0 && faction == -1)
+        {
+            usedAirlocks.Remove(pos);
+            return;
+        }
         int faci = faction == -1 ? factions[Random.Range(0, factions.Count)] : faction;
         int tier = 1;
         if (FactionHandler.Factions[faci].Renown > 700)
@@ -692,7 +696,12 @@ public class trader : MonoBehaviour
             {
                 furnitureAnimator.ExecuteToggleAnimation(ship.airlock, true);
                 playerBuilder.self.checkTraderOmitting(ship);
-                if (ship.raiding)
+                if (i < ship.progress)
+                {
+                    //already docked before loading, only restore trade state
+                    if (!ship.raiding && !ship.dropoff) ship.canTrade = true;
+                }
+                else if (ship.raiding)
                 {
                     i = 880;
                     int num = FactionHandler.Factions[ship.faction].getPop();
