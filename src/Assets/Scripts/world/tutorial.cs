@@ -458,7 +458,7 @@ public class tutorial : MonoBehaviour {
             case 84://Slog
                 builderUI.editRenown(20);
                 builderUI.self.updateRenown();
-                showMsg("Not only have you acquired a new migrant, but you've also acquired a new rank. As your renown grows you may notice a new rank every so often (Top left).", "OK", 89);
+                showMsg("Not only have you acquired a new migrant, but you've also acquired a new rank. As your renown grows you may notice a new rank every so often (Top left).", "OK", 85);
                 break;
             case 85://Slog
                 showMsg("With your new rank you can assign a Head of Management, which will allow you to begin researching new technologies. Let's do that now.", "Excellent!", 86);
