@@ -162,6 +162,7 @@ public partial class playerBuilder:MonoBehaviour {
 
       // remove data from the adjacents list
       adjacents.Clear();
+      adjacentColors.Clear();
 
     }
 
@@ -451,6 +452,9 @@ public partial class playerBuilder:MonoBehaviour {
           }
         }
         bool isOnLanewayTile = trader.isCellInALaneway(p);
+        if(isOnLanewayTile) {
+          buildable = false;
+        }
         if(isOnLanewayTile && !same) { //if mouse hovers on a Laneway tile
           buildable = false; // preventing building on lanewayTiles
 
