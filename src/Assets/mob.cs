@@ -321,6 +321,7 @@ public class mob : MonoBehaviour
 				Destroy(gameObject);
 				return;
 			}
+			goTo(target, false);
         }
         else
         {
@@ -614,6 +615,10 @@ public class mob : MonoBehaviour
 								}
 							}
 
+							if (!playerBuilder.cellInRange(moveTarget))
+							{
+								moveTarget = new cord(UnityEngine.Random.Range(16, 48), UnityEngine.Random.Range(16, 48), UnityEngine.Random.Range(6, 9));
+							}
 							if (playerBuilder.cellID[moveTarget.z, moveTarget.x, moveTarget.y] == 0)
 							{
 								goTo(moveTarget, true);
