@@ -56,7 +56,7 @@ public partial class playerBuilder : MonoBehaviour {
                     inventory.addResources(builderUI.tileRecipes[oldCell]);
             }
         }
-        if (checklist.self != null && startingBlueprint && newCell > 2) {
+        if (checklist.self != null && startingBlueprint) {
             if (newCell == 0)
                 checklist.removeTile(oldCell);
             else if (newCell > 2)
