@@ -43,9 +43,9 @@ namespace ColorStandards
             int hue = (int)Random.Range(0, 360);
             int hue1 = hue < 240 ? hue + 120 : hue - 240;
             int hue2 = hue < 120 ? hue + 240 : hue - 120;
-            output[0] = new HSB(hue, 360, 100);
-            output[1] = new HSB(hue1, 360, 100);
-            output[2] = new HSB(hue2, 360, 100);
+            output[0] = new HSB(hue, 360, 360);
+            output[1] = new HSB(hue1, 360, 360);
+            output[2] = new HSB(hue2, 360, 360);
 
             return output;
         }
@@ -66,7 +66,7 @@ namespace ColorStandards
             HSB[] output = new HSB[2];
 
             int hue = (int)Random.Range(0, 360);
-            output[0] = new HSB(hue, 360, 100);
+            output[0] = new HSB(hue, 360, 360);
             output[1] = GetComplementaryHSB(output[0]);
 
             return output;
