@@ -23,6 +23,9 @@ public class changeLogLoader : MonoBehaviour{
 
     public void writeChangeLog() {
         versions.Clear();
+        for (int i = 0; i < lines.Count; i++) {
+            Object.Destroy(lines[i].gameObject);
+        }
         lines.Clear();
 		
         TextAsset logText = Resources.Load<TextAsset>("changeLog");
