@@ -102,6 +102,10 @@ public class meepleAnimator : MonoBehaviour
 		if (clip == "null")
 		{
 			renderer.sprite = null;
+			if (slot != -1)
+			{
+				coroutines[slot] = null;
+			}
 			return;
 		}
 		IEnumerator routine = self.PlayAnimation(renderer, clipNames.IndexOf(clip), role, skin, direction, loop, fps);
