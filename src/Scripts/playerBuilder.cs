@@ -33,7 +33,7 @@ public partial class playerBuilder : MonoBehaviour {
 		}
 
 		if (itemID [num3, num1, num2] > 0) {
-			removeItemFromBlueprints (newItem);
+			removeItemFromBlueprints (itemID [num3, num1, num2]);
 		}
 
 		// TUTORIAL ITEM BUILD TRIGS
