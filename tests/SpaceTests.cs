@@ -440,6 +440,8 @@ public class SpaceTests
 		RunUntil(() => dataController.previousStations.Count > known, 2000, 30);
 		gameData colony = dataController.previousStations.Last();
 		Assert.Equal((1, colony.stationFileName), (planetHandler.systemLocations[loc].bodies[body].occupant, planetHandler.systemLocations[loc].bodies[body].occupantName));
+		RunUntil(() => false, 60, 30); // the transit clock ticks on: the ship heads home with no false failure
+		Assert.DoesNotContain(tipHandler.tips, t => t.gameObject.activeSelf && t.title == "Failed to Colonise");
 		planetHandler.self.toggleMapMenu();
 		planetHandler.self.showBodyInfo(loc, body);
 		Assert.True(planetHandler.self.visitButton.activeSelf);

@@ -477,7 +477,11 @@ public class shipHandler : MonoBehaviour
         if(!builderUI.dockingDestination.Contains(playerBuilder.getItemID(ships[id].dock)))
         {
             Debug.Log("Ship docked at invalid dock location, finding a new one");
-            ships[id].dock = getFreedock(dataController.maindata.location, dataController.maindata.body);
+            cord freeDock = getFreedock(dataController.maindata.location, dataController.maindata.body);
+            if (freeDock.x >= 0)
+            {
+                ships[id].dock = freeDock;
+            }
         }
 
         //create the ship object on the station, hide it though if we need to.
@@ -505,7 +509,11 @@ public class shipHandler : MonoBehaviour
         tempShip.transform.position = dockPosition;
 
         //set the dock status to 3 (NE) and sprite to airlock.
-        playerBuilder.dockStatus[playerBuilder.docks.IndexOf(ships[id].dock)] = 3;
+        int dockIndex = playerBuilder.docks.IndexOf(ships[id].dock);
+        if (dockIndex >= 0)
+        {
+            playerBuilder.dockStatus[dockIndex] = 3;
+        }
         tempShipObject.SetRotation();
     }
 
@@ -545,6 +553,13 @@ public class shipHandler : MonoBehaviour
         Destroy(shipObjects[shipObjectID].gameObject);
         shipObjects.RemoveAt(shipObjectID);
         ships.RemoveAt(currentShip);
+        for (int i = 0; i < shipObjects.Count; i++)
+        {
+            if (shipObjects[i].id > currentShip)
+            {
+                shipObjects[i].id -= 1;
+            }
+        }
         currentShip = -1;
 
         //update ship page.
@@ -821,6 +836,24 @@ public class shipHandler : MonoBehaviour
         return id;
     }
 
+    //remove a ship and its object, keeping the remaining object ids in line with the ship list.
+    private void removeShipAt(int shipID)
+    {
+        for (int i = shipObjects.Count - 1; i >= 0; i--)
+        {
+            if (shipObjects[i].id == shipID)
+            {
+                Destroy(shipObjects[i].gameObject);
+                shipObjects.RemoveAt(i);
+            }
+            else if (shipObjects[i].id > shipID)
+            {
+                shipObjects[i].id -= 1;
+            }
+        }
+        ships.RemoveAt(shipID);
+    }
+
     //change the colors
     public void changeCurrentShipColor(Color col1, Color col2)
     {
@@ -1039,6 +1072,7 @@ public class shipHandler : MonoBehaviour
 
             tipHandler.addNotification("Ship Arrival", "A Ship has arrived at " + planetHandler.systemLocations[ships[id].destinationLocation].bodies[ships[id].destinationBody].bodyName + " and deposited cargo and crew.");
             runTimeLog.self.log("A Ship has arrived at " + planetHandler.systemLocations[ships[id].destinationLocation].bodies[ships[id].destinationBody].bodyName +" and deposited cargo and crew");
+            ships[id].travelState = 2;
         } else if(planetHandler.systemLocations[ships[id].destinationLocation].bodies[ships[id].destinationBody].occupant == 1)
         {
             //we arrive to find a planet already occupied
@@ -1822,7 +1856,7 @@ public class shipHandler : MonoBehaviour
                             }
                             if (allLost)
                             {
-                                ships.RemoveAt(id);
+                                //the ship is removed after the raid report below.
                             }
                             
                             //half die/remove from roster lost culled.
@@ -1897,6 +1931,11 @@ public class shipHandler : MonoBehaviour
                             } else
                             {
                                 EventSystemHandler.CustomEvent(tipType, tipMessage, tipOption, demands);
+                            }
+                            if (allLost)
+                            {
+                                removeShipAt(id);
+                                id--;
                             }
                         }
                     }
