@@ -144,8 +144,15 @@ public class gameUI : MonoBehaviour
         escMenu.SetActive(!escMenu.activeSelf);
         escMenuPanel.SetActive(escMenu.activeSelf);
         menuOpen = escMenu.activeSelf;
-        lastSpeed = Time.timeScale;
-        builderUI.self.setSpeed(0);
+        if (escMenu.activeSelf)
+        {
+            lastSpeed = Time.timeScale;
+            builderUI.self.setSpeed(0);
+        }
+        else
+        {
+            builderUI.self.setSpeed(lastSpeed);
+        }
         menuOpen = true;
         if (!escMenu.activeSelf)
         {

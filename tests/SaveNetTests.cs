@@ -194,6 +194,9 @@ public class SaveNetTests
 		Key(KeyCode.Backslash, KeyCode.RightShift);
 		Assert.All(hidden, h => Assert.Equal(!shown, h.activeSelf));
 		gameUI.self.toggleMenu();
+		gameUI.self.toggleMenu(); // the menu's own toggle: open, then closed at the speed it had
+		Assert.Equal(3f, Time.timeScale);
+		gameUI.self.toggleMenu();
 		gameUI.self.exitToMainMenuButton();
 		Assert.True(gameUI.self.exitToMainMenu.activeSelf);
 		gameUI.self.confirmExitMainMenu();
