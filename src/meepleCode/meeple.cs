@@ -711,6 +711,8 @@ public partial class meeple : MonoBehaviour
                                 Track("LOOKING TO SOCIALIZE");
                                 cord[] cordList = possibleSocialConvCords.ToArray();
                                 goToCells(cordList, false);
+                                recreation = false;
+                                yield break;
                             }
                         }
 
@@ -932,6 +934,7 @@ public partial class meeple : MonoBehaviour
                     performingTask = false;
                     demandCell = new cord(-1, -1, -1);
                     StartCoroutine(makeDemand());
+                    yield break;
                 }
 
                 mood(5, "Gave an order");
