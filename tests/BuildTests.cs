@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 12-15: camera and layers, building, demolish/salvage/cancel, blueprints. Input goes in as the Player gives it.
+// Camera and layers, building, demolish/salvage/cancel, blueprints. Input goes in as the Player gives it.
 public class BuildTests
 {
 	static playerBuilder pb => playerBuilder.self;

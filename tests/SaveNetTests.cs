@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 9 (multiplayer), 29 (save and load), 31 (console), 32 (pause menu, speed, return to title, hide UI).
+// Multiplayer, save and load, the console, the pause menu, speed, return to title, hiding the UI.
 public class SaveNetTests
 {
 	// A new game with the default blueprint laid out, launched with its crew.

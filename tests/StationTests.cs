@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 20-22: research, rooms/oxygen/utilities/production, gas clouds. A new game with the default blueprint laid out.
+// Research, rooms/oxygen/utilities/production, gas clouds. A new game with the default blueprint laid out.
 public class StationTests
 {
 	static void Launch()
