@@ -1,4 +1,4 @@
-// Stand-in for TextMesh Pro (TMPro): playerBuilder.3.cs imports it without using a type of it;
+// Stand-in for TextMesh Pro (TMPro): playerBuilder.RoomsAndChannels.cs imports it without using a type of it;
 // one type keeps the namespace there.
 namespace TMPro
 {

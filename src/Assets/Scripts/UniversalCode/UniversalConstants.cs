@@ -1,5 +1,5 @@
-// playerBuilder.3.cs imports this namespace; the other playerBuilder pieces that name these
-// enums (playerBuilder.2.cs, Scripts/playerBuilder.cs, ...) were split off without the using.
+// playerBuilder.RoomsAndChannels.cs imports this namespace; the other playerBuilder pieces that name these
+// enums (playerBuilder.CellChanges.cs, Scripts/playerBuilder.cs, ...) were split off without the using.
 global using UniversalConstants;
 
 namespace UniversalConstants
@@ -49,7 +49,7 @@ namespace UniversalConstants
         none = 0,
     }
 
-    // ids the tutorial waits for when a job is placed (playerBuilder.3.cs: nodes 13/25, 60, 44)
+    // ids the tutorial waits for when a job is placed (playerBuilder.RoomsAndChannels.cs: nodes 13/25, 60, 44)
     public enum furnitureRefs
     {
         life_support = 1, //the power line (channel 1) that connects the life support
