@@ -549,17 +549,7 @@ public class shipHandler : MonoBehaviour
         tempJob.adjacents.AddRange(adjacents);
 
         //delete the ship object.
-        int shipObjectID = getShipObjectID(currentShip);
-        Destroy(shipObjects[shipObjectID].gameObject);
-        shipObjects.RemoveAt(shipObjectID);
-        ships.RemoveAt(currentShip);
-        for (int i = 0; i < shipObjects.Count; i++)
-        {
-            if (shipObjects[i].id > currentShip)
-            {
-                shipObjects[i].id -= 1;
-            }
-        }
+        removeShipAt(currentShip);
         currentShip = -1;
 
         //update ship page.
