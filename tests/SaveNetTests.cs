@@ -167,6 +167,7 @@ public class SaveNetTests
 		try { foreach (string c in cmds) { runTimeLog.self.sendCommand(c); Game.Frames(3); } }
 		finally { System.Console.SetOut(was); builderUI.onUI = false; } // the tutorial tip the commands showed had the pointer
 		Assert.DoesNotContain("Exception", log.ToString());
+		Assert.Equal(3, dataController.data.systemLocation); // newgame's station keeps the place it was given
 		runTimeLog.self.sendCommand("nonsense");
 		Assert.Contains("\"nonsense\" command not found", runTimeLog.lines.Last(l => l.gameObject.activeSelf).txt.text);
 	}

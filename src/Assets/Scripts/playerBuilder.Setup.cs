@@ -653,6 +653,7 @@ public partial class playerBuilder : MonoBehaviour
         string text = "First Station";
         planetHandler.generateNewSystem(0, 8);
 
+        dataController.data = new gameData();
         dataController.data.stationName = text;
         dataController.data.stationFileName = "0";
         dataController.data.systemName = "Vacarro";
@@ -665,8 +666,6 @@ public partial class playerBuilder : MonoBehaviour
         planetHandler.systemLocations[3].bodies[0].occupantName = dataController.data.stationFileName;
 
         startingBlueprint = true;
-
-        dataController.data = new gameData();
 
         inventory.self.setNewGameInv(0);
 
