@@ -183,6 +183,23 @@ public class BuildTests
 		Assert.Equal(aluminium + 2, inventory.inv[15]); // the order's cost comes back
 		Click(at); // nothing left to cancel: no new order
 		Assert.DoesNotContain(Jobs(), x => x.pos.Equals(at));
+		Slot(1, 0); // a power line ordered with the utilities shown, then cancelled: its copper comes back
+		inventory.addResources(builderUI.channelRecipes[1]);
+		int copper = inventory.inv[10];
+		Click(at);
+		Assert.Single(Jobs(), x => x.pos.Equals(at) && x.newCellType == 6);
+		Assert.Equal(copper - 1, inventory.inv[10]);
+		Key(KeyCode.X);
+		Click(at);
+		Assert.DoesNotContain(Jobs(), x => x.pos.Equals(at));
+		Assert.Equal(copper, inventory.inv[10]);
+		Slot(1, 0);
+		Click(at);
+		Slot(2, 2); // the utilities hidden again before the cancel
+		Key(KeyCode.X);
+		Click(at);
+		Assert.DoesNotContain(Jobs(), x => x.pos.Equals(at));
+		Assert.Equal(copper, inventory.inv[10]);
 	}
 
 	[Fact]

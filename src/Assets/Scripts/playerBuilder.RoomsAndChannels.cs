@@ -602,6 +602,9 @@ public partial class playerBuilder : MonoBehaviour {
                     List<job> utilitySearcher = meeple.getJobs(pos, 2);
                     for (int a = 0; a < utilitySearcher.Count; a++) {
                         if (utilitySearcher[a].newCellType == 6 || utilitySearcher[a].newCellType == 7) {
+                            if (utilitySearcher[a].newCellType == 6) {
+                                inventory.addResources(builderUI.channelRecipes[utilitySearcher[a].newCell]);
+                            }
                             meeple.cancelTask(new jobID(pos, 2, a));
                             cancelMore = true;
                             break;
@@ -619,6 +622,8 @@ public partial class playerBuilder : MonoBehaviour {
                         inventory.addResources(builderUI.itemRecipes[searchDist[0].newCell]);
                     } else if (searchDist[0].newCellType == 8) {
                         inventory.addResources(shipHandler.shipRecipe[searchDist[0].newCell]);
+                    } else if (searchDist[0].newCellType == 6) {
+                        inventory.addResources(builderUI.channelRecipes[searchDist[0].newCell]);
                     }
                     meeple.cancelTask(target);
                 }
