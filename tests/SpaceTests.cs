@@ -335,6 +335,33 @@ public class SpaceTests
 		finally { Campaign.doingCampaign = false; Campaign.Flag = 0; }
 	}
 
+	// campaign goals "Send a scout ship with a guard to investigate the flotilla" (110) and "Survive the bombing attack" (111):
+	// the scout's arrival starts its long look (110 -> 111), whose end moves the campaign on (111 -> 112)
+	[Fact]
+	public void CampaignScoutAtTheFlotillaMovesOnWhenItsLookEnds()
+	{
+		try
+		{
+			NewGameWithoutOldShips();
+			Campaign.doingCampaign = true;
+			Campaign.Flag = 110;
+			dataController.data.gameFlags[0] = dataController.data.gameFlags[1] = 1; // the first squid attacks, met before
+			playerShip ship = BuildShip(0);
+			Refuel(ship);
+			shipHandler.self.toggleMenu();
+			shipHandler.self.selectShip(shipHandler.ships.IndexOf(ship));
+			shipHandler.self.travelShip();
+			(int loc, int body) = FreeBody(false);
+			planetHandler.self.showBodyInfo(loc, body);
+			planetHandler.self.sendShip(0);
+			RunUntil(() => ship.travelState == 3, 2000, 30);
+			Assert.Equal(111, Campaign.Flag);
+			RunUntil(() => ship.travelState == 2, 2000, 30);
+			Assert.Equal(112, Campaign.Flag);
+		}
+		finally { Campaign.doingCampaign = false; Campaign.Flag = 0; }
+	}
+
 	[Fact]
 	public void StarMapShowsTheSystemAndTheHyperdriveJumpsToANewOne()
 	{

@@ -1269,7 +1269,7 @@ public class shipHandler : MonoBehaviour
                                 } else if (Campaign.Flag == 111)
                                 {
                                     EventSystemHandler.self.args = new string[] { };
-                                    Campaign.TriggerFlag(110, 111);
+                                    Campaign.TriggerFlag(111, 112);
                                 } else if (Campaign.Flag == 201 || Campaign.Flag == 202)
                                 {
                                     EventSystemHandler.self.args = new string[] { };
